@@ -1,0 +1,11 @@
+public enum AllTechMinors {
+	MetalYield,		   
+	BerryYield,		  
+	FoodCostFeedingAnimals,
+	MetalCostHunting,      
+	StaminaCostWalking,    
+	FertilityIncrease,     
+	FaithIncrease,         
+	MetalCostFoundingCities,
+	BuildSpeed,            
+}

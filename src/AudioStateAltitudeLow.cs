@@ -1,0 +1,40 @@
+/// <summary>
+/// Low-altitude music. It checks the camera on every beat and moves to the high state once the
+/// camera reaches the top.
+/// </summary>
+public class AudioStateAltitudeLow : MusicState
+{
+    public ZoomInput zoominput;
+
+    protected override void StateUpdate()
+    {
+        base.StateUpdate();
+        tempclip.ClipUpdate(this);
+        if (tempclip.Done())
+        {
+            setspeed();
+            Next();
+        }
+    }
+    protected override void StateStart()
+    {
+        stateName = "audiostatealtitudelow";
+    }
+    public override void Beat()
+    {
+        if (zoominput.GetAltitude() == CameraAltitude.Top)
+        {
+            musicmanager.Break();
+        }
+    }
+    public override void EightBeat() { }
+    /// <summary>
+    /// The returned name is the next state to play.
+    /// </summary>
+    public override string Break()
+    {
+        setspeed();
+        Stop();
+        return "audiostatealtitudehigh";
+    }
+}

@@ -1,0 +1,6 @@
+public static class AxisAction {
+	public const string
+		CameraZoom = "CameraZoom",
+		CameraRotateDragX = "CameraRotateDragX",
+		CameraRotateDragY = "CameraRotateDragY";
+}

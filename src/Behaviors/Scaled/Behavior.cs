@@ -1,0 +1,3 @@
+namespace Behaviors.Scaled {
+	public delegate T Behavior<T>();
+}

@@ -1,0 +1,3 @@
+namespace Behaviors.Unscaled {
+	public delegate T Behavior<T>();
+}

@@ -1,0 +1,20 @@
+using UnityEngine;
+
+public static class CameraExtensions
+{
+    /// <summary>
+    /// Clamps the pitch change so the final local X angle stays between minAngle and maxAngle.
+    /// Example: current 30, min 10, max 60 allows a change of -20 to +30.
+    /// </summary>
+    public static void ModifyPitch(this Camera source,
+                                   float pitch,
+                                   float minAngle,
+                                   float maxAngle)
+    {
+        var clampedPitch = Mathf.Clamp(pitch,
+                                       minAngle - source.transform.localEulerAngles.x,
+                                       maxAngle - source.transform.localEulerAngles.x);
+
+        source.transform.Rotate(Vector3.right, clampedPitch, Space.Self);
+    }
+}

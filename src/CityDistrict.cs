@@ -1,0 +1,10 @@
+using ProtoBuf;
+
+[ProtoContract]
+public struct CityDistrict {
+	[ProtoMember(1)]
+	public int index;
+
+	[ProtoMember(2)]
+	public CityDistrictState state;
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public enum CityDistrictState {
+	Empty, Created, Razed
+}

@@ -1,0 +1,5 @@
+public enum FaithFeeling : int {
+    Faithful,
+    Undecided,
+    Faithless
+}

@@ -1,0 +1,5 @@
+public enum FaithLevel : int {
+	Indifferent,
+	Faithful,
+	Faithless
+}

@@ -1,0 +1,97 @@
+using ProtoBuf;
+using Sylatro;
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+/// <summary>
+/// Counts follower actions for each task between checks. The counts are saved as protobuf member 1.
+/// </summary>
+[ProtoContract(AsReferenceDefault = true)]
+public class FollowerActionTracker : MonoBehaviour
+{
+	public event Action<Task> OnFollowerActionPerformed;
+
+	public static FollowerActionTracker instance { get; private set; }
+
+	private void Awake()
+	{
+		// The dictionary may already have been filled in by deserialization, so it is only created
+		// when null.
+		if (this.activity == null)
+		{
+			this.activity = Memory.New<ProtoWrap.Dictionary<Task, int>>();
+		}
+		FollowerActionTracker.instance = this;
+	}
+
+	private void OnDestroy()
+	{
+		FollowerActionTracker.instance = null;
+	}
+
+	private void ActionPerformedPrivate(Task p_actionType)
+	{
+		if (this.activity.ContainsKey(p_actionType))
+		{
+			this.activity[p_actionType]++;
+		}
+		else
+		{
+			this.activity.Add(p_actionType, 1);
+		}
+		Action<Task> onFollowerActionPerformed = this.OnFollowerActionPerformed;
+		if (onFollowerActionPerformed != null)
+		{
+			onFollowerActionPerformed(p_actionType);
+		}
+	}
+
+	public static void ActionPerformed(Task p_actionType)
+	{
+		// Actions that come in while there is no tracker are dropped.
+		if (FollowerActionTracker.instance)
+		{
+			FollowerActionTracker.instance.ActionPerformedPrivate(p_actionType);
+		}
+	}
+
+	public Task GetHighestAction(out bool p_valid)
+	{
+		Task result = Task.DoNothing;
+		int num = 0;
+		int num2 = 0;
+		foreach (KeyValuePair<Task, int> keyValuePair in this.activity)
+		{
+			// On a tie, the task found first in enumeration order is kept. With no entries the
+			// result is Task.DoNothing and it is marked invalid.
+			if (keyValuePair.Value > num)
+			{
+				result = keyValuePair.Key;
+				num = keyValuePair.Value;
+			}
+			num2 += keyValuePair.Value;
+		}
+		float num3 = (num2 <= 0) ? 0f : ((float)num / (float)num2);
+		p_valid = (num3 > this.values.followerActivityThreshold && num2 > 0);
+		return result;
+	}
+
+	public void CheckMostPerformed()
+	{
+		bool flag;
+		Task highestAction = this.GetHighestAction(out flag);
+		if (flag && HistoryManager.IsFollowerActionSupported(highestAction))
+		{
+			HistoryManager.AttemptAddHistoryEvent(new HistoryEvents.HistoryEventInt(HistoryEvents.EventType.FollowerActivity, (int)HistoryManager.ConvertActionFromPotentialToHistory(highestAction)));
+		}
+		// The counts are cleared whether or not an event was recorded, so each check only looks at
+		// the latest interval.
+		this.activity.Clear();
+	}
+
+	[NonSerialized]
+	public ChroniclerValues values;
+
+	[ProtoMember(1)]
+	private ProtoWrap.Dictionary<Task, int> activity;
+}

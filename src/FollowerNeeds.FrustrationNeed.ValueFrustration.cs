@@ -1,0 +1,26 @@
+using UnityEngine;
+using ProtoBuf;
+using Util.Game;
+
+[ProtoContract]
+public class ValueFrustration : Frustration
+{
+	public ValueFrustration (): base () { }
+
+	public ValueFrustration (Need need) : base (need) { }
+
+	public override bool FrustrationAllowed => active;
+
+	/// <summary>
+	/// Recomputed from the city's esteem on every call, with no timer. It is active exactly while
+	/// that threshold is reached.
+	/// </summary>
+	public void TimeUnitUpdate (City city)
+	{
+		var needs = city.Needs;
+		if (needs.esteem.FrustratedThresholdReached)
+			ActivateFrustration();
+		else
+			SatisfyFrustration();
+	}
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+using System;
+
+[Serializable]
+public enum FoodCollectorType : int {
+	Gatherers,
+	Hunters,
+	Fisherman,
+	Farmer,
+}

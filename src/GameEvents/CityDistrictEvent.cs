@@ -1,0 +1,6 @@
+namespace GameEvents {
+	public struct CityDistrictEvent {
+		public City city;
+		public CityDistrict district;
+	}
+}

@@ -1,0 +1,4 @@
+public interface ICityID {
+	int cityID { get; }
+	event NewCityEvent cityIndexChanged;
+}

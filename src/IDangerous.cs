@@ -1,0 +1,5 @@
+public interface IDangerous {
+	void SetAsThreat();
+	void UpdateThreat();
+	bool IsDangerous { get; }
+}

@@ -1,0 +1,3 @@
+public interface IMilleniumUpdate {
+	void MilleniumUpdate();
+}

@@ -1,0 +1,3 @@
+public interface IPeriodUpdate {
+	void PeriodUpdate();
+}

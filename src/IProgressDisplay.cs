@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public interface IProgressDisplay {
+	void Set(float f);
+	void Set(float f, Sprite sprite, string p_text = "");
+	void StopReset();
+}

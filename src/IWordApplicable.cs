@@ -1,0 +1,3 @@
+public interface IWordApplicable {
+	bool IsApplicable(Word word);
+}

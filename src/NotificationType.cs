@@ -1,0 +1,16 @@
+public enum NotificationType : int {
+    Metal,
+    Food,
+    Gems,
+    Gold,
+    Obsidian,
+    Expertise,
+    Faith,
+    Sustenance,
+    Offspring,
+    Fellowship,
+    Abundance,
+    Esteem,
+    Safety,
+    Thought,
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public enum OreType : int {
+	NoOre,
+    Metal,
+    Gem,
+    Obsidian,
+    Gold
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public struct PropertyModifier {
+	public int ticks, modifier;
+}

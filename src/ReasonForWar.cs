@@ -1,0 +1,10 @@
+public enum ReasonForWar : int {
+	Resources,
+	Hate,
+	BorderControl,
+	Ambition,
+	Religion,
+	HelpingAllies,
+	Heckling,
+	Count,
+}

@@ -1,0 +1,8 @@
+public enum RemnantType {
+	NonSaveable,
+	MainBuilding,
+	HarbourMain,
+	HarbourWharf,
+	District,
+	Monument,
+}

@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public enum SeasonType : int {
+	Temperate,
+	Rain,
+	Dry,
+}

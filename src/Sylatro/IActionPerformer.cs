@@ -1,0 +1,6 @@
+namespace Sylatro {
+	public interface IActionPerformer {
+		int GetMaxTimeUnits { get; }
+		int TimeUnits { get; }
+	}
+}

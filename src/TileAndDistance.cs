@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public struct TileAndDistance {
+	public float distance;
+	public Tile tile;
+}
