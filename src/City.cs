@@ -520,12 +520,12 @@ public class City : MonoBehaviour, ICityID, ITarget, IWordApplicable, IClaimable
         }
     }
 
-    public Option<Tuple<MonumentType, MonumentTier>> Monument
+    public Option<Smooth.Algebraics.Tuple<MonumentType, MonumentTier>> Monument
     {
         get
         {
             var monument = cProps.monument;
-            return monument.IsErected ? Option.Some(Tuple.Create(monument.Type, monument.Tier)) : Option<Tuple<MonumentType, MonumentTier>>.None;
+            return monument.IsErected ? Option.Some(Smooth.Algebraics.Tuple.Create(monument.Type, monument.Tier)) : Option<Smooth.Algebraics.Tuple<MonumentType, MonumentTier>>.None;
         }
     }
 

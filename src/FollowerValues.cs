@@ -391,14 +391,14 @@ public class FollowerValues : ScriptableObject
     }
 
     //returns need modifiers for an action
-    public IEnumerable<Tuple<Need, float>> FollowerActionNeedModifiers(FollowerActionType action)
+    public IEnumerable<Smooth.Algebraics.Tuple<Need, float>> FollowerActionNeedModifiers(FollowerActionType action)
     {
         // The first matching entry wins, the same as in the other lookups. The modifiers are
         // returned as a lazy Select, so the pairs are built each time the result is enumerated,
         // not when this method returns.
         foreach (var v in followerActionTypeValues)
         {
-            if (v.actionType == action) return v.needModifiers.Select(item => Tuple.Create(item.need, item.modifier));
+            if (v.actionType == action) return v.needModifiers.Select(item => Smooth.Algebraics.Tuple.Create(item.need, item.modifier));
         }
 
 		// Unlike the time and stamina lookups, an action with no entry is not given a default

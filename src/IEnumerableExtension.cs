@@ -33,8 +33,8 @@ public static class IEnumerableExtension {
 
 
     // Zip function with implicit tupling
-    public static IEnumerable<Tuple<T1, T2>> Zip<T1, T2>(this IEnumerable<T1> source, IEnumerable<T2> other) {
-        return source.Zip(other, Tuple.Create);
+    public static IEnumerable<Smooth.Algebraics.Tuple<T1, T2>> Zip<T1, T2>(this IEnumerable<T1> source, IEnumerable<T2> other) {
+        return source.Zip(other, Smooth.Algebraics.Tuple.Create);
     }
 
 
@@ -166,14 +166,14 @@ public static class IEnumerableExtension {
     /// until the next element is pulled; copy it to keep it. All tiles are taken to be on the first
     /// tile's island.
     /// </summary>
-    public static IEnumerable<Tuple<Tile, List<Tile>>> FilledCircles(this IEnumerable<Tile> tiles, int radius) {
+    public static IEnumerable<Smooth.Algebraics.Tuple<Tile, List<Tile>>> FilledCircles(this IEnumerable<Tile> tiles, int radius) {
         if (tiles.Count() > 0) {
             var area   = ListPool<Tile>.Instance.Borrow();
             var island = tiles.First().island;
             foreach (var tile in tiles) {
                 area.Clear();
                 island.GetFilledCircle(area, tile.x, tile.y, radius);
-                yield return Tuple.Create(tile, area);
+                yield return Smooth.Algebraics.Tuple.Create(tile, area);
             }
             ListPool<Tile>.Instance.Release(area);
         }
@@ -356,13 +356,13 @@ public static class IEnumerableExtension {
     //
     // new []{ 1, 2, 3, 4 } produces the collection
     // [{ 1, 2 }, { 1, 3 }, { 1, 4 }, { 2, 3 }, { 2, 4 }, { 3, 4 }]
-    public static IEnumerable<Tuple<TSource, TSource>> ZipSelf<TSource>(this IEnumerable<TSource> source) {
+    public static IEnumerable<Smooth.Algebraics.Tuple<TSource, TSource>> ZipSelf<TSource>(this IEnumerable<TSource> source) {
         // Skip(i + 1) re-enumerates the source for every element, so work is quadratic and the
         // source must give the same order each time.
         return source
             .SelectMany((x, i) => source
                 .Skip(i + 1)
-                .Select(y => Tuple.Create(x, y)));
+                .Select(y => Smooth.Algebraics.Tuple.Create(x, y)));
     }
 
     // Concatenates a set of strings into one big string.

@@ -96,14 +96,14 @@ public struct Needs
     /// The order is fixed: Fellowship, Sustenance, Offspring, Safety, Surplus, Esteem. Equality and
     /// averaging rely on it.
     /// </summary>
-    public IEnumerable<Tuple<Need, Float01>> AsEnumerable()
+    public IEnumerable<Smooth.Algebraics.Tuple<Need, Float01>> AsEnumerable()
     {
-        yield return Tuple.Create(Need.Fellowship, social);
-        yield return Tuple.Create(Need.Sustenance, food);
-        yield return Tuple.Create(Need.Offspring, offspring);
-        yield return Tuple.Create(Need.Safety, safety);
-        yield return Tuple.Create(Need.Surplus, abundance);
-        yield return Tuple.Create(Need.Esteem, esteem);
+        yield return Smooth.Algebraics.Tuple.Create(Need.Fellowship, social);
+        yield return Smooth.Algebraics.Tuple.Create(Need.Sustenance, food);
+        yield return Smooth.Algebraics.Tuple.Create(Need.Offspring, offspring);
+        yield return Smooth.Algebraics.Tuple.Create(Need.Safety, safety);
+        yield return Smooth.Algebraics.Tuple.Create(Need.Surplus, abundance);
+        yield return Smooth.Algebraics.Tuple.Create(Need.Esteem, esteem);
     }
 
     public Float01 Average() => Float01.Average(AsEnumerable().Select(t => t._2));

@@ -246,7 +246,7 @@ public class TechTreeManager : MonoBehaviour
         // Each pool gets its own allowance plus whatever the previous pool left unspent.
         // ContinueWith receives the previous sequence as an option of its last element, so an
         // empty previous pick carries over 0.
-        List<Tuple<TechTree.TaskDescription, int>> optionalTasks = FillUp(maxPointsForEasyTasks, taskDescriptions.Practical.easy.ShuffleEnumerable())
+        List<Smooth.Algebraics.Tuple<TechTree.TaskDescription, int>> optionalTasks = FillUp(maxPointsForEasyTasks, taskDescriptions.Practical.easy.ShuffleEnumerable())
             .ContinueWith(t => FillUp((t.isSome ? t.value._2 : 0) + maxPointsForHardTasks, taskDescriptions.Practical.hard.ShuffleEnumerable()))
             .ContinueWith(t => FillUp((t.isSome ? t.value._2 : 0) + maxPointsForEasyTasks, taskDescriptions.Spiritual.easy.ShuffleEnumerable()))
             .ContinueWith(t => FillUp((t.isSome ? t.value._2 : 0) + maxPointsForHardTasks, taskDescriptions.Spiritual.hard.ShuffleEnumerable()))
@@ -305,11 +305,11 @@ public class TechTreeManager : MonoBehaviour
     /// with a budget of 5 and rewards 2, 2, 3, it keeps (a,3) and (b,1), then stops because 1 - 3
     /// &lt; 0.
     /// </summary>
-    public static IEnumerable<Tuple<TechTree.TaskDescription, int>> FillUp(int maxPoints, IEnumerable<TechTree.TaskDescription> tasks)
+    public static IEnumerable<Smooth.Algebraics.Tuple<TechTree.TaskDescription, int>> FillUp(int maxPoints, IEnumerable<TechTree.TaskDescription> tasks)
     {
         // The seed tuple only carries the starting budget, and Skip(1) drops it.
         return tasks
-            .Scan(Tuple.Create<TechTree.TaskDescription, int>(default(TechTree.TaskDescription), maxPoints), (acc, item) => Tuple.Create(item, acc._2 - (int)item.pointReward))
+            .Scan(Smooth.Algebraics.Tuple.Create<TechTree.TaskDescription, int>(default(TechTree.TaskDescription), maxPoints), (acc, item) => Smooth.Algebraics.Tuple.Create(item, acc._2 - (int)item.pointReward))
             .Skip(1)
             .TakeWhile(t => t._2 >= 0);
     }

@@ -3,7 +3,7 @@ using System.Text;
 using SmartLocalization;
 using Smooth.Pools;
 using TwitchUnity;
-using TwitchUnity.AuthServer;
+using static TwitchUnity.AuthServer;
 using UnityEngine;
 using UnityEngine.UI;
 

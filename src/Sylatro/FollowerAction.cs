@@ -139,7 +139,7 @@ namespace Sylatro
             {
                 affectedByCommandment = fOrder.IsAffectedByCommandment;
             }
-            foreach (Tuple<Need,float> needMod in Values.follower.FollowerActionNeedModifiers(Type))
+            foreach (Smooth.Algebraics.Tuple<Need,float> needMod in Values.follower.FollowerActionNeedModifiers(Type))
             {
                 Need need = needMod._1;
                 float modValue = needMod._2;
