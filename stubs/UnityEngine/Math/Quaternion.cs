@@ -302,5 +302,11 @@ namespace UnityEngine
         {
             return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1}, {2:F1}, {3:F1})", x, y, z, w);
         }
+
+        public static Quaternion Inverse(Quaternion rotation)
+        {
+            float lengthSq = Dot(rotation, rotation);
+            return lengthSq == 0f ? rotation : new Quaternion(-rotation.x / lengthSq, -rotation.y / lengthSq, -rotation.z / lengthSq, rotation.w / lengthSq);
+        }
     }
 }

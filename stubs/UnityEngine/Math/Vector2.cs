@@ -112,5 +112,10 @@ namespace UnityEngine
         {
             return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1})", x, y);
         }
+
+        public static Vector2 Scale(Vector2 a, Vector2 b)
+        {
+            return new Vector2(a.x * b.x, a.y * b.y);
+        }
     }
 }
