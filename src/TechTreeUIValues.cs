@@ -28,7 +28,7 @@ public class TechTreeUIValues : ScriptableObject
 	/// </summary>
 	public static TechUI.TechType GetTechType(TechTree.Tech tech)
 	{
-		return tech.word != Word.None ? TechUI.TechType.Word : tech.IsMinorBonus ? TechUI.TechType.InsightMinor : TechUI.TechType.InsightMajor;
+		return tech.word != Word.Unassigned ? TechUI.TechType.Word : tech.IsMinorBonus ? TechUI.TechType.InsightMinor : TechUI.TechType.InsightMajor;
 	}
 	
 	/// <summary>

@@ -31,7 +31,7 @@ namespace TechTree
         /// </summary>
         public override string ToString()
         {
-            string wordString = word != Word.None ? "Word: " + word.ToString() : string.Empty;
+            string wordString = word != Word.Unassigned ? "Word: " + word.ToString() : string.Empty;
             string bonusString = bonus != TechBonusID.None ? "Insight: " + bonus.ToString() : string.Empty;
             return string.Format("{0}{1}", wordString, bonusString);
         }
