@@ -55,7 +55,7 @@ public class TechBonus : MonoBehaviour
     {
         if(tech.bonus == TechTree.TechBonusID.None) return;
 
-        float value = tech.BonusValue;
+        float value = tech.BonusModifier;
         activeBonuses[tech.bonus] = GetBonus(tech.bonus) + value;
         OnActiveBonusAdded(tech.bonus, value);
     }

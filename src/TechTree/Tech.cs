@@ -63,7 +63,7 @@ namespace TechTree
         /// The bonus this tech gives: the base percentage, and for a minor bonus its increase once
         /// for each tier before this one.
         /// </summary>
-        public float BonusValue
+        public float BonusModifier
         {
             get
             {
