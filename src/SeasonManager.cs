@@ -136,7 +136,7 @@ public class SeasonManager : GameTimeSystem, ITimeUpdate, IAgeUpdate
 	public void TimeUpdate()
 	{
 		// Fades pause while any menu screen is open, so they resume where they stopped.
-		if (AncestorScreen.Instance.CurrentScreenMode != MenuScreenMode.None) return;
+		if (AncestorScreen.Instance.CurrentScreenMode != AncestorScreen.ScreenMode.Overworld) return;
 		if (fadeSkybox) UpdateSkyboxFade();
 		UpdateColors();
 	}

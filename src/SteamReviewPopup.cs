@@ -26,7 +26,7 @@ public class SteamReviewPopup : MonoBehaviour
 
     private void OnEnable()
     {
-        var time = Unscaled.Behavior.Time;
+        var time = Behaviors.Unscaled.Behavior.Time;
 
         var originalScale = transform.localScale;
 
