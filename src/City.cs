@@ -1023,7 +1023,7 @@ public class City : MonoBehaviour, ICityID, ITarget, IWordApplicable, IClaimable
             unfaithfulForNrCycles = -1;
         }
 
-        if (cProps.faith.GetFaithLevel != FaithControl.FaithLevel.Indifference)
+        if (cProps.faith.GetFaithLevel != FaithLevel.Indifferent)
         {
             indifferentForNrCycles = -1;
         }

@@ -1,4 +1,4 @@
-using DeathQueue;
+using static DeathQueue;
 using ProtoBuf;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,4 +1,4 @@
-using Sylatro.FollowerOrder;
+using static Sylatro.FollowerOrder;
 
 public static class ReasonExtension
 {

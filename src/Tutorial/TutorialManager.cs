@@ -330,7 +330,7 @@ namespace Tutorial {
 					Transform target = null;
 					// A fixed focus target wins; a dynamic target is looked up only when none is
 					// set, and a missing one shows the message untargeted.
-					if (item.focusTarget == null && item.dynamicTarget != DynamicTargets.None) {
+					if (item.focusTarget == null && item.dynamicTarget != DynamicTargetFinder.DynamicTarget.Unassigned) {
 						GameObject go = targetFinder.GetTarget(item.dynamicTarget);
 						if (go == null) {
 							Debug.LogWarningFormat("NudgeManager: Dynamic target {0} is null!", item.dynamicTarget);

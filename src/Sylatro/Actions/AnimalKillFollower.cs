@@ -1,6 +1,7 @@
 namespace Sylatro.Actions
 {
     using System;
+    using Action = Sylatro.Action;
     using ProtoBuf;
     using UnityEngine;
     using Smooth.Pools;

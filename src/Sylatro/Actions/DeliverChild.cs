@@ -58,7 +58,7 @@ namespace Sylatro.Actions
 			return childTile;
 		}
 
-		public override Sylatro.ITarget GetTarget() {
+		public override ITarget GetTarget() {
 			return childTile;
 		}
 

@@ -19,7 +19,7 @@ namespace Sylatro.Actions
 
         override protected Status Begin() {
             TaskQueue tasks = Memory.New<TaskQueue>();
-            Citizen citizen = follower;
+            Follower citizen = follower;
             //  if labor strike is about to begin, all decision requests are vetoed
             if (this.follower.homeCity.cProps.faith.IsItStrike()) {
                 // Vetoing every task first and then clearing the veto on doNothing leaves exactly

@@ -1,0 +1,2 @@
+using UnityEngine;
+public class SimpleFollower : MonoBehaviour { public enum Model { Warrior } }

@@ -1,0 +1,2 @@
+using UnityEngine;
+public class SimpleFollowerCreator : MonoBehaviour { public static SimpleFollowerCreator instance; }

@@ -1,0 +1,1 @@
+public class TaskData { public static TaskData Instance; }

@@ -1,0 +1,58 @@
+using ProtoBuf;
+
+/// <summary>
+/// What a follower or a city can think about: the trigger that raises it and how it is refreshed.
+/// Values.Thoughts hands these out by trigger.
+/// </summary>
+[System.Serializable]
+public class Thought
+{
+    public ThoughtTrigger trigger;
+    /// <summary>
+    /// Slow thoughts are kept through a quick refresh and only picked again on a full one.
+    /// </summary>
+    public bool slow;
+    /// <summary>
+    /// Shown once and then untriggered in the collection that holds it.
+    /// </summary>
+    public bool triggersOnce;
+
+    /// <summary>
+    /// What a triggered thought is about: a follower, a city or a resource. Its text fills the
+    /// thought's string.
+    /// </summary>
+    [ProtoContract]
+    public class ArgumentTarget
+    {
+        [ProtoMember(1, AsReference = true)]
+        public Follower follower;
+        [ProtoMember(2, AsReference = true)]
+        public City city;
+        [ProtoMember(3)]
+        public Resource resource = Resource.Undefined;
+
+        private ArgumentTarget() { }
+
+        public ArgumentTarget(Follower follower)
+        {
+            this.follower = follower;
+        }
+
+        public ArgumentTarget(City city)
+        {
+            this.city = city;
+        }
+
+        public ArgumentTarget(Resource resource)
+        {
+            this.resource = resource;
+        }
+
+        public override string ToString()
+        {
+            if (follower != null) return follower.CurrentName;
+            if (city != null) return city.CityName;
+            return resource.ToString();
+        }
+    }
+}

@@ -1,0 +1,2 @@
+using UnityEngine;
+public class WordDiscovery : MonoBehaviour { public static WordDiscovery instance; }
