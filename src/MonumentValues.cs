@@ -53,6 +53,12 @@ public class MonumentValues : ScriptableObject
     [Space]
     public MonumentFestivalProps[] festivalProps;
 
+    [Header("Festival")]
+    [Tooltip("How many ages must a city with an erected monument stay faithful for a festival to start?")]
+    public int agesBetweenFestivals = 50;
+    [Tooltip("How many ages does a festival last?")]
+    public int festivalDurationAges = 10;
+
     [System.Serializable]
     public struct FestivalProp
     {
