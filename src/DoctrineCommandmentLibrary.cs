@@ -36,10 +36,10 @@ public class DoctrineCommandmentLibrary : ScriptableObject
 	{
 		// A negative verb is looked up under its contradiction, and the focus found is then
 		// inverted, so only positive verbs need entries.
-		bool isNegative = WordHelper.VerbIsNegative(verb);
+		bool isNegative = Commandment.VerbIsNegative(verb);
 		if (isNegative)
 		{
-			verb = WordHelper.GetContradictionVerb(verb);
+			verb = Commandment.GetContradictionVerb(verb);
 		}
 
 		// Null when the verb, or its contradiction, has no entry. If several entries share a verb,

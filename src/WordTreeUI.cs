@@ -118,7 +118,7 @@ public class WordTreeUI : MonoBehaviour {
 		WordDiscovery wordDiscovery = WordDiscovery.instance;
 		// One item is spawned per entry in this order, so a duplicated entry gives two items.
 		foreach(WordTreeWord wordSortEntry in wordSortOrder) {
-			int wordTier = WordDiscovery.instance.GetWordTier(wordSortEntry.word);
+			int wordTier = WordTreeValues.GetWordTier(wordSortEntry.word);
 			// A word with a tier of int.MinValue goes under the first parent. Any other tier must
 			// be a valid index into tierParents.
 			int parentTier = wordTier == int.MinValue? 0: wordTier;

@@ -952,7 +952,7 @@ namespace Sylatro
                 // Antelope +1.
                 foreach(var actionTarget in actionTargetMentions)
                 {
-                    var isNegative = WordHelper.VerbIsNegative(actionTarget.Key.action);
+                    var isNegative = Commandment.VerbIsNegative(actionTarget.Key.action);
                     if(isNegative)
                     {
                         if(!balancedForbids.ContainsKey(actionTarget.Key)) balancedForbids.Add(actionTarget.Key,  actionTarget.Value);
@@ -1004,7 +1004,7 @@ namespace Sylatro
         /// </summary>
         static ActionTarget FlipVerbOfActionTarget(ActionTarget actionTarget)
         {
-            return new ActionTarget(WordHelper.GetContradictionVerb(actionTarget.action), actionTarget.target);
+            return new ActionTarget(Commandment.GetContradictionVerb(actionTarget.action), actionTarget.target);
         }
 
         /// <summary>
