@@ -32,7 +32,7 @@ public class DeathQueue : MonoBehaviour
     /// One spot per dead follower shown; a Text in a spot shows the name.
     /// </summary>
     [SerializeField]
-    private GameObject[] hangoutFollowers;
+    private GameObject[] hangoutFollowers = new GameObject[0];
 
     private List<DeadFollower> deadFollowers;
     private int tailIndex;
