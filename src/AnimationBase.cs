@@ -1,4 +1,3 @@
-using Pathfinding;
 using ProtoBuf;
 using System;
 using System.Collections.Generic;

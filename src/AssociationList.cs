@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using Smooth.Algebraic;
 using Smooth.Pools;
 
 /// <summary>

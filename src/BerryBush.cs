@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Pathfinding;
 using Smooth.Algebraics;
 using Smooth.Collections;
 using Smooth.Pools;

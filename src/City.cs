@@ -1,4 +1,5 @@
 using Smooth.Algebraics;
+using Smooth.Collections;
 using System;
 using System.Collections.Generic;
 using System.Linq;

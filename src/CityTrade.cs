@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using System.Collections.Generic;
 using Smooth.Pools;
-using EpPathFinding;
 using Sylatro;
 using ProtoBuf;
 using Sylatro.Actions;

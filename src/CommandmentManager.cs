@@ -7,8 +7,6 @@ using Smooth.Algebraics;
 using Smooth.Collections;
 using Smooth.Pools;
 using Smooth.Slinq;
-using Smooth.Slinq.Dictionary;
-using Smooth.Slinq.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Object = UnityEngine.Object;

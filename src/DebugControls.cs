@@ -1,5 +1,6 @@
 using System.Linq;
 using UnityEngine;
+using Smooth.Collections;
 
 public class DebugControls : MonoBehaviour
 {

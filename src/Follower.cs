@@ -8,7 +8,6 @@ using TwitchAPI;
 using Sylatro;
 using ProtoWrap;
 using ProtoBuf;
-using Smooth.Events;
 using Smooth.Algebraics;
 using Smooth.Collections;
 using Debug = UnityEngine.Debug;

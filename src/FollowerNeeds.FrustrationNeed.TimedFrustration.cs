@@ -1,6 +1,5 @@
 using UnityEngine;
 using ProtoBuf;
-using Util.Game;
 
 [ProtoContract]
 public class TimedFrustration : Frustration

@@ -1,5 +1,4 @@
 using ProtoBuf;
-using Util.Game;
 
 /// <summary>
 /// Subtype tags 10–12 share a number space with base members 1–3. They must stay distinct and

@@ -2,9 +2,6 @@ using System;
 using System.Linq;
 using UnityEngine;
 using UI;
-using LogicAPI.Server.Components;
-using Util.Game;
-using I2.Loc;
 using ProtoBuf;
 
 [ProtoContract]

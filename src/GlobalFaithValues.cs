@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ExtensionMethods;
 using UnityEngine;
 
 [CreateAssetMenu(fileName = "GlobalFaithValues", menuName = "Values/Global Faith Values", order = 4)]

@@ -1,7 +1,5 @@
 using JetBrains.Annotations;
-using Pathfinding;
 using ProtoBuf;
-using Smooth.Algebraic;
 using Smooth.Collections;
 using Smooth.Pools;
 using System.Collections;

@@ -1,5 +1,3 @@
-using FMODUnity;
-using TowerOfBabel;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Utility;
 
 public class NamePlateSorting : GameTimeSystem, ITimeUnitUpdate
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
-using Smooth.Algebraic;
 using Smooth.Pools;
 using Smooth.Slinq;
 using UnityEngine;

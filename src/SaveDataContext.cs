@@ -1,5 +1,4 @@
 using UnityEngine;
-using TriangleNet;
 using Smooth.Pools;
 using System;
 using UnityEngine.SceneManagement;
@@ -8,14 +7,11 @@ using System.Collections.Generic;
 using System.Collections;
 using System.IO;
 using Smooth.Collections;
-using LevelProgress;
 using Smooth.Slinq;
 using Smooth.Delegates;
 using Smooth.Algebraics;
 using UnityEngine.U2D;
-using Level = LevelProgress.Level;
 using UnityEngine.UI;
-using Smooth.Extensions;
 
 public class SaveDataContext : MonoBehaviour
 {

@@ -3,7 +3,6 @@ using UnityEngine;
 using Smooth.Collections;
 using Smooth.Delegates;
 using Smooth.Pools;
-using Smooth.Algebraic;
 
 /// <summary>
 /// Waves and storms are borrowed from pools and kept in lists; any object whose bounds come within

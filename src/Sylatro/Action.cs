@@ -5,8 +5,6 @@ using System.ComponentModel;
 using System;
 using Smooth.Pools;
 using System.Reflection;
-using Sylatro.Managment;
-using Sylatro.Pathfinding;
 
 #pragma warning disable 0612
 #pragma warning disable 0618

@@ -2,7 +2,6 @@ using System;
 using Smooth.Algebraics;
 using Smooth.Pools;
 using Smooth.Collections;
-using Smooth.Strings;
 using ProtoBuf;
 
 namespace Sylatro

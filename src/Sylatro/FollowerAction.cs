@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Smooth.Algebraics;
-using Smooth.Strings;
 using Smooth.Pools;
 using ProtoBuf;
 

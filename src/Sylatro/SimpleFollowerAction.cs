@@ -1,6 +1,5 @@
 using System;
 using Smooth.Algebraics;
-using Smooth.Strings;
 using Smooth.Pools;
 using UnityEngine;
 using ProtoBuf;

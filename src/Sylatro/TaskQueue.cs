@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System;
 using UnityEngine;
-using Maths;
 using System.Linq;
 
 namespace Sylatro

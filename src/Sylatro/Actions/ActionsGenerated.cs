@@ -1,4 +1,3 @@
-using Led.Utilities;
 using System;
 using System.Collections.Generic;
 

@@ -2,7 +2,6 @@ namespace Sylatro.Actions
 {
     using System;
     using Action = Sylatro.Action;
-    using Pathfinding;
     using ProtoBuf;
     using UnityEngine;
     using Smooth.Pools;

@@ -3,7 +3,6 @@ namespace Sylatro.Actions
     using System;
     using Action = Sylatro.Action;
     using System.Linq;
-    using Pathfinding;
     using ProtoBuf;
     using UnityEngine;
     using Smooth.Pools;

@@ -8,13 +8,7 @@ using Smooth.Dispose;
 using Smooth.Algebraics;
 using Smooth.Pools;
 using Sylatro;
-using Sylatro.Manager;
-using Sylatro.Assembly;
-using Extensions;
-using Spiritlife;
-using Thoughts;
 using HistoryEvents;
-using Fortune;
 
 namespace Sylatro.Actions
 {

@@ -1,4 +1,3 @@
-using Led.Utilities;
 using UnityEngine;
 
 namespace Sylatro.Actions

@@ -1,4 +1,3 @@
-using Led.Utilities;
 using UnityEngine;
 using static Sylatro.Actions.SwitchHut;
 

@@ -1,4 +1,3 @@
-using Led.Utilities;
 using System.Collections.Generic;
 using System.ComponentModel;
 using UnityEngine;

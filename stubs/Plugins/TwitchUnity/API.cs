@@ -39,7 +39,7 @@ namespace TwitchUnity {
             OAuthToken = IsInitialized ? oauthToken : null;
             UserID = IsInitialized ? Account.id : null;
             Username = IsInitialized ? Account.login : null;
-            //HOLD Log.Write(IsInitialized ? "Signed in as " + Username : "Sign-in failed: no token");
+            Log.Write(IsInitialized ? "Signed in as " + Username : "Sign-in failed: no token");
             yield break;
         }
 
@@ -58,7 +58,7 @@ namespace TwitchUnity {
             OAuthToken = null;
             UserID = null;
             Username = null;
-            //HOLD Log.Write("Access token revoked");
+            Log.Write("Access token revoked");
             yield break;
         }
     }

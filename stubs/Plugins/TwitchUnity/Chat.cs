@@ -51,13 +51,13 @@ namespace TwitchUnity {
             if (!IsConnected) {
                 connected.Add(this);
             }
-            //HOLD Log.Write("Joined the chat of " + channel);
+            Log.Write("Joined the chat of " + channel);
         }
 
         public void Disconnect() {
             connected.Remove(this);
             received.Clear();
-            //HOLD Log.Write("Left the chat of " + channel);
+            Log.Write("Left the chat of " + channel);
         }
 
         /// <summary>

@@ -1,38 +1,31 @@
-// Stand-in for the Smooth.Foundations plugin (Smooth.Pools): a pool that hands out and takes back instances.
+// Stand-in for the Smooth.Foundations plugin (Smooth.Pools): what every pool shares.
 using System;
 using System.Collections.Generic;
-using Smooth.Dispose;
 
 namespace Smooth.Pools {
 	/// <summary>
-	/// Keeps released instances and hands them out again on Borrow; creates a new one only when none is kept.
+	/// Every pool made is known here, so that ClearAll can empty them all.
 	/// </summary>
-	public class Pool<T> {
-		private readonly Stack<T> values = new Stack<T>();
-		private readonly Func<T> create;
-		private readonly Action<T> reset;
+	public abstract class Pool {
+		private static readonly List<WeakReference<Pool>> pools = new List<WeakReference<Pool>>();
 
-		/// <param name="create">Makes a new instance when the pool is empty.</param>
-		/// <param name="reset">Clears an instance as it is released into the pool.</param>
-		public Pool(Func<T> create, Action<T> reset) {
-			this.create = create;
-			this.reset = reset;
-		}
-
-		public T Borrow() {
-			return values.Count > 0 ? values.Pop() : create();
-		}
-
-		public void Release(T value) {
-			reset(value);
-			values.Push(value);
+		protected Pool() {
+			pools.RemoveAll(reference => !reference.TryGetTarget(out _));
+			pools.Add(new WeakReference<Pool>(this));
 		}
 
 		/// <summary>
-		/// Borrows an instance wrapped so that disposing the wrapper releases it into this pool.
+		/// Drops the instances that every pool keeps; pools make new ones as they are borrowed.
 		/// </summary>
-		public Disposable<T> BorrowDisposable() {
-			return new Disposable<T>(Borrow(), Release);
+		public static void ClearAll() {
+			foreach (WeakReference<Pool> reference in pools) {
+				Pool pool;
+				if (reference.TryGetTarget(out pool)) {
+					pool.Clear();
+				}
+			}
 		}
+
+		protected abstract void Clear();
 	}
 }
