@@ -91,7 +91,7 @@ public class EndScreenChroniclerScreen : MonoBehaviour
     /// Groups event types into tooltip suffixes. A type not listed here throws, so each new event
     /// type that has a filter sprite must be added.
     /// </summary>
-    public static string EventTypeSortingLocalizationKeySuffix(HistoryEvents.EventType type) => type == global::HistoryEvents.EventType.NoEvent
+    public static string EventTypeSortingLocalizationKeySuffix(HistoryEvents.EventType type) => type == global::HistoryEvents.EventType.NoType
                                                                                                     || type == global::HistoryEvents.EventType.GameStart
                                                                                                     || type == global::HistoryEvents.EventType.NewCycleFaith
                                                                                                     || type == global::HistoryEvents.EventType.AllianceFormed

@@ -8,12 +8,10 @@ using System.Collections.Generic;
 using System.Collections;
 using System.IO;
 using Smooth.Collections;
-using LevelProgress;
 using Smooth.Slinq;
 using Smooth.Delegates;
 using Smooth.Algebraics;
 using UnityEngine.U2D;
-using Level = LevelProgress.Level;
 using UnityEngine.UI;
 using Smooth.Extensions;
 
