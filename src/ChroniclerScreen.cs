@@ -647,6 +647,7 @@ public class ChroniclerScreen : MonoBehaviour
 		FinishIntroduction,
 		TimeSpiralIntro,
 		Loaded,
-		Standard
+		Standard,
+		KnightTutorial
 	}
 }

@@ -3,4 +3,5 @@ public enum GlobalFaithFeeling : int {
     Love = 1,
     Hate = 2,
     Indifference = 3,
+    Cursed = 4,
 }
