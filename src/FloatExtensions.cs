@@ -17,6 +17,10 @@ public static class FloatExtensions {
         return Mathf.Clamp01(source);
     }
 
+    public static Float01 ToFloat01(this float source) {
+        return new Float01(source);
+    }
+
     /// <summary>
     /// Lower bound only: 3f.ClampMin(5f) gives 5, 7f.ClampMin(5f) stays 7.
     /// </summary>

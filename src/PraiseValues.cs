@@ -1,4 +1,3 @@
-using EnumArrayExtensions;
 using TwitchUnity;
 
 /// <summary>

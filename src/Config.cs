@@ -1,0 +1,7 @@
+/// <summary>
+/// Build-wide settings.
+/// </summary>
+public static class Config
+{
+    public const string version = "1.12";
+}
