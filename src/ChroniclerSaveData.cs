@@ -199,9 +199,8 @@ public static class ChroniclerSaveData
             // The header is written length-prefixed with field number 1 so LoadHeader can read
             // just the header and stop, leaving the body unread; the body follows with no prefix
             // and must stay last in the stream.
-            CoroutineHelper.ExecuteCoroutineNow(
-                model.SerializeWithLengthPrefix(output, data.header, typeof (Header), PrefixStyle.Base128, 1));
-            CoroutineHelper.ExecuteCoroutineNow(model.Serialize(output, data.body));
+            model.SerializeWithLengthPrefix(output, data.header, typeof (Header), PrefixStyle.Base128, 1);
+            model.Serialize(output, data.body);
         }
         catch (Exception e)
         {

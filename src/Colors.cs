@@ -517,7 +517,7 @@ public class Colors : MonoBehaviour {
                         float factor = 1 - (closestDist / (coastBlendCheckRadiusMultiplier * searchRadius));
                         // Drained land is recoloured in Normal mode, so the coast blends with its
                         // terrain colour rather than a drain colour.
-                        Color32 closestColor = water.LastPeriodDrainedTiles.ContainsKey(closestLand)
+                        Color32 closestColor = this.water.LastPeriodDrainedTiles.ContainsKey(closestLand)
                             ? DiscreteDampen(closestLand, GetColor(closestLand, 0, 0, Mode.Normal), Mode.Normal)
                             : closestLand.Color();
 

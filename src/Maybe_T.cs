@@ -48,6 +48,11 @@ public class Maybe<T>
         return HasValue ? value : defaultValue();
     }
 
+    public T Otherwise(T defaultValue)
+    {
+        return FromMaybe(defaultValue);
+    }
+
     public void Do(Action<T> onJust)
     {
         if (HasValue)
@@ -71,6 +76,14 @@ public class Maybe<T>
     public static implicit operator Maybe<T>(Maybe.NothingValue nothing)
     {
         return new Maybe<T>();
+    }
+
+    /// <summary>
+    /// A plain value is Just that value, so a Maybe compares equal to the value it holds.
+    /// </summary>
+    public static implicit operator Maybe<T>(T justValue)
+    {
+        return Maybe.Just(justValue);
     }
 
     public static bool operator ==(Maybe<T> a, Maybe<T> b)
