@@ -1,5 +1,4 @@
 using Smooth.Algebraics;
-using Smooth.Collections;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,6 +1,5 @@
 using System.Linq;
 using UnityEngine;
-using Smooth.Collections;
 
 public class DebugControls : MonoBehaviour
 {

@@ -84,7 +84,7 @@ public class TwitchAPI : MonoBehaviour
 
     private void OnConnectToTwitch()
     {
-        TwitchUnity.Log.Backend = new UnityLog();
+        Log.Backend = new UnityLog();
         API = new API();
 
         streamer = new Streamer();

@@ -39,7 +39,6 @@ namespace TwitchUnity {
             OAuthToken = IsInitialized ? oauthToken : null;
             UserID = IsInitialized ? Account.id : null;
             Username = IsInitialized ? Account.login : null;
-            Log.Write(IsInitialized ? "Signed in as " + Username : "Sign-in failed: no token");
             yield break;
         }
 
@@ -58,7 +57,6 @@ namespace TwitchUnity {
             OAuthToken = null;
             UserID = null;
             Username = null;
-            Log.Write("Access token revoked");
             yield break;
         }
     }

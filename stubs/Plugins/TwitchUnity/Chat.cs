@@ -51,13 +51,11 @@ namespace TwitchUnity {
             if (!IsConnected) {
                 connected.Add(this);
             }
-            Log.Write("Joined the chat of " + channel);
         }
 
         public void Disconnect() {
             connected.Remove(this);
             received.Clear();
-            Log.Write("Left the chat of " + channel);
         }
 
         /// <summary>

@@ -1,19 +1,11 @@
-// Stand-in for the Smooth.Foundations plugin (Smooth.Collections): random picks from lists.
+// Stand-in for the Smooth.Foundations plugin (Smooth.Collections): shuffling lists.
 using System.Collections.Generic;
-using Smooth.Algebraics;
 
 namespace Smooth.Collections {
 	/// <summary>
-	/// Draws from the engine's Random, so a seeded game picks the same way again.
+	/// Draws from the engine's Random, so a seeded game shuffles the same way again.
 	/// </summary>
 	public static class IListExtensions {
-		/// <summary>
-		/// A random element, or none for an empty list.
-		/// </summary>
-		public static Option<T> Random<T>(this IList<T> list) {
-			return list.Count > 0 ? new Option<T>(list[UnityEngine.Random.Range(0, list.Count)]) : Option<T>.None;
-		}
-
 		/// <summary>
 		/// Puts the elements in a random order, in place.
 		/// </summary>
