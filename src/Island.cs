@@ -259,25 +259,25 @@ public class Island : GameTimeSystem, IPeriodUpdate, ITimeUnitUpdate
         var allNodes = Map.current.goldOres;
         foreach (var node in allNodes)
         {
-            if (node.centerTile.island == this && node.GetResourceAmount != ResourceNode.ResourceAmount.Zero)
+            if (node.centerTile.island == this && node.GetResourceAmount != Ore.ResourceAmount.None)
                 return false;
         }
         allNodes = Map.current.obsidianOres;
         foreach (var node in allNodes)
         {
-            if (node.centerTile.island == this && node.GetResourceAmount != ResourceNode.ResourceAmount.Zero)
+            if (node.centerTile.island == this && node.GetResourceAmount != Ore.ResourceAmount.None)
                 return false;
         }
         allNodes = Map.current.gemOres;
         foreach (var node in allNodes)
         {
-            if (node.centerTile.island == this && node.GetResourceAmount != ResourceNode.ResourceAmount.Zero)
+            if (node.centerTile.island == this && node.GetResourceAmount != Ore.ResourceAmount.None)
                 return false;
         }
         allNodes = Map.current.metalOres;
         foreach (var node in allNodes)
         {
-            if (node.centerTile.island == this && node.GetResourceAmount != ResourceNode.ResourceAmount.Zero)
+            if (node.centerTile.island == this && node.GetResourceAmount != Ore.ResourceAmount.None)
                 return false;
         }
         return true;
