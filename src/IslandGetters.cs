@@ -13,7 +13,7 @@ public static class IslandGetters
   public static void GetMapTiles(this Island island, List<Tile> result, Tile.Type type)
   {
     var tiles = island.tiles;
-    for (int i = 0, i_max = tiles.Length; i < i_max; ++i) {
+    for (int i = 0, i_max = tiles.Count; i < i_max; ++i) {
       var tile = tiles [i];
       if (tile.height > WorldHeight.Str && tile.type == type) {
         result.Add (tile);

@@ -193,7 +193,11 @@ public class Tile : ITarget, IClaimable
         for (int i = 0; i < ores.Count; i++)
         {
             var ore = ores[i];
-            if (ore.centerTile == this || (ore.rectangleList != null && ore.rectangleList.Contains(this)))
+            var center = ore.centerTile;
+            // An ore covers at most the cells next to its centre (see Map.GenerateOre).
+            if (center.island != island || Math.Abs(center.y - y) > 1 || Math.Abs((center.x >> 1) - (x >> 1)) > 1)
+                continue;
+            if (center == this || (ore.rectangleList != null && ore.rectangleList.Contains(this)))
                 return true;
         }
         return false;
