@@ -4,6 +4,7 @@ namespace UnityEngine
     public sealed class Mesh : Object
     {
         [SerializeField] private Vector3[] verticesValue = new Vector3[0];
+        [SerializeField] private Vector3[] normalsValue = new Vector3[0];
         [SerializeField] private int[] trianglesValue = new int[0];
         [SerializeField] private Color32[] colorsValue = new Color32[0];
         [SerializeField] private Vector2[] uvValue = new Vector2[0];
@@ -23,6 +24,12 @@ namespace UnityEngine
         }
 
         public int vertexCount { get { return verticesValue.Length; } }
+
+        public Vector3[] normals
+        {
+            get { return (Vector3[])normalsValue.Clone(); }
+            set { normalsValue = (Vector3[])value.Clone(); }
+        }
 
         public int[] triangles
         {
@@ -73,9 +80,26 @@ namespace UnityEngine
             boundsValue = new Bounds((min + max) * 0.5f, max - min);
         }
 
-        /// <summary>Normals and tangents only serve lighting when drawing, which the stand-in doesn't do.</summary>
-        public void RecalculateNormals() { }
+        /// <summary>Each vertex's normal: the mean of its triangles' normals, weighted by their areas.</summary>
+        public void RecalculateNormals()
+        {
+            Vector3[] sums = new Vector3[verticesValue.Length];
+            for (int i = 0; i + 2 < trianglesValue.Length; i += 3)
+            {
+                int a = trianglesValue[i], b = trianglesValue[i + 1], c = trianglesValue[i + 2];
+                Vector3 normal = Vector3.Cross(verticesValue[b] - verticesValue[a], verticesValue[c] - verticesValue[a]);
+                sums[a] += normal;
+                sums[b] += normal;
+                sums[c] += normal;
+            }
+            for (int i = 0; i < sums.Length; i++)
+            {
+                sums[i] = sums[i].normalized;
+            }
+            normalsValue = sums;
+        }
 
+        /// <summary>Tangents only serve lighting when drawing, which the stand-in doesn't do; it keeps none.</summary>
         public void RecalculateTangents() { }
     }
 }
