@@ -1,4 +1,4 @@
-// Part of the engine stand-in (replaces Unity): CanvasScaler: the resolution a canvas's layout was made for.
+// Part of the engine stand-in (replaces Unity): CanvasScaler: how much a canvas is scaled, and the resolution its layout was made for.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine.UI
@@ -8,9 +8,17 @@ namespace UnityEngine.UI
     public class CanvasScaler : UIBehaviour
     {
         [SerializeField]
+        protected float m_ScaleFactor = 1f;
+        [SerializeField]
         protected Vector2 m_ReferenceResolution = new Vector2(800f, 600f);
 
         protected CanvasScaler() { }
+
+        public float scaleFactor
+        {
+            get { return m_ScaleFactor; }
+            set { m_ScaleFactor = Mathf.Max(0.01f, value); }
+        }
 
         public Vector2 referenceResolution
         {

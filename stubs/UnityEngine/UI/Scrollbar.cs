@@ -31,7 +31,7 @@ namespace UnityEngine.UI
                 }
                 return val;
             }
-            set { Set(value); }
+            set { Set(value, true); }
         }
 
         public int numberOfSteps
@@ -42,7 +42,7 @@ namespace UnityEngine.UI
                 if (m_NumberOfSteps != value)
                 {
                     m_NumberOfSteps = value;
-                    Set(m_Value);
+                    Set(m_Value, true);
                 }
             }
         }
@@ -53,11 +53,16 @@ namespace UnityEngine.UI
             set { m_OnValueChanged = value; }
         }
 
-        private void Set(float input)
+        public virtual void SetValueWithoutNotify(float input)
+        {
+            Set(input, false);
+        }
+
+        private void Set(float input, bool sendCallback)
         {
             float currentValue = m_Value;
             m_Value = Mathf.Clamp01(input);
-            if (currentValue == value)
+            if (currentValue == value || !sendCallback)
             {
                 return;
             }

@@ -82,6 +82,15 @@ namespace UnityEngine.UI
             return true;
         }
 
+        /// <summary>Makes this the event system's selected object.</summary>
+        public virtual void Select()
+        {
+            if (EventSystem.current != null)
+            {
+                EventSystem.current.SetSelectedGameObject(gameObject);
+            }
+        }
+
         // The pointer entering or leaving changes the look of a control (its transition); nothing is drawn here.
         public virtual void OnPointerEnter(PointerEventData eventData) { }
 
