@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Text;
 using UnityEngine;
-using TwitchAPI;
 using Sylatro;
 using ProtoWrap;
 using ProtoBuf;
