@@ -25,6 +25,15 @@ namespace UnityEngine
 
     public static class Application
     {
+        public delegate void LogCallback(string condition, string stackTrace, LogType type);
+
+        public static event LogCallback logMessageReceived;
+
+        internal static void RaiseLogMessage(string message, LogType type)
+        {
+            logMessageReceived?.Invoke(message, type == LogType.Exception ? Environment.StackTrace : string.Empty, type);
+        }
+
         private static string persistentDataPathValue;
 
         public static string persistentDataPath

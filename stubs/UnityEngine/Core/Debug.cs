@@ -20,6 +20,7 @@ namespace UnityEngine
             {
                 EngineHost.ErrorCount++;
             }
+            Application.RaiseLogMessage(message, type);
             if (EngineHost.LogLevel >= type)
             {
                 Console.Error.WriteLine("[" + type + "] " + message);

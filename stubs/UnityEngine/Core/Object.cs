@@ -180,19 +180,28 @@ namespace UnityEngine
             return (T)FindObjectOfType(typeof(T));
         }
 
+        public static T FindObjectOfType<T>(bool includeInactive) where T : Object
+        {
+            return (T)Runtime.FindObjects(typeof(T), includeInactive).FirstOrDefault();
+        }
+
         public static Object FindObjectOfType(Type type)
         {
-            return Runtime.FindObjects(type).FirstOrDefault();
+            return Runtime.FindObjects(type, false).FirstOrDefault();
         }
 
         public static T[] FindObjectsOfType<T>() where T : Object
         {
-            return Runtime.FindObjects(typeof(T)).Cast<T>().ToArray();
+            return Runtime.FindObjects(typeof(T), false).Cast<T>().ToArray();
         }
 
+        // An array of the type asked for, as the engine gives.
         public static Object[] FindObjectsOfType(Type type)
         {
-            return Runtime.FindObjects(type).ToArray();
+            Object[] found = Runtime.FindObjects(type, false).ToArray();
+            Object[] result = (Object[])Array.CreateInstance(type, found.Length);
+            Array.Copy(found, result, found.Length);
+            return result;
         }
     }
 }

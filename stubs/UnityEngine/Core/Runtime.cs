@@ -41,11 +41,11 @@ namespace UnityEngine
             return new Scene(root.isAsset ? 0 : root.sceneHandle);
         }
 
-        internal static IEnumerable<Object> FindObjects(Type type)
+        internal static IEnumerable<Object> FindObjects(Type type, bool includeInactive)
         {
             foreach (GameObject go in LiveObjects().ToArray())
             {
-                if (!go.activeInHierarchy)
+                if (!includeInactive && !go.activeInHierarchy)
                 {
                     continue;
                 }
