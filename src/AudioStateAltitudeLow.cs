@@ -22,7 +22,7 @@ public class AudioStateAltitudeLow : MusicState
     }
     public override void Beat()
     {
-        if (zoominput.GetAltitude() == CameraAltitude.Top)
+        if (zoominput.GetAltitude() == CameraAltitude.High)
         {
             musicmanager.Break();
         }

@@ -266,7 +266,7 @@ public class BulletinBoard : MonoBehaviour
 
     private bool CheckImportance(BulletinMessage message)
     {
-        if (message.msgType == BulletinMessage.MessageType.Regular)
+        if (message.msgType == BulletinMessage.MsgType.NotImportant)
         {
             return false;
         }

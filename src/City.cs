@@ -70,7 +70,7 @@ public class City : MonoBehaviour, ICityID, ITarget, IWordApplicable, IClaimable
         public ExpertiseType GetExpertiseType(int index)
         {
             var expertise = myCity.cProps.expertise.GetExpertiseByIndex(index);
-            return expertise == null ? ExpertiseType.UNASSIGNED : expertise.Type;
+            return expertise == null ? ExpertiseType.None : expertise.Type;
         }
 
         public ExpertiseType GetHighestExpertiseType()
@@ -81,7 +81,7 @@ public class City : MonoBehaviour, ICityID, ITarget, IWordApplicable, IClaimable
 
             if (expertise.HasAcquiredBothExpertise == false)
             {
-                return expertiseInFirstSlot == null ? ExpertiseType.UNASSIGNED : expertiseInFirstSlot.Type;
+                return expertiseInFirstSlot == null ? ExpertiseType.None : expertiseInFirstSlot.Type;
             }
 
             // This branch is reached only when both slots are filled, so neither slot is null

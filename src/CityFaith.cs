@@ -83,10 +83,10 @@ public class CityFaith : GameTimeSystem, IAgeUpdate
 	public bool IsFaithBelowHate => GetCurrentFaithUnits() < Values.cityFaith.hateFaithUnitThreshold;
 
 	public FaithLevel GetFaithLevel => IsFaithAtOrAboveLove
-		? FaithLevel.FaithAtOrAboveLove
+		? FaithLevel.Faithful
 		: IsFaithBelowHate
-			? FaithLevel.FaithBelowHate
-			: FaithLevel.NoDecision;
+			? FaithLevel.Faithless
+			: FaithLevel.Indifferent;
 	public float CurrentFaithUnits
 	{
 		get => currentFaithUnits;
@@ -205,7 +205,7 @@ public class CityFaith : GameTimeSystem, IAgeUpdate
 
 			foreach (var follower in cProps.ourCity.followers)
 			{
-				follower.SpawnNotification(NotificationType.Faith, communityLikesIt ? Prefix.Positive : Prefix.Negative, 2f, string.Empty);	
+				follower.SpawnNotification(NotificationType.Faith, communityLikesIt ? Prefix.Add : Prefix.Subtrakt, 2f, string.Empty);	
 			}
 		}
 
@@ -285,12 +285,12 @@ public class CityFaith : GameTimeSystem, IAgeUpdate
 
 		if(affectedByMonument)
 		{
-			if(city.CheckFestival(MonumentType.TheConviction, MonumentTier.Tier1))
+			if(city.CheckFestival(MonumentType.TheConviction, MonumentTier.One))
 			{
 				change *= 2;
 			}
-			else if((city.CheckFestival(MonumentType.TheConviction, MonumentTier.Tier2)) ||
-				(city.CheckFestival(MonumentType.TheConviction, MonumentTier.Tier3)))
+			else if((city.CheckFestival(MonumentType.TheConviction, MonumentTier.Two)) ||
+				(city.CheckFestival(MonumentType.TheConviction, MonumentTier.Three)))
 			{
 				if(change > 0)
 				{
@@ -563,7 +563,7 @@ public class CityFaith : GameTimeSystem, IAgeUpdate
 
 	public void AgeUpdate()
 	{
-		if(cProps.ourCity.CheckFestival(MonumentType.TheConviction, MonumentTier.Tier3))
+		if(cProps.ourCity.CheckFestival(MonumentType.TheConviction, MonumentTier.Three))
 		{
 			// Passing false keeps this per-age gain from being doubled by the monument as well.
 			ChangeCurrentFaithUnits(Values.cityFaith.monumentFaithIncreasePerAge, false);

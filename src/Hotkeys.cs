@@ -12,8 +12,8 @@ public class Hotkeys : MonoBehaviour {
     public Binding[] bindings;
 
     private void Update() {
-        // All hotkeys are ignored while the ancestor screen exists and is not in Normal mode.
-        if (AncestorScreen.Instance != null && AncestorScreen.Instance.CurrentScreenMode != AncestorScreen.ScreenMode.Normal) {
+        // All hotkeys are ignored while the ancestor screen exists and is not in Overworld mode.
+        if (AncestorScreen.Instance != null && AncestorScreen.Instance.CurrentScreenMode != AncestorScreen.ScreenMode.Overworld) {
             return;
         }
 

@@ -1,13 +1,13 @@
 public static class OreTypeExtension {
     public static Resource ToResource(this OreType ore) {
-        // Metal maps to Steel and Gem to Diamond; any ore not listed gives Resource.Empty.
+        // Metal maps to Metal and Gem to Gems; any ore not listed gives Resource.Undefined.
         return ore == OreType.Metal
-            ? Resource.Steel
+            ? Resource.Metal
             : ore == OreType.Gem
-                ? Resource.Diamond
+                ? Resource.Gems
                 : ore == OreType.Obsidian
                     ? Resource.Obsidian
-                    : ore == OreType.Gold ? Resource.Gold : Resource.Empty;
+                    : ore == OreType.Gold ? Resource.Gold : Resource.Undefined;
     }
 
     /// <summary>

@@ -204,8 +204,8 @@ public class SeasonManager : GameTimeSystem, ITimeUpdate, IAgeUpdate
 
 		if(newSeasonType == SeasonType.Temperate)
 		{
-			var eventEnd = oldSeason == SeasonType.Dry ? HistoryEvents.EventType.DryTemperateOver : oldSeason == SeasonType.Rain ? HistoryEvents.EventType.RainTemperateOver : HistoryEvents.EventType.None;
-			if(eventEnd != HistoryEvents.EventType.None)
+			var eventEnd = oldSeason == SeasonType.Dry ? HistoryEvents.EventType.DrySeasonEnded : oldSeason == SeasonType.Rain ? HistoryEvents.EventType.RainSeasonEnded : HistoryEvents.EventType.NoType;
+			if(eventEnd != HistoryEvents.EventType.NoType)
 			{
 				HistoryManager.AttemptAddHistoryEvent(new HistoryEvents.HistoryEvent(eventEnd));
 
@@ -221,8 +221,8 @@ public class SeasonManager : GameTimeSystem, ITimeUpdate, IAgeUpdate
 			}
 		}
 
-		var eventStart = newSeasonType == SeasonType.Dry ? HistoryEvents.EventType.TemperateDryStarted : newSeasonType == SeasonType.Rain ? HistoryEvents.EventType.TemperateRainStarted : HistoryEvents.EventType.None;
-		if(eventStart != HistoryEvents.EventType.None)
+		var eventStart = newSeasonType == SeasonType.Dry ? HistoryEvents.EventType.DrySeasonStarted : newSeasonType == SeasonType.Rain ? HistoryEvents.EventType.RainSeasonStarted : HistoryEvents.EventType.NoType;
+		if(eventStart != HistoryEvents.EventType.NoType)
 		{
 			HistoryManager.AttemptAddHistoryEvent(new HistoryEvents.HistoryEvent(eventStart));
 

@@ -440,7 +440,7 @@ public class StoryBuilderSentences : ScriptableObject
         }else if(data.highestFoodCollectorType == FoodCollectorType.Hunters)
         {
             output += hunterSentences[Random.Range(0, hunterSentences.Length)];
-        }else if(data.highestFoodCollectorType == FoodCollectorType.Gatherer)
+        }else if(data.highestFoodCollectorType == FoodCollectorType.Gatherers)
         {
             output += gathererSentences[Random.Range(0, gathererSentences.Length)];
         }else if(data.highestFoodCollectorType == FoodCollectorType.Fisherman)
@@ -494,7 +494,7 @@ public class StoryBuilderSentences : ScriptableObject
             {
                 techSentences.Add(huntingMetalCostSentences[Random.Range(0, huntingMetalCostSentences.Length)]);
             }
-            else if (data.highestMinorFocus == AllTechMinors.MetalHarvester)
+            else if (data.highestMinorFocus == AllTechMinors.MetalYield)
             {
                 techSentences.Add(metalHarvestersSentences[Random.Range(0, metalHarvestersSentences.Length)]);
             }

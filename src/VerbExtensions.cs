@@ -18,5 +18,9 @@ public static class VerbExtensions
 		return LocalizationUtility.GetTextValue(LocalizationKey (verb));
 	}
 
-	public static bool IsValid(this Verb verb) { return verb != Verb.None && verb != Verb.VerbMask && verb != Verb.DontFlag; }
+	public static bool IsValid(this Verb verb) { return verb != Verb.Unassigned && verb != Verb.VerbMask && verb != Verb.DontFlag; }
+
+	public static bool VerbIsNegative(this Verb verb) { return Commandment.VerbIsNegative(verb); }
+
+	public static bool VerbIsPositive(this Verb verb) { return !Commandment.VerbIsNegative(verb); }
 }

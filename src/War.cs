@@ -912,7 +912,7 @@ public class War : MonoBehaviour
         foreach (var winner in winners)
         {
             var orderB = Sylatro.Order.Create()
-                                     .SetAndClear(instance.attackerWin ? Sylatro.Task.WarAttackingSuccess : Sylatro.Task.WarDefendingSuccess);
+                                     .SetAndClear(instance.attackerWin ? Sylatro.Task.WarAttacking : Sylatro.Task.WarDefending);
 
             // Winners already in shieldBangers were given a duel order earlier. Winners that never
             // fought first walk into the battleground circle to join the rest.
@@ -932,7 +932,7 @@ public class War : MonoBehaviour
             winner.agent.AddOrder(orderB);
         }
 
-        var winningTask = instance.attackerWin ? Sylatro.Task.WarAttackingSuccess : Sylatro.Task.WarDefendingSuccess;
+        var winningTask = instance.attackerWin ? Sylatro.Task.WarAttacking : Sylatro.Task.WarDefending;
         var winningCity = instance.attackerWin ? instance.attackCity : instance.defendCity;
         var raidedCity = instance.attackerWin ? instance.defendCity : instance.attackCity;
 

@@ -42,20 +42,20 @@ public static class WordExtension
 				: word == Word.Hyena ? AnimalType.Hyena
 					: word == Word.Lion ? AnimalType.Lion
 						: word == Word.Hippo ? AnimalType.Hippo
-							: AnimalType.Unassigned;
+							: AnimalType.Count;
 	}
 
 	/// <summary>
-	/// Animal words all yield Food; words not handled yield None.
+	/// Animal words all yield Food; words not handled yield Undefined.
 	/// </summary>
 	public static Resource ToResource(this Word word)
 	{
 		return word == Word.Metals ? Resource.Metal
-			: word == Word.Gems ? Resource.Gem
+			: word == Word.Gems ? Resource.Gems
 				: word == Word.Obsidian ? Resource.Obsidian
 					: word == Word.Gold ? Resource.Gold
 						: word.IsAnimal() ? Resource.Food
-							: Resource.None;
+							: Resource.Undefined;
 	}
 
 	public static string LocalizationKey(this Word word)

@@ -162,7 +162,7 @@ public class WordSlot : MonoBehaviour, IDropHandler, IBeginDragHandler, IDragHan
                 //update image, update tooltip
                 if (!clear)
                 {
-                    if(cmdManager.currentFoundation.condition != Word.NULL)
+                    if(cmdManager.currentFoundation.condition != Word.Unassigned)
                         this.image.sprite = cmdManager.GetWordSprite(cmdManager.currentFoundation.condition);
                 }
                 tooltip.text = string.Empty;
@@ -175,7 +175,7 @@ public class WordSlot : MonoBehaviour, IDropHandler, IBeginDragHandler, IDragHan
             if(!clear)
             {
                 // The marker shows only when a condition is set and applies to no follower.
-                unaffectedImage.SetActive(cmdManager.currentFoundation.condition != Word.NULL && anyUnaffected);
+                unaffectedImage.SetActive(cmdManager.currentFoundation.condition != Word.Unassigned && anyUnaffected);
             }
             else
             {

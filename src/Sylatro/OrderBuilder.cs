@@ -28,7 +28,7 @@ namespace Sylatro
                 // after a move it idles at the hut, otherwise it counts as tired at a random
                 // location.
                 var walkHomeOrder = FollowerOrder.Create().SetAndClear(
-                    agent.GetLastMainActionType() == Task.Move ? Task.IdleAtHut : Task.TiredAtRandomLocation,
+                    agent.GetLastMainActionType() == Task.Move ? Task.GoingHome : Task.Rest,
                     null,
                     null,
                     FollowerModel.Keep,

@@ -140,11 +140,11 @@ namespace Sylatro.Actions
 		bool IsAlliancePossible(CityOpinion opinion, CityOpinion theirOpinion)
 		{
 			float traitDifferenceThreshold = Values.diplomacy.minimunAllianceInclinationNeeded;
-			// The rule is deliberately one-sided: this city must feel Respect while the other
+			// The rule is deliberately one-sided: this city must feel Like while the other
 			// feels Love.
 			return opinion.allianceInclination >= traitDifferenceThreshold 
 				&& theirOpinion.allianceInclination >= traitDifferenceThreshold
-				&& opinion.GetCurrentFeeling() == CityFeelings.Respect
+				&& opinion.GetCurrentFeeling() == CityFeelings.Like
 				&& theirOpinion.GetCurrentFeeling() == CityFeelings.Love;
 		}
 

@@ -14,7 +14,7 @@ namespace Sylatro.Actions
 
         public override FollowerActionType Type {
             // This throws if target is null, so it must be read before OnClear runs.
-            get { return target.animalType.IsHarmless() ? FollowerActionType.FeedAnimalHarmless : FollowerActionType.FeedAnimalAggressive; }
+            get { return target.animalType.IsHarmless() ? FollowerActionType.FeedHarmlessAnimal : FollowerActionType.FeedHarmfulAnimal; }
         }
 
         public override void OnClear()

@@ -139,7 +139,7 @@ namespace Sylatro.Actions
 		{
 			float reqAllianceInclination = Values.diplomacy.minimunAllianceInclinationNeeded;
 
-			return opinion.allianceInclination > reqAllianceInclination && theirOpinion.allianceInclination > reqAllianceInclination && opinion.GetCurrentFeeling() == CityFeelings.Neutral && theirOpinion.GetCurrentFeeling() == CityFeelings.Love;
+			return opinion.allianceInclination > reqAllianceInclination && theirOpinion.allianceInclination > reqAllianceInclination && opinion.GetCurrentFeeling() == CityFeelings.Indifference && theirOpinion.GetCurrentFeeling() == CityFeelings.Love;
 		}
 
 		public override ITarget GetTarget()

@@ -60,7 +60,7 @@ namespace Sylatro.Actions
 
 			// order is cast without a check; this action has to run inside a FollowerOrder.
 			FollowerOrder foll_order = (FollowerOrder)order;
-			follower.thoughtCollection.TriggerThought(foll_order.IsAffectedByCommandment ? ThoughtTrigger.KillCaptivePrisLaw : ThoughtTrigger.KillCaptivePrisNoLaw);
+			follower.thoughtCollection.TriggerThought(foll_order.IsAffectedByCommandment ? ThoughtTrigger.MurderedNeighbourBecauseGod : ThoughtTrigger.MurderedNeighbourBecauseSafety);
 
 
 			return Status.Running;

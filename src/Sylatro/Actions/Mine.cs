@@ -13,9 +13,9 @@ namespace Sylatro.Actions
 	{
 		/// <summary>
 		/// Metal ore is its own action type; every other ore, NoOre included, counts as
-		/// MineSpecial.
+		/// MineOther.
 		/// </summary>
-		public override FollowerActionType Type { get { return oreType == OreType.Metal ? FollowerActionType.Mine : FollowerActionType.MineSpecial; } }
+		public override FollowerActionType Type { get { return oreType == OreType.Metal ? FollowerActionType.Mine : FollowerActionType.MineOther; } }
 		/// <summary>
 		/// ore must be set before this is read. With a multiplier of 1.5 and a base of 4 units,
 		/// RoundToInt gives 6.
