@@ -615,7 +615,7 @@ public partial class AncestorScreen : MonoBehaviour
         // Hack, currently need to deactivate and reactivate the chroniclers canvas, I don't know why.
         //  So for now just show it here again in case chronicler mode is starting.
         if (toChronicler)
-            _chroniclerScreen.Show(instant: true, refreshState: false);
+            _chroniclerScreen.Show(instant: true);
 
         if (instant)
             SetUnderworldTransitionsInstant(false);
@@ -774,7 +774,7 @@ public partial class AncestorScreen : MonoBehaviour
         }
         else
         {
-            _chroniclerScreen.Show(instant: true, refreshState: false);
+            _chroniclerScreen.Show(instant: true);
             
         }
     }
@@ -792,6 +792,24 @@ public partial class AncestorScreen : MonoBehaviour
     void GetWorldCameraTargets(out Vector3 position, out Vector3 rotation)
     {
         GetWorldCameraTargets(_cameraRig.position, _cameraRig.localEulerAngles, _cameraRig.forward, _cameraRig.right, out position, out rotation);
+    }
+
+    /// <summary>
+    /// The dive runs down the travel line, _travelLineDiveAngle below the horizontal in the
+    /// camera's heading, to the ground or at most _maximumDiveDistance, and ends pitched at
+    /// _diveTargetPitch with the heading kept.
+    /// </summary>
+    void GetWorldCameraTargets(Vector3 fromPosition, Vector3 fromRotation, Vector3 forward, Vector3 right, out Vector3 position, out Vector3 rotation)
+    {
+        Vector3 heading = new Vector3(forward.x, 0f, forward.z).normalized;
+        Vector3 travelLine = Quaternion.AngleAxis(_travelLineDiveAngle, right) * heading;
+        float distance = _maximumDiveDistance;
+        if (travelLine.y < 0f)
+        {
+            distance = Mathf.Min(distance, fromPosition.y / -travelLine.y);
+        }
+        position = fromPosition + travelLine * distance;
+        rotation = new Vector3(_diveTargetPitch, fromRotation.y, fromRotation.z);
     }
 
 }

@@ -891,8 +891,7 @@ public class Animal : GameTimeSystem, ITimeUnitUpdate, IAgeUpdate, IWalkable, IA
 
         order.AddAction(
             Action.Create<WalkToTarget>().
-              Set(iterations: 0, singleStep: false, target: tile, cornerCut: true, run: false,
-                  firstOrder: true));
+              Set(0, target: tile, run: false));
 
         AddDecideActionToOrder(order);
 
@@ -944,11 +943,11 @@ public class Animal : GameTimeSystem, ITimeUnitUpdate, IAgeUpdate, IWalkable, IA
     agent.CancelAllOrders();
 
     Order order = Order.Create().SetAndClear(Task.Unassigned);
-    order.AddAction(Action.Create<AnimalAnimate>().Set(AnimalAnimate.Animation.Attack, false, times: 1, follower: follower, syncFollower: true));
+    order.AddAction(Action.Create<AnimalAnimate>().Set(AnimalAnimate.Animation.Attack, false, 1, follower));
     
     if (!quick) {
-      order.AddAction(Action.Create<Wait>().Set(locked: false, duration: 2, waitForFollowerToFinish: false, follower: follower));
-      order.AddAction(Action.Create<AnimalAnimate>().Set(AnimalAnimate.Animation.Attack, false, times: 1, follower: follower, syncFollower: true));
+      order.AddAction(Action.Create<Wait>().Set(false, 2, false, follower));
+      order.AddAction(Action.Create<AnimalAnimate>().Set(AnimalAnimate.Animation.Attack, false, 1, follower));
     }
 
     if (alsoKill) {
@@ -1015,7 +1014,7 @@ public class Animal : GameTimeSystem, ITimeUnitUpdate, IAgeUpdate, IWalkable, IA
     agent.CancelAllOrders();
 
     Order order = Order.Create().SetAndClear(Task.Unassigned);
-    order.AddAction(Action.Create<Mate>().Set(locked: false, timeUnits: timeUnits, mate: partner, syncMate: true));
+    order.AddAction(Action.Create<Mate>().Set(false, timeUnits, partner, forShow: true));
 
     AddDecideActionToOrder(order);
 
@@ -1030,8 +1029,7 @@ public class Animal : GameTimeSystem, ITimeUnitUpdate, IAgeUpdate, IWalkable, IA
     }
 
     order.AddAction(Action.Create<WalkToTarget>().
-        Set(iterations: 0, singleStep: false, target: strutTile, cornerCut: false, run: false,
-            firstOrder: true));
+        Set(0, target: strutTile, run: false));
     finalTile = strutTile;
     return true;
   }
@@ -1108,15 +1106,13 @@ public class Animal : GameTimeSystem, ITimeUnitUpdate, IAgeUpdate, IWalkable, IA
       Order order = Order.Create().
           SetAndClear(Task.Unassigned, animal);
       order.AddAction(Sylatro.Action.Create<WalkToTarget>().
-          Set(iterations: 0, singleStep: false, target: animal,
-              cornerCut: true, run: false,
-              firstOrder: true));
+          Set(0, target: animal,
+              run: false));
       order.AddAction(Sylatro.Action.Create<AnimalHuntAnimal>().Set(
-              lockedIn: true,
-              escapedSuccess: escapeSuccess,
-              fightTime: aValues.fightTime,
-              eatTime: aValues.carnivoreEatTime,
-              target: animal)
+              success: escapeSuccess,
+              timeUnitsSpentAttacking: aValues.fightTime,
+              timeUnitsSpentEating: aValues.carnivoreEatTime,
+              attackTarget: animal)
           );
 
       finalTile = animal.centerTile;
@@ -1168,11 +1164,10 @@ public class Animal : GameTimeSystem, ITimeUnitUpdate, IAgeUpdate, IWalkable, IA
           Order order = Order.Create().
               SetAndClear(Task.Unassigned, follower);
           order.AddAction(Sylatro.Action.Create<WalkToTarget>().
-              Set(iterations: 0, singleStep: true, target: follower,
-                  cornerCut: true, run: false,
-                  firstOrder: true));
-          order.AddAction(Sylatro.Action.Create<AnimalHuntFollower>().Set(lockedIn: true, fightDuration: 2, syncDuration: 3,
-              escapeSuccess: escapeSuccess, follower: follower));
+              Set(0, target: follower,
+                  run: false));
+          order.AddAction(Sylatro.Action.Create<AnimalHuntFollower>().Set(timeUnitsSpentAttacking: 2, timeUnitsSpentEating: 3,
+              successfulHunt: escapeSuccess, attackTarget: follower));
 
           finalTile = follower.centerTile;
           agent.AddOrder(order);
@@ -1226,11 +1221,10 @@ public class Animal : GameTimeSystem, ITimeUnitUpdate, IAgeUpdate, IWalkable, IA
           if (tile.island.IsPathPossible(centerTile, tile, true)) {
             Order order = Order.Create().SetAndClear(Task.Unassigned);
             order.AddAction(Action.Create<WalkToTarget>().
-                Set(iterations: 0, singleStep: false, target: tile,
-                    cornerCut: false, run: false,
-                    firstOrder: true));
+                Set(0, target: tile,
+                    run: false));
             order.AddAction(Action.Create<EatVegetation>().Set(
-                lockedIn: true, eatTime: 5, tile: tile));
+                timeUnits: 5, foodTile: tile));
 
             finalTile = tile;
             agent.AddOrder(order);
@@ -1271,16 +1265,15 @@ public class Animal : GameTimeSystem, ITimeUnitUpdate, IAgeUpdate, IWalkable, IA
       Order w = agentOrder.SetAndClear(Task.Unassigned, partner);
       
       w.AddAction(Action.Create<WalkToTarget>().
-        Set(iterations: 0, singleStep: false, target: partner,
-            cornerCut: false, run: false,
-            firstOrder: true));
+        Set(0, target: partner,
+            run: false));
 
       w.AddAction(Action.Create<InterruptMatePartner>().
-          Set(locked: true, timeUnits: loweredRandiness, mate: partner));
+          Set(false, loweredRandiness, partner));
 
       // Lock-In with the partner.
       w.AddAction(Action.Create<Mate>().
-          Set(locked: true, timeUnits: loweredRandiness, mate: partner, syncMate: false));
+          Set(false, loweredRandiness, partner, forShow: false));
 
       agent.AddOrder(w);
       finalTile = partner.centerTile;

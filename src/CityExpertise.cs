@@ -268,11 +268,11 @@ public class CityExpertise : MonoBehaviour
 
         if (expertises[expertise].IsFullLevel)
         {
-            EventManager.Invoke(GameEvents.CityEvent.OnExpertiseMaxLevel());
+            EventManager.Invoke(GameEvents.CityEvent.OnExpertiseMaxLevel(city));
             TaskData.Instance.IsFirstMaxLevelOfExpertiseType(expertise);
             if (HasCompletedBoth())
             {
-                EventManager.Invoke(GameEvents.CityEvent.OnTwoExpertiseMaxLevel());
+                EventManager.Invoke(GameEvents.CityEvent.OnTwoExpertiseMaxLevel(city));
             }
         }
     }
@@ -499,7 +499,7 @@ public class CityExpertise : MonoBehaviour
             // Listeners are not called here so that restoring a save does not fire the usual
             // project-change reactions. SetTier runs last, after the project and the construction
             // site are restored.
-            building.SetProject(project, callListeners: false);
+            building.SetProject(project, addCost: false);
             building.onTierFinished += cityExpertise.OnBuildingTierFinished;
             if (project != null && project.constructionSite)
             {
@@ -634,11 +634,11 @@ public class Expertise
                 }
                 else
                 {
-                    EventManager.Invoke(GameEvents.CityEvent.OnExpertiseMaxLevel());
+                    EventManager.Invoke(GameEvents.CityEvent.OnExpertiseMaxLevel(cityEx.GetComponent<City>()));
                     TaskData.Instance.IsFirstMaxLevelOfExpertiseType(Type);
                     if (cityEx.HasCompletedBoth() == true)
                     {
-                        EventManager.Invoke(GameEvents.CityEvent.OnTwoExpertiseMaxLevel());
+                        EventManager.Invoke(GameEvents.CityEvent.OnTwoExpertiseMaxLevel(cityEx.GetComponent<City>()));
                     }
                     Map.current.maxLevelExpertises.Add(Type);
                 }

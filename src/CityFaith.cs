@@ -319,12 +319,12 @@ public class CityFaith : GameTimeSystem, IAgeUpdate
 		{
 			BulletinBoard.instance.AddMessage(new BulletinMessage(
 				BulletinMessage.MessageCategory.City,
-				heading: KeyString.FromParams(KeyString.Key("BULLETIN_MSG_LOWFAITH_TITLE")),
-				text: KeyString.FromParams(KeyString.Text(city.CityName), KeyString.Key("BULLETIN_MSG_LOWFAITH_TEXT")),
-				sprite: city.citySymbolSprite,
+				titleKeys: KeyString.FromParams(KeyString.Key("BULLETIN_MSG_LOWFAITH_TITLE")),
+				descriptionKeys: KeyString.FromParams(KeyString.Text(city.CityName), KeyString.Key("BULLETIN_MSG_LOWFAITH_TEXT")),
+				iconSprite: city.citySymbolSprite,
 				spriteSize: BulletinBoard.instance.citySymbolSpriteSize,
 				city.SelectAndSnapTo,
-				sfxEvent: GlobalSFXStore.StoreUI.notificationNegative,
+				audioClip: GlobalSFXStore.StoreUI.notificationNegative,
 				msgType: BulletinMessage.MsgType.NotImportant));
 		}
 

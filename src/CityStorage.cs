@@ -453,7 +453,7 @@ public class CityStorage : MonoBehaviour
         return numResources >= count;
     }
 
-    public bool IsResourceAboveSatisfied(Resource resource, bool underTradeCommandment)
+    public bool IsResourceAboveSatisfied(Resource resource, bool underTradeCommandment = false)
     {
         float satisfiedPercent = underTradeCommandment ? Values.storage.satisfiedUnderCommandmentPercentage : Values.storage.satisfiedPercentage;        
 

@@ -615,9 +615,9 @@ public class CityTrade : GameTimeSystem, IAgeUpdate
 
 		tradeDeal.trader1 = instance;
 		instance.agent.AddOrder(Order.Create().SetAndClear(Task.Trade)
-			.AddAction(Sylatro.Action.Create<TravelAtSea>().Set(false, seaTime, default(UnityEngine.Vector2), null, myCity.island, tradeDeal.tradeCityB.harbour.preferredDockTile, playSoundAtEvents:true))
+			.AddAction(Sylatro.Action.Create<TravelAtSea>().Set(false, seaTime, default(UnityEngine.Vector2), null, myCity.island, tradeDeal.tradeCityB.harbour.preferredDockTile))
 		 	.AddAction(Sylatro.Action.Create<Wait>().Set(false, 10)) // wait a bit
-			.AddAction(Sylatro.Action.Create<TravelAtSea>().Set(false, seaTime, default(UnityEngine.Vector2), null, tradeDeal.tradeCityB.island, myCity.harbour.preferredDockTile, playSoundAtEvents:true, playSoundLater:true))
+			.AddAction(Sylatro.Action.Create<TravelAtSea>().Set(false, seaTime, default(UnityEngine.Vector2), null, tradeDeal.tradeCityB.island, myCity.harbour.preferredDockTile))
 			.AddAction(Sylatro.Action.Create<TradeRouteCompleted>().Set(tradeDeal, true))
 			.AddAction(Sylatro.Action.Create<DestroySelf>().Set(false)) // despawn
 		);

@@ -6,6 +6,7 @@ using System.Linq;
 using ProtoBuf;
 using System.Diagnostics;
 using System.Runtime.CompilerServices;
+using Debug = UnityEngine.Debug;
 
 #pragma warning disable 0162
 

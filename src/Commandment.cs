@@ -543,7 +543,7 @@ public class Commandment
 
 	public void CondemnCommandment()
 	{
-		GodCurrency.instance.SpendCurrency(Values.influenceValues.condemnationCost, useSpentCurrencyCounter: true);
+		GodCurrency.instance.SpendCurrency(Values.influenceValues.condemnationCost, true);
 		// Only the current entry is marked. The next change adds an entry that is not condemned,
 		// so the faster interpretation speed ends.
 		CurrentChange.wasCondemned = true;

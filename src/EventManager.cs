@@ -55,9 +55,10 @@ public static class EventManager
     }
 
     /// <summary>
-    /// The subscription ends when owner (its GameObject) is destroyed.
+    /// The subscription ends when owner (its GameObject) is destroyed. Gives the disposer back, so
+    /// it can still end the subscription earlier.
     /// </summary>
-    public static void AddTo(this Disposer disposer, Component owner)
+    public static Disposer AddTo(this Disposer disposer, Component owner)
     {
         var onDestroy = owner.GetComponent<DisposeOnDestroy>();
         if (onDestroy == null)
@@ -65,6 +66,7 @@ public static class EventManager
             onDestroy = owner.gameObject.AddComponent<DisposeOnDestroy>();
         }
         onDestroy.disposers.Add(disposer);
+        return disposer;
     }
 
     private class DisposeOnDestroy : MonoBehaviour

@@ -24,7 +24,7 @@ public static class FloatExtensions {
     /// <summary>
     /// Lower bound only: 3f.ClampMin(5f) gives 5, 7f.ClampMin(5f) stays 7.
     /// </summary>
-    public static float ClampMin(this float source, float min) {
+    public static float ClampMin(this float source, float min = 0f) {
         return source < min ? min : source;
     }
 

@@ -11,6 +11,12 @@ public class GameTimeSpeeds : MonoBehaviour
 {
     public static GameTimeSpeeds Instance { get; private set; }
 
+    /// <summary>Speed indices with a fixed meaning: the first speed pauses the game.</summary>
+    public static class Index
+    {
+        public const int FULLPAUSE = 0;
+    }
+
     [SerializeField]
     private GameTime gameTime;
     [SerializeField]

@@ -65,13 +65,13 @@ public class GodCurrency : GameTimeSystem, IPeriodUpdate {
 				if (showBulletin && isGainingCurrency && bulletinBoard != null) {
 					bulletinBoard.AddMessage(new BulletinMessage(
 						BulletinMessage.MessageCategory.Commandment,
-						headerText: KeyString.FromParams(KeyString.Key("BULLETIN_MSG_GODCURRENCYGAIN_TITLE")),
-						messageText: KeyString.FromParams(KeyString.Text(changeAmount.ToString()), KeyString.Key("BULLETIN_MSG_GODCURRENCYGAIN_TEXT")),
-						sprite : bulletinBoard.influenceSprite,
+						titleKeys: KeyString.FromParams(KeyString.Key("BULLETIN_MSG_GODCURRENCYGAIN_TITLE")),
+						descriptionKeys: KeyString.FromParams(KeyString.Text(changeAmount.ToString()), KeyString.Key("BULLETIN_MSG_GODCURRENCYGAIN_TEXT")),
+						iconSprite : bulletinBoard.influenceSprite,
 						spriteSize : bulletinBoard.influenceSpriteSize,
-						onClickFunction: null,
-						sfx: GlobalSFXStore.StoreUI.notificationPositive,
-						messageType: BulletinMessage.MsgType.NotImportant)
+						buttonAction: null,
+						audioClip: GlobalSFXStore.StoreUI.notificationPositive,
+						msgType: BulletinMessage.MsgType.NotImportant)
                     );
 				}
 

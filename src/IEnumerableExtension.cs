@@ -289,7 +289,7 @@ public static class IEnumerableExtension {
 
     // Generator that generates a sequence of ints starting with 'start',
     // and proceeds by incrementing the value by one.
-    public static IEnumerable<int> Sequence(int start) {
+    public static IEnumerable<int> Sequence(this int start) {
         return Sequence(start, start + 1);
     }
 
@@ -309,7 +309,7 @@ public static class IEnumerableExtension {
     // This is a generator that iterates continuously
     // For every iteration, a state paramater is maintained.
     // This parameter contains the current state of the iterator.
-    public static IEnumerable<TSource> Iterate<TSource>(TSource start, Func<TSource, TSource> step) {
+    public static IEnumerable<TSource> Iterate<TSource>(this TSource start, Func<TSource, TSource> step) {
         // Infinite; step is called lazily, once for each element pulled after the first.
         var current = start;
         while (true) {

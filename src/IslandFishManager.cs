@@ -201,7 +201,7 @@ public class IslandFishManager : GameTimeSystem, IAgeUpdate, IPeriodUpdate
                 {
                     // remove all coastedge tiles nearby so that spawn points don't get two close to each other
                     List<Tile> nearTiles = Memory.New<List<Tile>> ();
-                    IslandGetters.GetFilledCircle( island, nearTiles, randomTile.x, randomTile.y, range: 4 );
+                    IslandGetters.GetFilledCircle( island, nearTiles, randomTile.x, randomTile.y, radius: 4 );
 
                     foreach ( Tile t in nearTiles )
                     {
@@ -384,7 +384,7 @@ public class IslandFishManager : GameTimeSystem, IAgeUpdate, IPeriodUpdate
 
             // Already blocked schools are skipped, so the block is not restarted every age.
             if ( !school.HasFish && !school.IsReplenishBlocked )
-                school.StartReplenishBlock( makeUnavailable: true );
+                school.StartReplenishBlock( byOverfishing: true );
         }
     }
 

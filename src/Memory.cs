@@ -18,7 +18,7 @@ public static class Memory
     /// <summary>
     /// A new array holding the given items.
     /// </summary>
-    public static T[] NewArray<T>(T[] items)
+    public static T[] NewArray<T>(params T[] items)
     {
         var result = new T[items.Length];
         System.Array.Copy(items, result, items.Length);

@@ -31,6 +31,14 @@ public struct MinMaxFloat
     }
 
     /// <summary>
+    /// The value kept within the range.
+    /// </summary>
+    public float Clamp(float value)
+    {
+        return Mathf.Clamp(value, min, max);
+    }
+
+    /// <summary>
     /// 0 gives min, 1 gives max; t is clamped to 0..1.
     /// </summary>
     public float Lerp(float t)

@@ -13,7 +13,7 @@ public static class TileHelpers
     public static readonly Predicate<Tile> isCoastOrBelowSea = IsCoastOrBelowSea;
 
     /// <summary> Rivers and lakes. </summary>
-    public static bool IsWater(Tile tile)
+    public static bool IsWater(this Tile tile)
     {
         return tile.HasFlagAny(Tile.Flag.River | Tile.Flag.Lake);
     }

@@ -78,9 +78,10 @@ namespace Sylatro
 		/// </summary>
 		static Pool <Order> pool = new Pool <Order> (Memory.New <Order>, order => order.SetAndClear (claim: null));
 
-		public void AddAction (Action action)
+		public Order AddAction (Action action)
 		{
 			actions.Add (action);
+			return this;
 		}
 
 		public override string ToString ()

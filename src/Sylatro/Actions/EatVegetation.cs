@@ -74,9 +74,9 @@ namespace Sylatro.Actions
             if (FortuneSystem.instance.isRavenousAnimals)
             {
                 GamePace pace = FortuneSystem.instance.GamePace;
-                // Ravenous animals eat more depending on game pace: +10% when Peaceful, +20% at
+                // Ravenous animals eat more depending on game pace: +10% when Early, +20% at
                 // Mid, and +40% at any other pace. For example, a base of 5 becomes 5.5, 6 or 7.
-                consumption = (pace.CurrentGamePace == GamePacing.Peaceful) ? (consumption + consumption * 0.1f) : (pace.CurrentGamePace == GamePacing.Mid) ? (consumption + consumption *  0.2f) : (consumption + consumption * 0.4f);
+                consumption = (pace.CurrentGamePace == GamePacing.Early) ? (consumption + consumption * 0.1f) : (pace.CurrentGamePace == GamePacing.Mid) ? (consumption + consumption *  0.2f) : (consumption + consumption * 0.4f);
             }
             animal.habitat.centerTile.island.water.DrainEnergy(tilesToDrainOn, consumption, animal.habitat.centerTile,NewWater.EnergyModifierID.Animal, true);
             if (ateGrassOrCarcasses) 

@@ -65,14 +65,14 @@ namespace Sylatro.Actions
           if(target != null)
           {
             Order o = Order.Create();
-            Order orderHunt = o.SetAndClear(Task.Unassigned, target: target);
+            Order orderHunt = o.SetAndClear(Task.Unassigned, target);
 
             // The animal fights only when a random roll of its fight strength beats the follower's
             // damage; otherwise the hunt runs with success false.
             bool attemptsToFight = animal.aValues.fightStrength.RandomValue() > target.GetFightDamage();
 
-            orderHunt.AddAction(Action.Create<WalkToTarget>().Set(target: target, animation: false, stopAtCenterOfTile: true));
-            orderHunt.AddAction(Action.Create<AnimalHuntFollower>().Set(isThreatening:true, maxHuntDistance: 2, addTarget: 0, target: target, success: attemptsToFight, startNormal: false));
+            orderHunt.AddAction(Action.Create<WalkToTarget>().Set(0, target: target, precise: true));
+            orderHunt.AddAction(Action.Create<AnimalHuntFollower>().Set(attackTarget: target, successfulHunt: attemptsToFight));
             agent.AddOrder(orderHunt);
 
             // Later orders in this decision plan from the hunt target's tile, so the animal's
@@ -103,12 +103,12 @@ namespace Sylatro.Actions
           if(target != null)
           {
             Order o = Order.Create();
-            Order orderHunt = o.SetAndClear(Task.Unassigned, target: target);
+            Order orderHunt = o.SetAndClear(Task.Unassigned, target);
 
             bool success = animal.GetFightSuccessVsAnimal(target);
             
-            orderHunt.AddAction(Action.Create<WalkToTarget>().Set(target: target, animation: false, stopAtCenterOfTile: true));
-            orderHunt.AddAction(Action.Create<AnimalHuntAnimal>().Set(isThreatening: true, success: success, addTarget: 0, huntTarget: target));
+            orderHunt.AddAction(Action.Create<WalkToTarget>().Set(0, target: target, precise: true));
+            orderHunt.AddAction(Action.Create<AnimalHuntAnimal>().Set(success: success, attackTarget: target));
             agent.AddOrder(orderHunt);
 
             nextTile = target.centerTile;
@@ -140,10 +140,10 @@ namespace Sylatro.Actions
                 : !animalTarget.GetFleeSuccessVsAnimal(animal);
 
               Order o = Order.Create();
-              Order orderHunt = o.SetAndClear(Task.Unassigned, target: animalTarget);
+              Order orderHunt = o.SetAndClear(Task.Unassigned, animalTarget);
 
-              orderHunt.AddAction(Action.Create<WalkToTarget>().Set(animation: false, target: animalTarget, stopAtCenterOfTile: true));
-              orderHunt.AddAction(Action.Create<AnimalHuntAnimal>().Set(isThreatening: true, success: defendSuccess, addTarget: 0, huntTarget: animalTarget));
+              orderHunt.AddAction(Action.Create<WalkToTarget>().Set(0, target: animalTarget, precise: true));
+              orderHunt.AddAction(Action.Create<AnimalHuntAnimal>().Set(success: defendSuccess, attackTarget: animalTarget));
               agent.AddOrder(orderHunt);
 
               nextTile = animalTarget.centerTile;
@@ -161,12 +161,12 @@ namespace Sylatro.Actions
                 if(!animal.IsAngryEnough) continue;
 
                 Order o = Order.Create();
-                Order orderHunt = o.SetAndClear(Task.Unassigned, target: target);
+                Order orderHunt = o.SetAndClear(Task.Unassigned, target);
 
                 bool attemptsToFight = animal.aValues.fightStrength.RandomValue() > target.GetFightDamage();
 
-                orderHunt.AddAction(Action.Create<WalkToTarget>().Set(animation: false, target: target, stopAtCenterOfTile: true));
-                orderHunt.AddAction(Action.Create<AnimalHuntFollower>().Set(isThreatening: true, maxHuntDistance: 2, addTarget: 0, target: target, success: attemptsToFight, startNormal: true));
+                orderHunt.AddAction(Action.Create<WalkToTarget>().Set(0, target: target, precise: true));
+                orderHunt.AddAction(Action.Create<AnimalHuntFollower>().Set(attackTarget: target, successfulHunt: attemptsToFight));
                 agent.AddOrder(orderHunt);
 
                 nextTile = target.centerTile;
@@ -244,9 +244,9 @@ namespace Sylatro.Actions
 
       // A rest order with a decide action is always appended after the loop, so the animal decides
       // again once its queued orders are done.
-      Order o = Order.Create().SetAndClear(Task.Rest, null).AddAction(Action.Create<AnimalRest>().Set(false, animal.aValues.restTime.RandomValue()));
-      animal.AddDecideActionToOrder(o);
-      agent.AddOrder(o);
+      Order restOrder = Order.Create().SetAndClear(Task.Rest, null).AddAction(Action.Create<AnimalRest>().Set(false, animal.aValues.restTime.RandomValue()));
+      animal.AddDecideActionToOrder(restOrder);
+      agent.AddOrder(restOrder);
 
       #endregion
 
@@ -606,7 +606,7 @@ namespace Sylatro.Actions
 
       follower.ActivateMoveCooldown();
       InformationPanel.instance.Open("GlobalFaith");
-      follower.SpendResource(Resource.Metal, 0, optimistically: true, feedback: "CONSTRUCTING", boughtAmountMultiplier: 1f, isTimeSensitive: false);
+      follower.SpendResource(Resource.Metal, 0, true, "CONSTRUCTING", 1f, false);
       follower.thoughtCollection.UnTriggerThought(ThoughtTrigger.ExcitedOceanJourney, storyMode: true);
       return Status.Running;
     }
@@ -636,7 +636,7 @@ namespace Sylatro.Actions
 
       if(UpdateTimeUnits())
       {
-        follower.SpendResource(Resource.Metal, costPerUpdate, optimistically: true, isTimeSensitive: true);
+        follower.SpendResource(Resource.Metal, costPerUpdate, true, string.Empty, 1f, true);
         site.StepDecoration();
         return Status.Running;
       }
@@ -690,7 +690,7 @@ namespace Sylatro.Actions
           }
         }
 
-        city.fillerHuts.ActivateFillerHutGroupByParentTile(follower.homeTile);
+        city.fillerHuts.ActivateFillerHutGroupByParentTile(follower.homeTile, true);
         // The hut is moved to the new home tile and initialised again.
         follower.homeHut.transform.position = follower.homeTile.point;
         follower.homeHut.Init();
@@ -824,7 +824,7 @@ namespace Sylatro.Actions
       site.AddDefaultDecorationTiles(follower.island);
       site.Decorate(TimeUnits);
       costPerUpdate = metalCost / TimeUnits;
-      follower.SpendResource(Resource.Metal, 0, optimistically: true, feedback: "CONSTRUCTING", boughtAmountMultiplier: 1f, isTimeSensitive: false);
+      follower.SpendResource(Resource.Metal, 0, true, "CONSTRUCTING", 1f, false);
       AssociationList.Instance.AddActionCount(AssociationList.ActionCounter.FarmBuilt);
       EventManager.Invoke(GameEvents.BuildEvent.Build(GameEvents.BuildEvent.BuildType.Farm));
 
@@ -842,7 +842,7 @@ namespace Sylatro.Actions
 
       if(UpdateTimeUnits())
       {
-        follower.SpendResource(Resource.Metal, costPerUpdate, optimistically: true, isTimeSensitive: true);
+        follower.SpendResource(Resource.Metal, costPerUpdate, true, string.Empty, 1f, true);
         site.StepDecoration();
         return Status.Running;
       }

@@ -85,7 +85,7 @@ namespace Sylatro.Actions
             //build complete?
             if (shouldUseGold && resourceType != Resource.Metal)
             {
-                follower.SpendResource(resourceType, 1);
+                follower.SpendResource(resourceType, 1, false, string.Empty);
 
                 bool doneBuilding = buildProject.Work(resourceType, workSize: 1);
 
@@ -111,7 +111,7 @@ namespace Sylatro.Actions
                 if (follower.homeCity.cProps.storage.totalMetal < resourcesNeeded)
                     return Status.Failure;
 
-                follower.SpendResource(Resource.Metal, resourcesNeeded);
+                follower.SpendResource(Resource.Metal, resourcesNeeded, false, string.Empty);
 
                 bool doneBuilding = buildProject.Work(Resource.Metal, workSize: resourcesNeeded);
                 UpdateTimeUnits();

@@ -155,6 +155,19 @@ namespace UnityEngine
             }
         }
 
+        public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self)
+        {
+            Quaternion delta = Quaternion.AngleAxis(angle, axis);
+            if (relativeTo == Space.Self)
+            {
+                localRotationValue = localRotationValue * delta;
+            }
+            else
+            {
+                rotation = delta * rotation;
+            }
+        }
+
         public void RotateAround(Vector3 point, Vector3 axis, float angle)
         {
             Quaternion delta = Quaternion.AngleAxis(angle, axis);

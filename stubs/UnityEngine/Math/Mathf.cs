@@ -15,6 +15,9 @@ namespace UnityEngine
         public static float Cos(float f) { return (float)Math.Cos(f); }
         public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
         public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
+        public static float Exp(float power) { return (float)Math.Exp(power); }
+        public static float Log10(float f) { return (float)Math.Log10(f); }
+        public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
 
         public static float Abs(float f) { return Math.Abs(f); }
         public static int Abs(int value) { return Math.Abs(value); }

@@ -24,6 +24,9 @@ namespace UnityEngine
         public float y { get { return m_YMin; } set { m_YMin = value; } }
         public float width { get { return m_Width; } set { m_Width = value; } }
         public float height { get { return m_Height; } set { m_Height = value; } }
+        public Vector2 min { get { return new Vector2(m_XMin, m_YMin); } }
+        public Vector2 max { get { return new Vector2(m_XMin + m_Width, m_YMin + m_Height); } }
+        public Vector2 size { get { return new Vector2(m_Width, m_Height); } }
 
         public override string ToString()
         {

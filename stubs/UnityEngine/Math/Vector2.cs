@@ -113,6 +113,11 @@ namespace UnityEngine
             return string.Format(CultureInfo.InvariantCulture, "({0:F1}, {1:F1})", x, y);
         }
 
+        public static float Dot(Vector2 lhs, Vector2 rhs)
+        {
+            return lhs.x * rhs.x + lhs.y * rhs.y;
+        }
+
         public static Vector2 Scale(Vector2 a, Vector2 b)
         {
             return new Vector2(a.x * b.x, a.y * b.y);
