@@ -21,7 +21,9 @@ namespace UnityEngine
                 EngineHost.ErrorCount++;
             }
             Application.RaiseLogMessage(message, type);
-            if (EngineHost.LogLevel >= type)
+            // Exceptions are as severe as errors, though the engine numbers them last.
+            LogType severity = type == LogType.Exception ? LogType.Error : type;
+            if (EngineHost.LogLevel >= severity)
             {
                 Console.Error.WriteLine("[" + type + "] " + message);
             }

@@ -1,0 +1,148 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Player
+{
+    /// <summary>The typed commands that stand in for mouse and keyboard.</summary>
+    public static class Commands
+    {
+        /// <summary>Carries out one command line; false when the player should stop.</summary>
+        public static bool Run(string line, TextWriter output)
+        {
+            string[] parts = line.Trim().Split(new[] { ' ' }, 2, StringSplitOptions.RemoveEmptyEntries);
+            if (parts.Length == 0)
+            {
+                return true;
+            }
+            string argument = parts.Length > 1 ? parts[1].Trim() : string.Empty;
+            switch (parts[0])
+            {
+                case "frames":
+                    int count;
+                    if (!int.TryParse(argument, out count) || count < 0)
+                    {
+                        output.WriteLine("frames takes a number");
+                        return true;
+                    }
+                    EngineHost.RunFrames(count);
+                    output.WriteLine("ran " + count + " frames");
+                    return true;
+                case "click":
+                    GameObject target = Find(argument, output);
+                    if (target != null)
+                    {
+                        output.WriteLine(EngineHost.Click(target) ? "clicked " + argument : "nothing to click at " + argument);
+                        EngineHost.RunFrame();
+                    }
+                    return true;
+                case "key":
+                    KeyCode key;
+                    if (!Enum.TryParse(argument, true, out key))
+                    {
+                        output.WriteLine("no key " + argument);
+                        return true;
+                    }
+                    EngineHost.PressKey(key);
+                    EngineHost.RunFrames(2);
+                    output.WriteLine("pressed " + key);
+                    return true;
+                case "type":
+                    string[] pathAndText = argument.Split(new[] { ' ' }, 2);
+                    GameObject field = Find(pathAndText[0], output);
+                    if (field != null)
+                    {
+                        string text = pathAndText.Length > 1 ? pathAndText[1] : string.Empty;
+                        output.WriteLine(EngineHost.TypeText(field, text) ? "typed into " + pathAndText[0] : "no text field at " + pathAndText[0]);
+                        EngineHost.RunFrame();
+                    }
+                    return true;
+                case "show":
+                    Show(argument.Length == 0 ? null : argument, output);
+                    return true;
+                case "quit":
+                    return false;
+                default:
+                    output.WriteLine("unknown command: " + parts[0] + " (frames N, click <path>, key <KeyCode>, type <path> <text>, show [path], quit)");
+                    return true;
+            }
+        }
+
+        private static GameObject Find(string path, TextWriter output)
+        {
+            GameObject found = path.Length == 0 ? null : GameObject.Find(path);
+            if (found == null)
+            {
+                output.WriteLine("no active object at " + path);
+            }
+            return found;
+        }
+
+        /// <summary>
+        /// Writes the texts of the active UI under the path (every canvas when none is given), as the
+        /// screen would show them: one line an object that shows text or takes a click.
+        /// </summary>
+        public static void Show(string path, TextWriter output)
+        {
+            GameObject[] roots = path == null
+                ? UnityEngine.Object.FindObjectsOfType<Canvas>().Select(c => c.gameObject).Where(g => g.transform.parent == null || g.transform.parent.GetComponentInParent<Canvas>() == null).ToArray()
+                : new[] { Find(path, output) }.Where(g => g != null).ToArray();
+            foreach (GameObject root in roots)
+            {
+                Write(root.transform, PathOf(root.transform.parent), output);
+            }
+        }
+
+        private static string PathOf(Transform t)
+        {
+            return t == null ? string.Empty : PathOf(t.parent) + t.name + "/";
+        }
+
+        private static void Write(Transform t, string prefix, TextWriter output)
+        {
+            if (!t.gameObject.activeInHierarchy)
+            {
+                return;
+            }
+            string path = prefix + t.name;
+            StringBuilder line = new StringBuilder();
+            Text text = t.GetComponent<Text>();
+            if (text != null && text.enabled && !string.IsNullOrEmpty(text.text))
+            {
+                line.Append(" \"").Append(text.text.Replace("\n", " / ")).Append('"');
+            }
+            InputField input = t.GetComponent<InputField>();
+            if (input != null)
+            {
+                line.Append(" [text field: \"").Append(input.text).Append("\"]");
+            }
+            Selectable selectable = t.GetComponent<Selectable>();
+            if (selectable != null && !(selectable is InputField))
+            {
+                line.Append(" [").Append(selectable.GetType().Name.ToLowerInvariant()).Append(selectable.IsInteractable() ? "" : ", disabled");
+                Toggle toggle = selectable as Toggle;
+                if (toggle != null)
+                {
+                    line.Append(toggle.isOn ? ", on" : ", off");
+                }
+                Slider slider = selectable as Slider;
+                if (slider != null)
+                {
+                    line.Append(", ").Append(slider.value);
+                }
+                line.Append(']');
+            }
+            if (line.Length > 0)
+            {
+                output.WriteLine(path + ":" + line);
+            }
+            foreach (Transform child in t)
+            {
+                Write(child, path + "/", output);
+            }
+        }
+    }
+}

@@ -1,0 +1,208 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.UI;
+
+namespace Player
+{
+    /// <summary>Small helpers with which the scene builders make objects, as a scene's wiring would.</summary>
+    public static class Kit
+    {
+        public static GameObject Obj(string name, Transform parent = null)
+        {
+            GameObject go = new GameObject(name);
+            if (parent != null)
+            {
+                go.transform.SetParent(parent, false);
+            }
+            return go;
+        }
+
+        public static T Add<T>(string name, Transform parent = null) where T : Component
+        {
+            return Obj(name, parent).AddComponent<T>();
+        }
+
+        public static GameObject UiObj(string name, Transform parent)
+        {
+            GameObject go = new GameObject(name, typeof(RectTransform));
+            if (parent != null)
+            {
+                go.transform.SetParent(parent, false);
+            }
+            return go;
+        }
+
+        public static Canvas Canvas(string name, Transform parent = null)
+        {
+            Canvas canvas = UiObj(name, parent).AddComponent<Canvas>();
+            ((RectTransform)canvas.transform).sizeDelta = new Vector2(1920, 1080);
+            return canvas;
+        }
+
+        public static Text Label(string name, Transform parent, string text = "")
+        {
+            Text label = UiObj(name, parent).AddComponent<Text>();
+            label.text = text;
+            return label;
+        }
+
+        public static Image Image(string name, Transform parent)
+        {
+            return UiObj(name, parent).AddComponent<Image>();
+        }
+
+        public static Button Button(string name, Transform parent, string caption, UnityAction onClick = null)
+        {
+            GameObject go = UiObj(name, parent);
+            go.AddComponent<Image>();
+            Button button = go.AddComponent<Button>();
+            Label("Text", go.transform, caption);
+            if (onClick != null)
+            {
+                button.onClick.AddListener(onClick);
+            }
+            return button;
+        }
+
+        public static Toggle Toggle(string name, Transform parent, string caption, bool isOn = false)
+        {
+            GameObject go = UiObj(name, parent);
+            Toggle toggle = go.AddComponent<Toggle>();
+            toggle.isOn = isOn;
+            Label("Label", go.transform, caption);
+            return toggle;
+        }
+
+        public static Slider Slider(string name, Transform parent, float min, float max)
+        {
+            Slider slider = UiObj(name, parent).AddComponent<Slider>();
+            slider.minValue = min;
+            slider.maxValue = max;
+            return slider;
+        }
+
+        public static InputField Input(string name, Transform parent)
+        {
+            GameObject go = UiObj(name, parent);
+            InputField field = go.AddComponent<InputField>();
+            EngineHost.Wire(field, "m_TextComponent", Label("Text", go.transform));
+            return field;
+        }
+
+        /// <summary>Sets a field as the scene's wiring would, whatever its access.</summary>
+        public static T Wire<T>(T target, string field, object value)
+        {
+            EngineHost.Wire(target, field, value);
+            return target;
+        }
+
+        /// <summary>A blank placeholder for art.</summary>
+        public static Sprite Blank(string name)
+        {
+            Sprite sprite = Sprite.Create(Texture2D.whiteTexture, new Rect(0, 0, 4, 4), new Vector2(0.5f, 0.5f));
+            sprite.name = name;
+            return sprite;
+        }
+
+        // The engine's parts that a scene holds as plain children of the object that uses them.
+        private static readonly Type[] partTypes =
+        {
+            typeof(Text), typeof(Image), typeof(RawImage), typeof(Button), typeof(Toggle), typeof(Slider), typeof(Scrollbar),
+            typeof(ScrollRect), typeof(InputField), typeof(Dropdown), typeof(CanvasGroup), typeof(Canvas), typeof(ToggleGroup),
+            typeof(Animator), typeof(AudioSource), typeof(ParticleSystem), typeof(MeshRenderer), typeof(SkinnedMeshRenderer),
+            typeof(LineRenderer), typeof(SpriteRenderer), typeof(TextMesh), typeof(Light), typeof(RectTransform), typeof(Transform)
+        };
+
+        // The game's small UI parts that a scene holds under the object that uses them.
+        private static readonly HashSet<Type> widgetTypes = new HashSet<Type>
+        {
+            typeof(CanvasGroupController), typeof(ProgressBar), typeof(ProgressBarAnimation), typeof(LocalizedTooltip),
+            typeof(EscapeMenuItem), typeof(BulletinMessageUI)
+        };
+
+        /// <summary>
+        /// Wires what the scene's objects leave unset, as a scene would hold it: each serialized
+        /// reference to an engine part or a plain GameObject gets a child object of its own, a
+        /// reference to one of the game's components points at the one the object or the scene
+        /// holds (or a child for the small UI parts), assets come from Assets, and art is a blank
+        /// placeholder. Prefab references are left to the builders.
+        /// </summary>
+        public static void AutoWire(GameObject root)
+        {
+            foreach (Component component in root.GetComponentsInChildren<Component>(true))
+            {
+                if (component is MonoBehaviour && component.GetType().Assembly == typeof(Values).Assembly)
+                {
+                    AutoWire((MonoBehaviour)component, 0);
+                }
+            }
+        }
+
+        private static void AutoWire(MonoBehaviour target, int depth)
+        {
+            Assets.Placeholders(target);
+            for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+            {
+                foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (field.IsInitOnly || (!field.IsPublic && !field.IsDefined(typeof(SerializeField), false))
+                        || (field.Attributes & FieldAttributes.NotSerialized) != 0 || !typeof(UnityEngine.Object).IsAssignableFrom(field.FieldType)
+                        || (field.GetValue(target) as UnityEngine.Object) != null || field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0)
+                    {
+                        continue;
+                    }
+                    object value = WireValue(target, field, depth);
+                    if (value != null)
+                    {
+                        field.SetValue(target, value);
+                    }
+                }
+            }
+        }
+
+        private static object WireValue(MonoBehaviour target, FieldInfo field, int depth)
+        {
+            Type type = field.FieldType;
+            if (typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract)
+            {
+                return typeof(Assets).GetMethod("Get").MakeGenericMethod(type).Invoke(null, null);
+            }
+            bool ui = target.transform is RectTransform;
+            if (type == typeof(GameObject))
+            {
+                return (ui ? UiObj(field.Name, target.transform) : Obj(field.Name, target.transform));
+            }
+            if (partTypes.Contains(type))
+            {
+                if (type == typeof(Transform) || type == typeof(RectTransform))
+                {
+                    return (ui || type == typeof(RectTransform) ? UiObj(field.Name, target.transform) : Obj(field.Name, target.transform)).transform;
+                }
+                GameObject part = ui || typeof(Graphic).IsAssignableFrom(type) || typeof(Selectable).IsAssignableFrom(type)
+                    ? UiObj(field.Name, target.transform) : Obj(field.Name, target.transform);
+                return part.AddComponent(type);
+            }
+            if (typeof(MonoBehaviour).IsAssignableFrom(type))
+            {
+                Component existing = target.GetComponent(type)
+                    ?? (target.gameObject.scene.IsValid() ? UnityEngine.Object.FindObjectOfType(type) as Component : null);
+                if (existing != null)
+                {
+                    return existing;
+                }
+                if (widgetTypes.Contains(type) && depth < 3)
+                {
+                    GameObject child = ui ? UiObj(field.Name, target.transform) : Obj(field.Name, target.transform);
+                    MonoBehaviour widget = (MonoBehaviour)child.AddComponent(type);
+                    AutoWire(widget, depth + 1);
+                    return widget;
+                }
+            }
+            return null;
+        }
+    }
+}

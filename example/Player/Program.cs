@@ -1,0 +1,33 @@
+using System;
+using System.IO;
+using UnityEngine;
+
+namespace Player
+{
+    /// <summary>
+    /// The player: builds the game's scenes, loads the first one and runs frames, taking typed
+    /// commands on standard input in place of mouse and keyboard. It stops at the end of its input.
+    /// </summary>
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            EngineHost.PersistentDataPath = args.Length > 0
+                ? args[0]
+                : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Program");
+            Game.Start();
+            Console.WriteLine("Started. Commands: frames N, click <path>, key <KeyCode>, type <path> <text>, show [path], quit");
+            Commands.Show(null, Console.Out);
+            string line;
+            while ((line = Console.ReadLine()) != null)
+            {
+                if (!Commands.Run(line, Console.Out))
+                {
+                    break;
+                }
+            }
+            EngineHost.Quit();
+            return 0;
+        }
+    }
+}

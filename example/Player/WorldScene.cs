@@ -1,0 +1,168 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Player
+{
+    /// <summary>
+    /// Scene 2: the world, with what the new-game path finds by tag, by search or by wiring. The
+    /// objects are made in the order the code needs them: GameTime first, as the systems register
+    /// with it when they are enabled.
+    /// </summary>
+    public static class WorldScene
+    {
+        public static void Build()
+        {
+            Values values = Kit.Add<Values>("Values");
+            WireValues(values);
+
+            GameTime gameTime = Kit.Add<GameTime>("GameTime");
+            gameTime.tag = GameTime.TAG;
+            Assets.Apply(gameTime, "GameTime");
+            GameTimeSpeeds speeds = gameTime.gameObject.AddComponent<GameTimeSpeeds>();
+            Kit.Wire(speeds, "gameTime", gameTime);
+            Assets.Apply(speeds, "GameTimeSpeeds");
+
+            Camera camera = Kit.Add<Camera>("Main Camera");
+            camera.tag = "MainCamera";
+            CameraTransform cameraTransform = camera.gameObject.AddComponent<CameraTransform>();
+            Kit.Wire(cameraTransform, "cam", camera.transform);
+
+            global::World world = Kit.Add<global::World>("World");
+            world.tag = global::World.TAG;
+            WorldGenerator generator = world.gameObject.AddComponent<WorldGenerator>();
+            Kit.Wire(generator, "islandPrefab", Prefabs.Island);
+
+            Canvas ui = Kit.Canvas("UI");
+            BulletinBoard bulletinBoard = Kit.Add<BulletinBoard>("BulletinBoard", ui.transform);
+
+            CommandmentManager commandments = Kit.Add<CommandmentManager>("CommandmentManager");
+            Map map = Kit.Add<Map>("Map");
+            WireMap(map, world, commandments);
+            GlobalFaith globalFaith = map.gameObject.AddComponent<GlobalFaith>();
+            Kit.Wire(globalFaith, "map", map);
+            Kit.Wire(globalFaith, "values", Assets.Get<GlobalFaithValues>());
+            map.gameObject.AddComponent<War>();
+            map.gameObject.AddComponent<Sylatro.InfluenceSystem>();
+            GamePace gamePace = map.gameObject.AddComponent<GamePace>();
+            FortuneSystem fortune = map.gameObject.AddComponent<FortuneSystem>();
+            Kit.Wire(fortune, "gamePace", gamePace);
+            Kit.Wire(commandments, "map", map);
+
+            CityCreator cityCreator = Kit.Add<CityCreator>("CityCreator");
+            cityCreator.tag = CityCreator.TAG;
+            Kit.Wire(cityCreator, "cityPrefab", Prefabs.City.gameObject);
+
+            CalendarProgressionSystem calendar = Kit.Add<CalendarProgressionSystem>("Calendar");
+            HistoryManager history = Kit.Add<HistoryManager>("HistoryManager");
+            history.tag = HistoryManager.TAG;
+            Kit.Wire(history, "values", Assets.Get<ChroniclerValues>());
+            Kit.Wire(history, "followerActionTracker", history.gameObject.AddComponent<FollowerActionTracker>());
+            Kit.Wire(history, "followerDeathTracker", history.gameObject.AddComponent<FollowerDeathTracker>());
+            Kit.Wire(calendar, "historyManager", history);
+
+            SeasonManager seasons = Kit.Add<SeasonManager>("SeasonManager");
+            Kit.Wire(seasons, "seasonValues", Assets.Get<SeasonValues>());
+            Kit.Wire(seasons, "progressionSystem", calendar);
+
+            Statistics statistics = Kit.Add<Statistics>("Statistics");
+            statistics.tag = Statistics.TAG;
+            Kit.Wire(statistics, "_map", map);
+            Kit.Wire(statistics, "_commandmentManager", commandments);
+
+            GodCurrency godCurrency = Kit.Add<GodCurrency>("GodCurrency");
+            Kit.Wire(godCurrency, "map", map);
+            Kit.Wire(godCurrency, "bulletinBoard", bulletinBoard);
+
+            GameOverUI gameOver = Kit.Add<GameOverUI>("GameOver", ui.transform);
+            Kit.Wire(gameOver, "map", map);
+            Kit.Wire(gameOver, "gameTime", speeds);
+
+            // The scene's other systems; their references are wired below, each to the one the scene holds.
+            Kit.Add<AdvisorManager>("AdvisorManager");
+            Kit.Add<InformationPanel>("InformationPanel", ui.transform);
+            Kit.Add<TaskData>("TaskData");
+            WordDiscovery words = Kit.Add<WordDiscovery>("WordDiscovery");
+            words.gameObject.AddComponent<WordTreeDiscovery>();
+            Kit.Add<SimpleFollowerCreator>("SimpleFollowerCreator");
+            Kit.Add<DeathQueue>("DeathQueue");
+            Kit.Add<DeathQueueSaveData>("DeathQueueSaveData");
+            Kit.Add<ChallengeSystem>("ChallengeSystem");
+            TechTreeManager techTree = Kit.Add<TechTreeManager>("TechTreeManager");
+            techTree.gameObject.AddComponent<TechBonus>();
+            Kit.Add<AssociationList>("AssociationList");
+            Kit.Add<DoctrineManager>("DoctrineManager");
+            Kit.Add<DynamicTargetFinder>("DynamicTargetFinder");
+            Kit.Add<FeedbackControls>("FeedbackControls");
+            Kit.Add<RemnantManager>("RemnantManager");
+            Kit.Add<GlobalGameStatsManager>("GlobalGameStatsManager");
+
+            Button proclaim = Kit.Button("AddCommandmentButton", ui.transform, "Proclaim");
+            proclaim.gameObject.AddComponent<LocalizedTooltip>();
+            commandments.AddCommandmentButton = proclaim;
+
+            SaveDataContext context = Kit.Add<SaveDataContext>("SaveDataContext");
+            context.tag = SaveDataContext.TAG;
+            context.gameTime = gameTime;
+            context.gameTimeSpeeds = speeds;
+            context.world = world;
+            context.map = map;
+            context.cmdManager = commandments;
+            context.camera = cameraTransform;
+            context.seasonManager = seasons;
+            context.statistics = statistics;
+            context.bulletinBoard = bulletinBoard;
+            context.gameOver = gameOver;
+
+            foreach (GameObject root in UnityEngine.SceneManagement.SceneManager.GetSceneByBuildIndex(Game.WorldIndex).GetRootGameObjects())
+            {
+                Kit.AutoWire(root);
+            }
+        }
+
+        private static void WireValues(Values values)
+        {
+            Kit.Wire(values, "followerValues", Assets.Get<FollowerValues>());
+            Kit.Wire(values, "storageValues", Assets.Get<StorageValues>());
+            Kit.Wire(values, "cityTraitValues", Assets.Get<CityTraitValues>());
+            Kit.Wire(values, "cityFaithValues", Assets.Get<CityFaithValues>());
+            Kit.Wire(values, "expertiseValues", Assets.Get<ExpertiseValues>());
+            Kit.Wire(values, "tradeValues", Assets.Get<TradeValues>());
+            Kit.Wire(values, "diplomacyValues", Assets.Get<DiplomacyValues>());
+            Kit.Wire(values, "monumentValues", Assets.Get<MonumentValues>());
+            Kit.Wire(values, "thoughtValues", Assets.Get<ThoughtValues>());
+            Kit.Wire(values, "commandmentValues", Assets.Get<CommandmentValues>());
+            Kit.Wire(values, "influence", Assets.Get<InfluenceValues>());
+            Kit.Wire(values, "globalFaithValues", Assets.Get<GlobalFaithValues>());
+            Kit.Wire(values, "wordTreeValues", Assets.Get<WordTreeValues>());
+            Kit.Wire(values, "techTreeUIValues", Assets.Get<TechTreeUIValues>());
+            Kit.Wire(values, "fortuneValues", Assets.Get<FortuneValues>());
+            Kit.Wire(values, "calendarValues", Assets.Get<CalendarValues>());
+            Kit.Wire(values, "twitchValues", Assets.Get<TwitchValues>());
+            Kit.Wire(values, "praiseValues", Assets.Get<PraiseValues>());
+            Kit.Wire(values, "mapValues", Assets.Get<MapValues>());
+            Kit.Wire(values, "islandValues", Assets.Get<IslandValues>());
+            Kit.Wire(values, "waterValues", Assets.Get<WaterValues>());
+            Kit.Wire(values, "berryBushValues", Assets.Get<BerryBushValues>());
+            Kit.Wire(values, "antelope", Assets.Animal("Antelope"));
+            Kit.Wire(values, "lion", Assets.Animal("Lion"));
+            Kit.Wire(values, "ostrich", Assets.Animal("Ostrich"));
+            Kit.Wire(values, "hyena", Assets.Animal("Hyena"));
+            Kit.Wire(values, "hippo", Assets.Animal("Hippo"));
+        }
+
+        private static void WireMap(Map map, global::World world, CommandmentManager commandments)
+        {
+            Kit.Wire(map, "world", world);
+            Kit.Wire(map, "cmdManager", commandments);
+            Kit.Wire(map, "cityPrefab", Prefabs.City);
+            Kit.Wire(map, "followerPrefab", Prefabs.Follower);
+            Kit.Wire(map, "followerHutPrefab", Prefabs.Hut);
+            foreach (string folder in new[] { "cityFolder", "constructionSiteFolder", "deathHutFolder", "deathFollowerFolder", "farmFolder",
+                "berryBushFolder", "fishFolder", "animalFolder", "metalOreFolder", "gemOreFolder", "goldOreFolder", "obsidianOreFolder" })
+            {
+                Kit.Wire(map, folder, Kit.Obj(folder, map.transform).transform);
+            }
+        }
+    }
+}
