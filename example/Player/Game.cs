@@ -25,7 +25,7 @@ namespace Player
             EngineHost.RegisterScene(WorldIndex, "World", WorldScene.Build);
             EngineHost.RegisterScene(EndScreenIndex, "EndScreen", MenuScenes.BuildEndScreen);
             EngineHost.RegisterScene(LoadingIndex, "Loading", MenuScenes.BuildLoading);
-            EngineHost.RegisterScene(UnderworldIndex, "Underworld", MenuScenes.BuildUnderworld);
+            EngineHost.RegisterScene(UnderworldIndex, "Underworld", UnderworldScene.Build);
         }
     }
 }

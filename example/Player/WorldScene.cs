@@ -27,6 +27,8 @@ namespace Player
             camera.tag = "MainCamera";
             CameraTransform cameraTransform = camera.gameObject.AddComponent<CameraTransform>();
             Kit.Wire(cameraTransform, "cam", camera.transform);
+            CameraController cameraController = camera.gameObject.AddComponent<CameraController>();
+            Assets.Apply(cameraController, "CameraController");
 
             global::World world = Kit.Add<global::World>("World");
             world.tag = global::World.TAG;
@@ -77,6 +79,11 @@ namespace Player
             GameOverUI gameOver = Kit.Add<GameOverUI>("GameOver", ui.transform);
             Kit.Wire(gameOver, "map", map);
             Kit.Wire(gameOver, "gameTime", speeds);
+
+            AncestorScreen ancestorScreen = Kit.Add<AncestorScreen>("AncestorScreen", ui.transform);
+            Kit.Wire(ancestorScreen, "_cameraRig", camera.transform);
+            Kit.Wire(ancestorScreen, "_worldCamera", cameraController);
+            Kit.Add<CommandmentHistoryTreeUI>("CommandmentHistory", ui.transform);
 
             // The scene's other systems; their references are wired below, each to the one the scene holds.
             Kit.Add<AdvisorManager>("AdvisorManager");
