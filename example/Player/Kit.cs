@@ -121,7 +121,8 @@ namespace Player
         private static readonly HashSet<Type> widgetTypes = new HashSet<Type>
         {
             typeof(CanvasGroupController), typeof(ProgressBar), typeof(ProgressBarAnimation), typeof(LocalizedTooltip),
-            typeof(EscapeMenuItem), typeof(BulletinMessageUI)
+            typeof(EscapeMenuItem), typeof(BulletinMessageUI), typeof(NeedsPreview), typeof(LikePreview), typeof(TimeMapController),
+            typeof(TimeMapGUI), typeof(SpiralChunks), typeof(ChroniclerAnimator), typeof(ChroniclerSpeechBubble), typeof(LikeCitiesPopup)
         };
 
         /// <summary>
@@ -144,6 +145,7 @@ namespace Player
 
         private static void AutoWire(MonoBehaviour target, int depth)
         {
+            Assets.Apply(target, target.GetType().Name);
             Assets.Placeholders(target);
             for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
             {

@@ -28,8 +28,16 @@ namespace Player
                 return island ?? (island = EngineHost.BuildAsset(() =>
                 {
                     GameObject go = Kit.Obj("Island");
-                    go.AddComponent<IslandGenerator>();
-                    go.AddComponent<global::Island>();
+                    IslandGenerator generator = go.AddComponent<IslandGenerator>();
+                    generator.parent = go.transform;
+                    go.AddComponent<VolcanoGenerator>();
+                    go.AddComponent<NewWater>();
+                    go.AddComponent<WaterGenerator>();
+                    go.AddComponent<IslandFishManager>();
+                    go.AddComponent<CoastGrid>();
+                    global::Island island = go.AddComponent<global::Island>();
+                    Kit.Wire(island, "colors", go.AddComponent<Colors>());
+                    Kit.AutoWire(go);
                     return go;
                 }));
             }

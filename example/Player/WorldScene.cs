@@ -18,17 +18,14 @@ namespace Player
 
             GameTime gameTime = Kit.Add<GameTime>("GameTime");
             gameTime.tag = GameTime.TAG;
-            Assets.Apply(gameTime, "GameTime");
             GameTimeSpeeds speeds = gameTime.gameObject.AddComponent<GameTimeSpeeds>();
             Kit.Wire(speeds, "gameTime", gameTime);
-            Assets.Apply(speeds, "GameTimeSpeeds");
 
             Camera camera = Kit.Add<Camera>("Main Camera");
             camera.tag = "MainCamera";
             CameraTransform cameraTransform = camera.gameObject.AddComponent<CameraTransform>();
             Kit.Wire(cameraTransform, "cam", camera.transform);
             CameraController cameraController = camera.gameObject.AddComponent<CameraController>();
-            Assets.Apply(cameraController, "CameraController");
 
             global::World world = Kit.Add<global::World>("World");
             world.tag = global::World.TAG;

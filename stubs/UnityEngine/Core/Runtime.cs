@@ -232,11 +232,19 @@ namespace UnityEngine
                         Deactivate(mb);
                     }
                 }
+                // Every OnDestroy runs while the hierarchy's other components are still there, as in the engine.
                 foreach (GameObject each in all)
                 {
                     foreach (Component c in each.components.ToArray())
                     {
-                        DestroyComponent(c);
+                        SendDestroy(c);
+                    }
+                }
+                foreach (GameObject each in all)
+                {
+                    foreach (Component c in each.components)
+                    {
+                        c.isDestroyed = true;
                     }
                     each.isDestroyed = true;
                 }
@@ -256,7 +264,8 @@ namespace UnityEngine
                 {
                     Deactivate((MonoBehaviour)c);
                 }
-                DestroyComponent(c);
+                SendDestroy(c);
+                c.isDestroyed = true;
                 c.gameObject.components.Remove(c);
             }
             else if (obj is ScriptableObject)
@@ -270,14 +279,13 @@ namespace UnityEngine
             }
         }
 
-        private static void DestroyComponent(Component c)
+        private static void SendDestroy(Component c)
         {
             MonoBehaviour mb = c as MonoBehaviour;
             if (mb != null && mb.awoken && !mb.isDestroyed)
             {
                 Messages.Call(mb, mb.messages.methods.onDestroy);
             }
-            c.isDestroyed = true;
         }
 
         /// <summary>Destroys at once every object of the scene (all but the assets and what is kept across loads, when handle is 0).</summary>
