@@ -669,7 +669,7 @@ public class CustomGameMenu : MonoBehaviour {
     {
         if (slider.maxValue != 3)
         {
-            Text valueText = slider.GetComponentInChildren<Text>();
+            Text valueText = slider.GetComponentInChildren<Text>(true);
             // For example, a value of 7 gives 0.7, which shows "HIGH". Exactly 5 gives 0.5, which
             // shows "STANDARD". Values 2..4 give "LOW", 0..1 give "VERY LOW", and 9..10 give "VERY
             // HIGH".
@@ -697,7 +697,7 @@ public class CustomGameMenu : MonoBehaviour {
         }
         else
         {
-            Text numIslandText = slider.GetComponentInChildren<Text>();
+            Text numIslandText = slider.GetComponentInChildren<Text>(true);
             // Any value other than 1 or 2, including 0, shows "THREE".
             if(slider.value == 1)
             {
