@@ -9,8 +9,8 @@ using ComboBox = UI.ComboBox;
 namespace Player
 {
     /// <summary>
-    /// The scenes around the world: the first scene, the menu, the loading screen, the end screen and
-    /// the underworld. Pages and controls have short names, for paths such as Menu/Main/NewGame.
+    /// The scenes around the world: the first scene, the menu, the loading screen and the end
+    /// screen. Pages and controls have short names, for paths such as Menu/Main/NewGame.
     /// </summary>
     public static class MenuScenes
     {
@@ -356,11 +356,6 @@ namespace Player
             screen.filterTogglesParent = filters.transform;
             go.SetActive(false);
             return screen;
-        }
-
-        /// <summary>The underworld, loaded by name on top of the world.</summary>
-        public static void BuildUnderworld()
-        {
         }
 
         // A control's change marks the options page dirty, as each control's event is wired.
