@@ -203,17 +203,6 @@ public class Tile : ITarget, IClaimable
         return false;
     }
 
-    /// <summary>
-    /// Extra path cost of stepping onto this tile for the island's pathfinding; -1 is impassable.
-    /// Rivers can be waded through at a cost.
-    /// </summary>
-    public int GetCost()
-    {
-        if (!this.IsWalkable())
-            return -1;
-        return HasFlagAny(Flag.River) ? 1 : 0;
-    }
-
     public void SnapTo()
     {
         var cameraInstance = CameraController.instance;

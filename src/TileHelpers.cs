@@ -12,6 +12,17 @@ public static class TileHelpers
     public static readonly Predicate<Tile> isBelowSea = IsBelowSea;
     public static readonly Predicate<Tile> isCoastOrBelowSea = IsCoastOrBelowSea;
 
+    /// <summary>
+    /// Extra path cost of stepping onto this tile for the island's pathfinding; -1 is impassable,
+    /// as is a cell of the island's grid that holds no tile. Rivers can be waded through at a cost.
+    /// </summary>
+    public static int GetCost(this Tile tile)
+    {
+        if (tile == null || !tile.IsWalkable())
+            return -1;
+        return tile.HasFlagAny(Tile.Flag.River) ? 1 : 0;
+    }
+
     /// <summary> Rivers and lakes. </summary>
     public static bool IsWater(this Tile tile)
     {

@@ -122,7 +122,7 @@ namespace Player
         {
             typeof(CanvasGroupController), typeof(ProgressBar), typeof(ProgressBarAnimation), typeof(LocalizedTooltip),
             typeof(EscapeMenuItem), typeof(BulletinMessageUI), typeof(NeedsPreview), typeof(LikePreview), typeof(TimeMapController),
-            typeof(TimeMapGUI), typeof(SpiralChunks), typeof(ChroniclerAnimator), typeof(ChroniclerSpeechBubble), typeof(LikeCitiesPopup)
+            typeof(TimeMapGUI), typeof(SpiralChunks), typeof(ChroniclerAnimator), typeof(ChroniclerSpeechBubble), typeof(LikeCitiesPopup), typeof(CommandmentBalloon), typeof(FollowerFrustrationUI)
         };
 
         /// <summary>
@@ -147,20 +147,40 @@ namespace Player
         {
             Assets.Apply(target, target.GetType().Name);
             Assets.Placeholders(target);
-            for (Type t = target.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+            WireFields(target, target.GetType(), target, depth);
+        }
+
+        // Wires the unset references of an object, or of the plain data (a serializable struct or
+        // class) that a component holds, which is written back.
+        private static void WireFields(object holder, Type type, MonoBehaviour owner, int depth)
+        {
+            for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(object) && t != typeof(ValueType); t = t.BaseType)
             {
                 foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     if (field.IsInitOnly || (!field.IsPublic && !field.IsDefined(typeof(SerializeField), false))
-                        || (field.Attributes & FieldAttributes.NotSerialized) != 0 || !typeof(UnityEngine.Object).IsAssignableFrom(field.FieldType)
-                        || (field.GetValue(target) as UnityEngine.Object) != null || field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0)
+                        || (field.Attributes & FieldAttributes.NotSerialized) != 0)
                     {
                         continue;
                     }
-                    object value = WireValue(target, field, depth);
-                    if (value != null)
+                    Type fieldType = field.FieldType;
+                    if (typeof(UnityEngine.Object).IsAssignableFrom(fieldType))
                     {
-                        field.SetValue(target, value);
+                        if ((field.GetValue(holder) as UnityEngine.Object) == null)
+                        {
+                            object value = WireValue(owner, field, depth);
+                            if (value != null)
+                            {
+                                field.SetValue(holder, value);
+                            }
+                        }
+                    }
+                    else if (depth < 2 && fieldType.IsDefined(typeof(SerializableAttribute), false) && !fieldType.IsEnum && !fieldType.IsPrimitive
+                        && fieldType.Assembly == typeof(Values).Assembly && !fieldType.IsAbstract)
+                    {
+                        object data = field.GetValue(holder) ?? Activator.CreateInstance(fieldType, true);
+                        WireFields(data, fieldType, owner, depth + 1);
+                        field.SetValue(holder, data);
                     }
                 }
             }
@@ -172,6 +192,22 @@ namespace Player
             if (typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract)
             {
                 return typeof(Assets).GetMethod("Get").MakeGenericMethod(type).Invoke(null, null);
+            }
+            if (field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0)
+            {
+                // A prefab that nothing else describes: a blank object, with the component that the
+                // reference asks for.
+                if (type == typeof(GameObject))
+                {
+                    // A prefab named after one of the game's components ("tweenedNotificationPrefab")
+                    // holds that component, as the code that spawns it expects.
+                    string typeName = char.ToUpperInvariant(field.Name[0]) + field.Name.Substring(1).Replace("Prefab", "").Replace("prefab", "");
+                    Type component = typeof(Values).Assembly.GetType(typeName);
+                    return component != null && typeof(Component).IsAssignableFrom(component) && !component.IsAbstract && depth < 2
+                        ? Prefabs.Plain(typeName + " prefab", component) : Prefabs.Plain(field.Name);
+                }
+                return typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && depth < 2
+                    ? Prefabs.Plain(type.Name + " prefab", type).GetComponent(type) : null;
             }
             bool ui = target.transform is RectTransform;
             if (type == typeof(GameObject))

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace Player
@@ -8,38 +10,63 @@ namespace Player
     /// </summary>
     public static class Prefabs
     {
-        private static GameObject island;
-        private static City city;
-        private static Follower follower;
-        private static Hut hut;
+        private static readonly Dictionary<string, GameObject> made = new Dictionary<string, GameObject>();
 
-        public static void Reset()
+        /// <summary>A prefab: an object with these components (the first one's parts wired), made once.</summary>
+        private static GameObject Make(string name, Action<GameObject> build, params Type[] components)
         {
-            island = null;
-            city = null;
-            follower = null;
-            hut = null;
+            GameObject prefab;
+            if (!made.TryGetValue(name, out prefab))
+            {
+                prefab = EngineHost.BuildAsset(() =>
+                {
+                    GameObject go = Kit.Obj(name);
+                    // Known at once, so that a prefab whose parts refer back to it gets this one.
+                    made[name] = go;
+                    foreach (Type component in components)
+                    {
+                        go.AddComponent(component);
+                    }
+                    if (build != null)
+                    {
+                        build(go);
+                    }
+                    Kit.AutoWire(go);
+                    foreach (AnimationBase animation in go.GetComponentsInChildren<AnimationBase>(true))
+                    {
+                        Walking(animation.GetComponent<Animator>());
+                    }
+                    return go;
+                });
+            }
+            return prefab;
+        }
+
+        /// <summary>
+        /// What the walking and running clips of the people's and animals' controllers do: they
+        /// move the body forward, in world units a second, as fast as the clip is played.
+        /// </summary>
+        private static void Walking(Animator animator)
+        {
+            EngineHost.AddRootMotion(animator, "Walking", 2f, "Speed");
+            EngineHost.AddRootMotion(animator, "Run", 4f, "Speed");
+        }
+
+        private static T Make<T>(string name, params Type[] components) where T : Component
+        {
+            return Make(name, null, components).GetComponent<T>();
         }
 
         public static GameObject Island
         {
             get
             {
-                return island ?? (island = EngineHost.BuildAsset(() =>
+                return Make("Island", go =>
                 {
-                    GameObject go = Kit.Obj("Island");
-                    IslandGenerator generator = go.AddComponent<IslandGenerator>();
-                    generator.parent = go.transform;
-                    go.AddComponent<VolcanoGenerator>();
-                    go.AddComponent<NewWater>();
-                    go.AddComponent<WaterGenerator>();
-                    go.AddComponent<IslandFishManager>();
-                    go.AddComponent<CoastGrid>();
-                    global::Island island = go.AddComponent<global::Island>();
-                    Kit.Wire(island, "colors", go.AddComponent<Colors>());
-                    Kit.AutoWire(go);
-                    return go;
-                }));
+                    go.GetComponent<IslandGenerator>().parent = go.transform;
+                    Kit.Wire(go.GetComponent<global::Island>(), "colors", go.GetComponent<Colors>());
+                }, typeof(IslandGenerator), typeof(VolcanoGenerator), typeof(NewWater), typeof(WaterGenerator),
+                    typeof(IslandFishManager), typeof(CoastGrid), typeof(Colors), typeof(MountainClouds), typeof(global::Island));
             }
         }
 
@@ -47,11 +74,29 @@ namespace Player
         {
             get
             {
-                return city ?? (city = EngineHost.BuildAsset(() =>
+                return Make("City", go => Kit.Wire(go.GetComponent<global::City>(), "cityEvolutionPrefab", CityEvolution), typeof(AudioSource), typeof(MeshFilter), typeof(CityProperties), typeof(CityStorage),
+                    typeof(CityDiplomacy), typeof(CityTrade), typeof(CityFaith), typeof(CityPredictions), typeof(CityMonument),
+                    typeof(CityExpertise), typeof(CityTraits), typeof(ThoughtCollection), typeof(CitySound), typeof(CityTiers),
+                    typeof(CityReactions), typeof(Sylatro.Influence), typeof(CityRelations), typeof(FillerHuts), typeof(global::City)).GetComponent<City>();
+            }
+        }
+
+        /// <summary>
+        /// A city's buildings as its districts grow: seven districts (the last is the city's full
+        /// size), each with its variants, of which one is kept; a variant holds the district's
+        /// buildings, here none, as the art is a placeholder.
+        /// </summary>
+        private static GameObject CityEvolution
+        {
+            get
+            {
+                return Make("CityEvolution", go =>
                 {
-                    GameObject go = Kit.Obj("City");
-                    return go.AddComponent<global::City>();
-                }));
+                    for (int i = 0; i < 7; i++)
+                    {
+                        Kit.Obj("Buildings", Kit.Obj("District " + i, go.transform).transform);
+                    }
+                });
             }
         }
 
@@ -59,24 +104,138 @@ namespace Player
         {
             get
             {
-                return follower ?? (follower = EngineHost.BuildAsset(() =>
+                return Make("Follower", go =>
                 {
-                    GameObject go = Kit.Obj("Follower");
-                    return go.AddComponent<global::Follower>();
-                }));
+                    // A model for each of the follower's jobs, each with its animation.
+                    FollowerModels models = go.GetComponent<FollowerModels>();
+                    foreach (string job in new[] { "farmer", "miner", "lovemaker", "cannibal", "settler", "hunter", "warrior", "socialiser",
+                        "spearFisher", "fishFeeder", "terraformer", "builder", "priest" })
+                    {
+                        Kit.Wire(models, job + "Prefab", Plain("Worker " + job, typeof(FollowerAnimation)));
+                    }
+                }, typeof(BoxCollider), typeof(Sylatro.FollowerAgent), typeof(FollowerNeeds),
+                    typeof(FollowerModels), typeof(FollowerAnimation), typeof(ThoughtCollection), typeof(global::Follower)).GetComponent<Follower>();
             }
         }
 
         public static Hut Hut
         {
+            get { return Make<Hut>("Hut", typeof(global::Hut)); }
+        }
+
+        public static SimpleFollower SimpleFollower
+        {
             get
             {
-                return hut ?? (hut = EngineHost.BuildAsset(() =>
+                return Make("SimpleFollower", go =>
                 {
-                    GameObject go = Kit.Obj("Hut");
-                    return go.AddComponent<global::Hut>();
-                }));
+                    GameObject[] models = new GameObject[Enum.GetValues(typeof(SimpleFollower.Model)).Length];
+                    foreach (SimpleFollower.Model model in Enum.GetValues(typeof(SimpleFollower.Model)))
+                    {
+                        models[(int)model] = SimpleFollowerModel(model);
+                    }
+                    Kit.Wire(go.GetComponent<global::SimpleFollower>(), "modelPrefabs", models);
+                }, typeof(Sylatro.SimpleFollowerAgent), typeof(global::SimpleFollower)).GetComponent<SimpleFollower>();
             }
+        }
+
+        private static GameObject SimpleFollowerModel(SimpleFollower.Model model)
+        {
+            switch (model)
+            {
+                case global::SimpleFollower.Model.Cow:
+                    return Make("Model " + model, null, typeof(FollowerAnimation), typeof(CowDetails));
+                case global::SimpleFollower.Model.Child:
+                    return Make("Model " + model, go => go.GetComponent<SpecificObject>().objectType = SelectPopup.Mode.Child,
+                        typeof(FollowerAnimation), typeof(SpecificObject), typeof(Child));
+                default:
+                    return Make("Model " + model, null, typeof(FollowerAnimation));
+            }
+        }
+
+        public static ConstructionSite ConstructionSite
+        {
+            get
+            {
+                // What stands on the site while it is built: selectable, as the hut site's is.
+                return Make("ConstructionSite", go =>
+                {
+                    global::ConstructionSite site = go.GetComponent<global::ConstructionSite>();
+                    foreach (string data in new[] { "farmData", "mineData", "cityData", "monumentData", "hutData", "migrateBoatData" })
+                    {
+                        object value = EngineHost.Read(site, data);
+                        EngineHost.Wire(value, "prefab", Plain("Site", typeof(SpecificObject)));
+                        EngineHost.Wire(value, "decorationPrefabs", new List<GameObject> { Plain("Decoration") });
+                        EngineHost.Wire(site, data, value);
+                    }
+                }, typeof(SpecificObject), typeof(global::ConstructionSite)).GetComponent<ConstructionSite>();
+            }
+        }
+
+        public static QuickConstruction QuickConstruction
+        {
+            get { return Make<QuickConstruction>("QuickConstruction", typeof(global::QuickConstruction)); }
+        }
+
+        public static DeathHut DeathHut
+        {
+            get { return Make<DeathHut>("DeathHut", typeof(global::DeathHut)); }
+        }
+
+        public static Ore Ore
+        {
+            get { return Make<Ore>("Ore", typeof(SpecificObject), typeof(global::Ore)); }
+        }
+
+        public static OreMesh OreMesh(string kind)
+        {
+            return Make<OreMesh>(kind + "OreMesh", typeof(global::OreMesh));
+        }
+
+        public static BerryBush BerryBush
+        {
+            get
+            {
+                // Its models: growing, grown with berries, grown without, withered.
+                return Make("BerryBush", go => Kit.Wire(go.GetComponent<global::BerryBush>(), "models",
+                    new[] { Kit.Obj("Growing", go.transform), Kit.Obj("Berries", go.transform), Kit.Obj("Picked", go.transform), Kit.Obj("Withered", go.transform) }),
+                    typeof(SpecificObject), typeof(global::BerryBush)).GetComponent<BerryBush>();
+            }
+        }
+
+        public static FishSchool FishSchool
+        {
+            get { return Make<FishSchool>("FishSchool", typeof(SpecificObject), typeof(global::FishSchool)); }
+        }
+
+        /// <summary>
+        /// An animal, and its young (the prefab it gives birth to), which gives birth to grown ones
+        /// in turn: each refers to the other, as a prefab that referred to itself would point at
+        /// its own copy once instantiated.
+        /// </summary>
+        public static T Animal<T>() where T : Animal
+        {
+            return Animal<T>(typeof(T).Name, typeof(T).Name + " young");
+        }
+
+        private static T Animal<T>(string name, string young) where T : Animal
+        {
+            return Make(name, go =>
+            {
+                T animal = go.GetComponent<T>();
+                animal.aValues = Assets.Animal(typeof(T).Name);
+                Kit.Wire(animal, "babyAnimalPrefab", Animal<T>(young, name).gameObject);
+            }, typeof(Animator), typeof(Sylatro.AnimalAgent), typeof(SpecificObject), typeof(AnimalAnimation), typeof(T)).GetComponent<T>();
+        }
+
+        public static GameObject HarbourBuilding
+        {
+            get { return Make("HarbourBuilding", null, typeof(global::HarbourBuilding)); }
+        }
+
+        public static GameObject Plain(string name, params Type[] components)
+        {
+            return Make(name, null, components);
         }
     }
 }

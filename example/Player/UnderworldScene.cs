@@ -13,6 +13,7 @@ namespace Player
             GameObject root = Kit.Obj("Underworld");
             root.tag = "UnderWorldScene";
             Camera camera = Kit.Add<Camera>("Camera", root.transform);
+            camera.tag = "MainCamera";
             camera.gameObject.AddComponent<Animator>();
             camera.gameObject.AddComponent<AudioListener>();
             Kit.Obj("Light", root.transform).AddComponent<Light>();

@@ -51,6 +51,8 @@ namespace Player
             CityCreator cityCreator = Kit.Add<CityCreator>("CityCreator");
             cityCreator.tag = CityCreator.TAG;
             Kit.Wire(cityCreator, "cityPrefab", Prefabs.City.gameObject);
+            Kit.Add<SFXPlayer>("SFXPlayer");
+            Kit.Add<Log>("Log").tag = Log.TAG;
 
             CalendarProgressionSystem calendar = Kit.Add<CalendarProgressionSystem>("Calendar");
             HistoryManager history = Kit.Add<HistoryManager>("HistoryManager");
@@ -60,6 +62,9 @@ namespace Player
             Kit.Wire(history, "followerDeathTracker", history.gameObject.AddComponent<FollowerDeathTracker>());
             Kit.Wire(calendar, "historyManager", history);
 
+            SeasonValues seasonValues = Assets.Get<SeasonValues>();
+            seasonValues.snowCloudPrefabs = new List<SnowCloud> { Prefabs.Plain("SnowCloud", typeof(SnowCloud)).GetComponent<SnowCloud>() };
+            seasonValues.superSnowCloudPrefabs = seasonValues.snowCloudPrefabs;
             SeasonManager seasons = Kit.Add<SeasonManager>("SeasonManager");
             Kit.Wire(seasons, "seasonValues", Assets.Get<SeasonValues>());
             Kit.Wire(seasons, "progressionSystem", calendar);
@@ -81,6 +86,12 @@ namespace Player
             Kit.Wire(ancestorScreen, "_cameraRig", camera.transform);
             Kit.Wire(ancestorScreen, "_worldCamera", cameraController);
             Kit.Add<CommandmentHistoryTreeUI>("CommandmentHistory", ui.transform);
+            Kit.Add<ScriptableSpeed>("Speed", ui.transform);
+            GameObject music = Kit.Obj("Music");
+            music.AddComponent<AudioSource>();
+            music.AddComponent<AudioSource>();
+            music.AddComponent<MusicPlaylist>();
+            Kit.Add<EnvironmentalSoundManager>("EnvironmentalSound");
 
             // The scene's other systems; their references are wired below, each to the one the scene holds.
             Kit.Add<AdvisorManager>("AdvisorManager");
@@ -97,9 +108,12 @@ namespace Player
             Kit.Add<AssociationList>("AssociationList");
             Kit.Add<DoctrineManager>("DoctrineManager");
             Kit.Add<DynamicTargetFinder>("DynamicTargetFinder");
-            Kit.Add<FeedbackControls>("FeedbackControls");
+            FeedbackControls feedback = Kit.Add<FeedbackControls>("FeedbackControls");
+            Kit.Wire(feedback, "cityNameplatePrefab", Prefabs.Plain("CityNameplate", typeof(CityNameplate)));
             Kit.Add<RemnantManager>("RemnantManager");
             Kit.Add<GlobalGameStatsManager>("GlobalGameStatsManager");
+            Kit.Add<Camera>("MiniMapCamera").gameObject.AddComponent<MiniMapCamera>();
+            Kit.Wire(Kit.Add<NamePlateSorting>("NamePlateSorting"), "gameCamera", camera);
 
             Button proclaim = Kit.Button("AddCommandmentButton", ui.transform, "Proclaim");
             proclaim.gameObject.AddComponent<LocalizedTooltip>();
@@ -162,6 +176,29 @@ namespace Player
             Kit.Wire(map, "cityPrefab", Prefabs.City);
             Kit.Wire(map, "followerPrefab", Prefabs.Follower);
             Kit.Wire(map, "followerHutPrefab", Prefabs.Hut);
+            Kit.Wire(map, "simpleFollowerPrefab", Prefabs.SimpleFollower);
+            Kit.Wire(map, "constructionSitePrefab", Prefabs.ConstructionSite);
+            Kit.Wire(map, "quickConstruction", Prefabs.QuickConstruction);
+            Kit.Wire(map, "deathHutPrefab", Prefabs.DeathHut);
+            Kit.Wire(map, "orePrefab", Prefabs.Ore);
+            Kit.Wire(map, "metalOreMeshPrefab", Prefabs.OreMesh("Metal"));
+            Kit.Wire(map, "gemOreMeshPrefab", Prefabs.OreMesh("Gem"));
+            Kit.Wire(map, "goldOreMeshPrefab", Prefabs.OreMesh("Gold"));
+            Kit.Wire(map, "obsidianOreMeshPrefab", Prefabs.OreMesh("Obsidian"));
+            Kit.Wire(map, "berryBushPrefab", Prefabs.BerryBush);
+            Kit.Wire(map, "fishSchoolPrefab", Prefabs.FishSchool);
+            Kit.Wire(map, "antelopePrefab", Prefabs.Animal<Antelope>());
+            Kit.Wire(map, "ostrichPrefab", Prefabs.Animal<Ostrich>());
+            Kit.Wire(map, "lionPrefab", Prefabs.Animal<Lion>());
+            Kit.Wire(map, "hyenaPrefab", Prefabs.Animal<Hyena>());
+            Kit.Wire(map, "hippoPrefab", Prefabs.Animal<Hippo>());
+            Kit.Wire(map, "harbourBuildingDeckPrefabs", new[] { Prefabs.HarbourBuilding });
+            Kit.Wire(map, "harbourBuildingWaterPrefabs", new[] { Prefabs.HarbourBuilding });
+            Kit.Wire(map, "farmSelectablePrefab", Prefabs.Plain("FarmSelectable", typeof(SpecificObject)));
+            foreach (string farmPart in new[] { "farmHousePrefab", "abandonedFarmHousePrefab", "fireParticle", "smallCropPrefab", "mediumCropPrefab", "bigCropPrefab" })
+            {
+                Kit.Wire(map, farmPart, Prefabs.Plain(farmPart));
+            }
             foreach (string folder in new[] { "cityFolder", "constructionSiteFolder", "deathHutFolder", "deathFollowerFolder", "farmFolder",
                 "berryBushFolder", "fishFolder", "animalFolder", "metalOreFolder", "gemOreFolder", "goldOreFolder", "obsidianOreFolder" })
             {

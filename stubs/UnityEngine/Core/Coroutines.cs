@@ -187,7 +187,13 @@ namespace UnityEngine
                 if (!more)
                 {
                     c.stack.Pop();
-                    continue;
+                    if (c.stack.Count == 0)
+                    {
+                        break;
+                    }
+                    // As in the engine, the routine that waited on a nested one goes on in a later frame.
+                    c.waitingOn = null;
+                    return false;
                 }
                 object yielded = top.Current;
                 if (yielded is IEnumerator)

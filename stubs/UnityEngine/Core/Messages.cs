@@ -12,7 +12,7 @@ namespace UnityEngine
 
         internal sealed class TypeMessages
         {
-            public MethodInfo awake, onEnable, start, update, lateUpdate, onDisable, onDestroy, onApplicationQuit;
+            public MethodInfo awake, onEnable, start, update, lateUpdate, onDisable, onDestroy, onApplicationQuit, onAnimatorMove;
         }
 
         /// <summary>The messages of one script, bound to it.</summary>
@@ -52,7 +52,8 @@ namespace UnityEngine
                     lateUpdate = Find(type, "LateUpdate"),
                     onDisable = Find(type, "OnDisable"),
                     onDestroy = Find(type, "OnDestroy"),
-                    onApplicationQuit = Find(type, "OnApplicationQuit")
+                    onApplicationQuit = Find(type, "OnApplicationQuit"),
+                    onAnimatorMove = Find(type, "OnAnimatorMove")
                 };
                 cache[type] = m;
             }

@@ -120,9 +120,14 @@ namespace UnityEngine
                         f.SetValue(target, value);
                     }
                 }
-                if (value != null && IsSerializableClass(t) && !t.IsValueType)
+                if (value != null && IsSerializableClass(t))
                 {
+                    // A struct is filled in its boxed copy, which is then written back.
                     FillDefaults(value, depth + 1);
+                    if (t.IsValueType)
+                    {
+                        f.SetValue(target, value);
+                    }
                 }
                 else if (value is IList && IsSerializableClass(ElementType(t)) && !ElementType(t).IsValueType)
                 {

@@ -1,5 +1,6 @@
-// Part of the engine stand-in (replaces Unity): Animator, which keeps its parameters and layer weights and animates nothing,
-// with AnimatorStateInfo, AnimatorUpdateMode and StateMachineBehaviour.
+// Part of the engine stand-in (replaces Unity): Animator, which keeps its parameters and layer weights and plays no clips
+// (root motion only, as the host gives it), with AnimatorStateInfo, AnimatorUpdateMode and StateMachineBehaviour.
+using System;
 using System.Collections.Generic;
 using System.Text;
 
@@ -55,8 +56,61 @@ namespace UnityEngine
             set { updateModeValue = value; }
         }
 
-        /// <summary>How far root motion moved the object in the last frame: nothing is animated, so never.</summary>
-        public Vector3 deltaPosition { get { return Vector3.zero; } }
+        /// <summary>
+        /// A motion of the controller's clips that moves the object (root motion): while the bool
+        /// parameter is set, the object goes forward at the speed, times the float parameter that
+        /// scales the clip's playback if one is named. Set by the host, as a controller asset would.
+        /// </summary>
+        [Serializable]
+        internal struct RootMotion
+        {
+            public int boolParameter;
+            public int speedParameter;
+            public float speed;
+        }
+
+        [SerializeField] internal List<RootMotion> rootMotions = new List<RootMotion>();
+
+        private static readonly List<Animator> animators = new List<Animator>();
+        private Vector3 deltaPositionValue;
+
+        public Animator()
+        {
+            animators.Add(this);
+        }
+
+        /// <summary>How far root motion moved the object in this frame.</summary>
+        public Vector3 deltaPosition { get { return deltaPositionValue; } }
+
+        /// <summary>The animation step of a frame: each active animator's root motion, then OnAnimatorMove of the scripts beside it.</summary>
+        internal static void UpdateAll()
+        {
+            animators.RemoveAll(a => a.isDestroyed);
+            foreach (Animator animator in animators.ToArray())
+            {
+                if (animator.gameObject == null || animator.gameObject.isAsset || !animator.isActiveAndEnabled)
+                {
+                    continue;
+                }
+                float delta = animator.updateModeValue == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime;
+                animator.deltaPositionValue = Vector3.zero;
+                foreach (RootMotion motion in animator.rootMotions)
+                {
+                    if (animator.GetBool(motion.boolParameter))
+                    {
+                        float scale = motion.speedParameter != 0 && animator.floats.ContainsKey(motion.speedParameter) ? animator.floats[motion.speedParameter] : 1f;
+                        animator.deltaPositionValue += animator.transform.forward * motion.speed * scale * delta;
+                    }
+                }
+                foreach (MonoBehaviour script in animator.GetComponents<MonoBehaviour>())
+                {
+                    if (script.isActiveAndEnabled && script.messages != null && script.messages.methods.onAnimatorMove != null)
+                    {
+                        Messages.Call(script, script.messages.methods.onAnimatorMove);
+                    }
+                }
+            }
+        }
 
         public void SetFloat(string name, float value) { SetFloat(StringToHash(name), value); }
 
