@@ -122,7 +122,7 @@ namespace Player
         {
             typeof(CanvasGroupController), typeof(ProgressBar), typeof(ProgressBarAnimation), typeof(LocalizedTooltip),
             typeof(EscapeMenuItem), typeof(BulletinMessageUI), typeof(NeedsPreview), typeof(LikePreview), typeof(TimeMapController),
-            typeof(TimeMapGUI), typeof(SpiralChunks), typeof(ChroniclerAnimator), typeof(ChroniclerSpeechBubble), typeof(LikeCitiesPopup), typeof(CommandmentBalloon), typeof(FollowerFrustrationUI)
+            typeof(TimeMapGUI), typeof(SpiralChunks), typeof(ChroniclerAnimator), typeof(ChroniclerSpeechBubble), typeof(LikeCitiesPopup), typeof(CommandmentBalloon), typeof(FollowerFrustrationUI), typeof(Notifier)
         };
 
         /// <summary>
@@ -159,7 +159,7 @@ namespace Player
                 foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     if (field.IsInitOnly || (!field.IsPublic && !field.IsDefined(typeof(SerializeField), false))
-                        || (field.Attributes & FieldAttributes.NotSerialized) != 0)
+                        || field.IsDefined(typeof(NonSerializedAttribute), false))
                     {
                         continue;
                     }

@@ -25,7 +25,11 @@ namespace Player
                     made[name] = go;
                     foreach (Type component in components)
                     {
-                        go.AddComponent(component);
+                        // One of each: a component that another one requires is there already.
+                        if (go.GetComponent(component) == null)
+                        {
+                            go.AddComponent(component);
+                        }
                     }
                     if (build != null)
                     {
@@ -111,7 +115,7 @@ namespace Player
                     foreach (string job in new[] { "farmer", "miner", "lovemaker", "cannibal", "settler", "hunter", "warrior", "socialiser",
                         "spearFisher", "fishFeeder", "terraformer", "builder", "priest" })
                     {
-                        Kit.Wire(models, job + "Prefab", Plain("Worker " + job, typeof(FollowerAnimation)));
+                        Kit.Wire(models, job + "Prefab", Plain("Worker " + job, typeof(FollowerAnimation), typeof(WorkerSound)));
                     }
                 }, typeof(BoxCollider), typeof(Sylatro.FollowerAgent), typeof(FollowerNeeds),
                     typeof(FollowerModels), typeof(FollowerAnimation), typeof(ThoughtCollection), typeof(global::Follower)).GetComponent<Follower>();
