@@ -30,9 +30,80 @@ public static class SaveData
         Model.AutoAddMissingTypes = true;
         Model.AutoAddProtoContractTypesOnly = true;
         AddUnityTypes(Model);
+        AddOptionTypes(Model);
         AddFactories(Model);
         Model.Add(typeof(Header), true);
         Model.Add(typeof(Body), true);
+        AddContracts(Model);
+    }
+
+    /// <summary>
+    /// Every contract type, with the subtypes it includes, is known before the first save: once a
+    /// type's serializer exists, protobuf-net can no longer add subtypes to it.
+    /// </summary>
+    private static void AddContracts(RuntimeTypeModel model)
+    {
+        var contracts = new System.Collections.Generic.List<Type>();
+        foreach (var type in typeof(SaveData).Assembly.GetTypes())
+        {
+            if (Attribute.IsDefined(type, typeof(ProtoContractAttribute), false) && !type.ContainsGenericParameters)
+            {
+                contracts.Add(type);
+                if (!model.IsDefined(type))
+                    model.Add(type, true);
+            }
+        }
+        foreach (var type in contracts)
+            AddAutoMembers(model, type);
+    }
+
+    /// <summary>
+    /// The automatic protobuf setup: a saved member whose type is the game's own but no contract is
+    /// saved all the same. A component (held by a saved object that also holds its state) is saved
+    /// empty, so loading keeps the one already there; plain data is saved with its fields, in the
+    /// order they are declared. A member marked IgnoreAutoProtobuf is left to the code that saves it.
+    /// </summary>
+    private static void AddAutoMembers(RuntimeTypeModel model, Type type)
+    {
+        const BindingFlags members = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+        foreach (var member in type.GetMembers(members))
+        {
+            if (!Attribute.IsDefined(member, typeof(ProtoMemberAttribute)) || Attribute.IsDefined(member, typeof(IgnoreAutoProtobuf)))
+                continue;
+            var memberType = member is FieldInfo ? ((FieldInfo)member).FieldType : member is PropertyInfo ? ((PropertyInfo)member).PropertyType : null;
+            if (memberType != null)
+                AddAutoType(model, memberType);
+        }
+    }
+
+    private static void AddAutoType(RuntimeTypeModel model, Type type)
+    {
+        if (type.IsArray)
+        {
+            AddAutoType(model, type.GetElementType());
+            return;
+        }
+        if (type.IsGenericType)
+        {
+            foreach (var argument in type.GetGenericArguments())
+                AddAutoType(model, argument);
+            return;
+        }
+        if (type.Assembly != typeof(SaveData).Assembly || type.IsEnum || type.IsInterface || model.IsDefined(type)
+            || Attribute.IsDefined(type, typeof(ProtoContractAttribute), false))
+            return;
+        var meta = model.Add(type, false);
+        if (typeof(Component).IsAssignableFrom(type))
+            return;
+        int number = 1;
+        foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+        {
+            if (field.IsPublic || Attribute.IsDefined(field, typeof(SerializeField)))
+            {
+                meta.Add(number++, field.Name);
+                AddAutoType(model, field.FieldType);
+            }
+        }
     }
 
     /// <summary>
@@ -45,7 +116,49 @@ public static class SaveData
         model.Add(typeof(Vector3), false).Add("x", "y", "z");
         model.Add(typeof(Quaternion), false).Add("x", "y", "z", "w");
         model.Add(typeof(Color32), false).Add("r", "g", "b", "a");
+        model.Add(typeof(UnityEngine.Random.State), false).Add("s0", "s1", "s2", "s3");
         model.Add(typeof(Mesh), false).SetSurrogate(typeof(MeshSurrogate));
+    }
+
+    /// <summary>
+    /// Each Option&lt;T&gt; that a saved member holds goes through a surrogate with whether it has a
+    /// value and the value; a reference type's value stays one instance with the other saved
+    /// references to it.
+    /// </summary>
+    private static void AddOptionTypes(RuntimeTypeModel model)
+    {
+        const BindingFlags members = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+        foreach (var type in typeof(SaveData).Assembly.GetTypes())
+        {
+            foreach (var member in type.GetMembers(members))
+            {
+                var optionType = member is FieldInfo ? ((FieldInfo)member).FieldType : member is PropertyInfo ? ((PropertyInfo)member).PropertyType : null;
+                if (optionType == null || !Attribute.IsDefined(member, typeof(ProtoMemberAttribute)) || !optionType.IsGenericType
+                    || optionType.GetGenericTypeDefinition() != typeof(Smooth.Algebraics.Option<>) || model.IsDefined(optionType))
+                    continue;
+                var valueType = optionType.GetGenericArguments()[0];
+                var surrogate = typeof(OptionSurrogate<>).MakeGenericType(valueType);
+                model.Add(optionType, false).SetSurrogate(surrogate);
+                model[surrogate][2].AsReference = !valueType.IsValueType && valueType != typeof(string);
+            }
+        }
+    }
+
+    [ProtoContract]
+    public class OptionSurrogate<T>
+    {
+        [ProtoMember(1)] public bool isSome;
+        [ProtoMember(2)] public T value;
+
+        public static implicit operator OptionSurrogate<T>(Smooth.Algebraics.Option<T> option)
+        {
+            return new OptionSurrogate<T> { isSome = option.isSome, value = option.value };
+        }
+
+        public static implicit operator Smooth.Algebraics.Option<T>(OptionSurrogate<T> surrogate)
+        {
+            return surrogate == null || !surrogate.isSome ? Smooth.Algebraics.Option<T>.None : new Smooth.Algebraics.Option<T>(surrogate.value);
+        }
     }
 
     /// <summary>

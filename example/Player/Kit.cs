@@ -203,16 +203,20 @@ namespace Player
                     // holds that component, as the code that spawns it expects.
                     string typeName = char.ToUpperInvariant(field.Name[0]) + field.Name.Substring(1).Replace("Prefab", "").Replace("prefab", "");
                     Type component = typeof(Values).Assembly.GetType(typeName);
-                    return component != null && typeof(Component).IsAssignableFrom(component) && !component.IsAbstract && depth < 2
+                    return component != null && typeof(Component).IsAssignableFrom(component) && !component.IsAbstract && depth < 4
                         ? Prefabs.Plain(typeName + " prefab", component) : Prefabs.Plain(field.Name);
                 }
-                return typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && depth < 2
+                return typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && depth < 4
                     ? Prefabs.Plain(type.Name + " prefab", type).GetComponent(type) : null;
             }
             bool ui = target.transform is RectTransform;
             if (type == typeof(GameObject))
             {
                 return (ui ? UiObj(field.Name, target.transform) : Obj(field.Name, target.transform));
+            }
+            if (type == typeof(Graphic) || type == typeof(MaskableGraphic))
+            {
+                return UiObj(field.Name, target.transform).AddComponent<Image>();
             }
             if (partTypes.Contains(type))
             {
@@ -222,6 +226,11 @@ namespace Player
                 }
                 GameObject part = ui || typeof(Graphic).IsAssignableFrom(type) || typeof(Selectable).IsAssignableFrom(type)
                     ? UiObj(field.Name, target.transform) : Obj(field.Name, target.transform);
+                if (type == typeof(MeshRenderer))
+                {
+                    // A mesh renderer draws the mesh of the filter beside it.
+                    part.AddComponent<MeshFilter>();
+                }
                 return part.AddComponent(type);
             }
             if (typeof(MonoBehaviour).IsAssignableFrom(type))

@@ -29,6 +29,7 @@ namespace Player
             Kit.Wire(chronicler, "exitUnderworldButton", Kit.Button("ExitButton", chronicler.transform, "To the world"));
             Kit.Wire(chronicler, "_canvasController", chronicler.gameObject.AddComponent<CanvasGroupController>());
             Kit.AutoWire(root);
+            Kit.Wire(root.GetComponentInChildren<SpiralChunks>(true), "camera", camera);
         }
     }
 }
