@@ -303,16 +303,17 @@ namespace UnityEngine
             ProcessDestroys();
         }
 
+        // Every scene object goes; the assets (prefabs) stay, as files of the game do.
         internal static void Clear()
         {
             foreach (GameObject go in objects.ToArray())
             {
-                if (!go.isDestroyed && go.transform.parent == null)
+                if (!go.isDestroyed && !go.isAsset && go.transform.parent == null)
                 {
                     DestroyNow(go);
                 }
             }
-            objects.Clear();
+            objects.RemoveAll(go => go.isDestroyed || !go.isAsset);
             behaviours.Clear();
             deferred.Clear();
             pendingDestroy.Clear();

@@ -1,0 +1,51 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Program.Tests
+{
+    /// <summary>Runs the game as the player does, through the engine stand-in's host, for one test at a time.</summary>
+    public static class Play
+    {
+        /// <summary>A fresh run: every scene object gone, a new data folder, the first scene loaded and the menu reached.</summary>
+        public static void Start()
+        {
+            EngineHost.Reset();
+            EngineHost.LogLevel = LogType.Error;
+            EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "program-tests", Guid.NewGuid().ToString("N"));
+            Player.Game.Start();
+        }
+
+        public static void Click(string path)
+        {
+            GameObject target = GameObject.Find(path);
+            Assert.True(target != null, "no active object at " + path);
+            Assert.True(EngineHost.Click(target), "nothing to click at " + path);
+            EngineHost.RunFrame();
+        }
+
+        /// <summary>Runs frames until the condition holds; fails after the most frames given.</summary>
+        public static void Until(Func<bool> condition, int most = 2000)
+        {
+            for (int i = 0; i < most && !condition(); i++)
+            {
+                EngineHost.RunFrame();
+            }
+            Assert.True(condition(), "not reached in " + most + " frames");
+        }
+
+        /// <summary>A new game from the menu, through the loading screen, then out of the chronicler's room into the world.</summary>
+        public static Map NewGame()
+        {
+            Start();
+            Click("Menu/Main/NewGame");
+            Until(() => Map.current != null && Map.current.cities.Count > 0 && GameObject.Find("Underworld/UnderworldUI/Chronicler/ExitButton") != null);
+            EngineHost.RunFrames(5);
+            Click("Underworld/UnderworldUI/Chronicler/ExitButton");
+            return Map.current;
+        }
+    }
+}
