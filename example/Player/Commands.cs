@@ -82,13 +82,13 @@ namespace Player
         }
 
         /// <summary>
-        /// Writes the texts of the active UI under the path (every canvas when none is given), as the
+        /// Writes the texts of the active UI under the path (everywhere when none is given), as the
         /// screen would show them: one line an object that shows text or takes a click.
         /// </summary>
         public static void Show(string path, TextWriter output)
         {
             GameObject[] roots = path == null
-                ? UnityEngine.Object.FindObjectsOfType<Canvas>().Select(c => c.gameObject).Where(g => g.transform.parent == null || g.transform.parent.GetComponentInParent<Canvas>() == null).ToArray()
+                ? UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).Select(t => t.gameObject).ToArray()
                 : new[] { Find(path, output) }.Where(g => g != null).ToArray();
             foreach (GameObject root in roots)
             {

@@ -54,7 +54,9 @@ namespace Player
             Kit.Add<SFXPlayer>("SFXPlayer");
             Kit.Add<Log>("Log").tag = Log.TAG;
 
-            CalendarProgressionSystem calendar = Kit.Add<CalendarProgressionSystem>("Calendar");
+            CalendarProgressionSystem calendar = Kit.Add<CalendarProgressionSystem>("Calendar", ui.transform);
+            Kit.Wire(calendar, "periodTexts", new[] { Kit.Label("Period", calendar.transform) });
+            Kit.Wire(calendar, "cycleTexts", new[] { Kit.Label("Cycle", calendar.transform) });
             HistoryManager history = Kit.Add<HistoryManager>("HistoryManager");
             history.tag = HistoryManager.TAG;
             Kit.Wire(history, "values", Assets.Get<ChroniclerValues>());
