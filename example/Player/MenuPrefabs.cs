@@ -77,8 +77,10 @@ namespace Player
         public static HistoryEventIcons HistoryEventIcons()
         {
             HistoryEventIcons icons = Assets.Get<HistoryEventIcons>();
-            if (icons.sprites.Count == 0)
+            // The asset's placeholders are one apiece; the chronicle's filters want them shared by group.
+            if (icons.sprites.Count != (int)EventType.Count)
             {
+                icons.sprites.Clear();
                 Dictionary<string, Sprite> shared = new Dictionary<string, Sprite>();
                 for (EventType type = 0; type < EventType.Count; type++)
                 {

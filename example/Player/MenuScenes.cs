@@ -405,7 +405,7 @@ namespace Player
         }
 
         // A yes/no dialog, hidden until shown.
-        private static Dialog Dialog(string name, Transform parent)
+        internal static Dialog Dialog(string name, Transform parent)
         {
             GameObject go = Kit.UiObj(name, parent);
             Dialog dialog = go.AddComponent<Dialog>();

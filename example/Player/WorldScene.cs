@@ -81,6 +81,11 @@ namespace Player
             GameOverUI gameOver = Kit.Add<GameOverUI>("GameOver", ui.transform);
             Kit.Wire(gameOver, "map", map);
             Kit.Wire(gameOver, "gameTime", speeds);
+            ScreenFade fade = gameOver.gameObject.AddComponent<ScreenFade>();
+            fade.speed = 2f;
+            fade.ignoreTimeScale = true;
+            Kit.Wire(gameOver, "screenFade", fade);
+            Kit.Wire(gameOver, "giveUpDialog", MenuScenes.Dialog("GiveUp", gameOver.transform));
 
             AncestorScreen ancestorScreen = Kit.Add<AncestorScreen>("AncestorScreen", ui.transform);
             Kit.Wire(ancestorScreen, "_cameraRig", camera.transform);
