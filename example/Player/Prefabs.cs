@@ -183,7 +183,18 @@ namespace Player
 
         public static DeathHut DeathHut
         {
-            get { return Make<DeathHut>("DeathHut", typeof(global::DeathHut)); }
+            get
+            {
+                // The icon over the place of death: an image with the death's tooltip.
+                GameObject icon = Make("FollowerDeathIcon", go =>
+                {
+                    UnityEngine.UI.Image image = Kit.Image("Image", go.transform);
+                    image.gameObject.AddComponent<Tooltip>();
+                    Kit.Wire(go.GetComponent<DeathIconRemnant>(), "image", image);
+                }, typeof(DeathIconRemnant));
+                return Make("DeathHut", go => Kit.Wire(go.GetComponent<global::DeathHut>(), "followerDeathIconPrefab", icon),
+                    typeof(global::DeathHut)).GetComponent<DeathHut>();
+            }
         }
 
         public static Ore Ore

@@ -87,6 +87,14 @@ namespace Player
             Kit.Wire(gameOver, "screenFade", fade);
             Kit.Wire(gameOver, "giveUpDialog", MenuScenes.Dialog("GiveUp", gameOver.transform));
 
+            // The shared tooltip, which the death icons find by name.
+            GameObject tooltip = Kit.UiObj("Tooltip", ui.transform);
+            tooltip.tag = "TooltipGraphic";
+            tooltip.AddComponent<CanvasGroup>();
+            TooltipGraphic graphic = tooltip.AddComponent<TooltipGraphic>();
+            Kit.Wire(graphic, "label", Kit.Label("Text", tooltip.transform));
+            Kit.Wire(graphic, "rectTrans", tooltip.transform);
+
             AncestorScreen ancestorScreen = Kit.Add<AncestorScreen>("AncestorScreen", ui.transform);
             Kit.Wire(ancestorScreen, "_cameraRig", camera.transform);
             Kit.Wire(ancestorScreen, "_worldCamera", cameraController);
