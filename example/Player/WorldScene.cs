@@ -34,6 +34,20 @@ namespace Player
 
             Canvas ui = Kit.Canvas("UI");
             BulletinBoard bulletinBoard = Kit.Add<BulletinBoard>("BulletinBoard", ui.transform);
+            MiniMap miniMap = Kit.UiObj("MiniMap", ui.transform).AddComponent<MiniMap>();
+            Kit.Wire(miniMap, "videoPlayer", Kit.UiObj("Video", miniMap.transform).AddComponent<UnityEngine.Video.VideoPlayer>());
+            // A short video, a blank placeholder, for each kind of message.
+            System.Type videoMessage = typeof(MiniMap).GetNestedType("VideoMessage", System.Reflection.BindingFlags.NonPublic);
+            System.Array types = System.Enum.GetValues(typeof(BulletinMessage.MsgType));
+            System.Array videos = System.Array.CreateInstance(videoMessage, types.Length);
+            for (int i = 0; i < types.Length; i++)
+            {
+                object video = System.Activator.CreateInstance(videoMessage, true);
+                Kit.Wire(video, "messageType", types.GetValue(i));
+                Kit.Wire(video, "clip", EngineHost.CreateVideoClip(types.GetValue(i).ToString(), 90, 30));
+                videos.SetValue(video, i);
+            }
+            Kit.Wire(miniMap, "videoMessages", videos);
 
             CommandmentManager commandments = Kit.Add<CommandmentManager>("CommandmentManager");
             Map map = Kit.Add<Map>("Map");
