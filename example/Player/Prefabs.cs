@@ -183,7 +183,21 @@ namespace Player
 
         public static DeathHut DeathHut
         {
-            get { return Make<DeathHut>("DeathHut", typeof(global::DeathHut)); }
+            get
+            {
+                return Make("DeathHut", go => Kit.Wire(go.GetComponent<global::DeathHut>(), "followerDeathIconPrefab", DeathIcon),
+                    typeof(global::DeathHut)).GetComponent<DeathHut>();
+            }
+        }
+
+        // The icon over a follower's death: a screen image with the tooltip that tells of it.
+        private static GameObject DeathIcon
+        {
+            get
+            {
+                return Make("DeathIcon", go => Kit.Wire(go.GetComponent<DeathIconRemnant>(), "image",
+                    Kit.Image("Icon", null).gameObject.AddComponent<Tooltip>().GetComponent<UnityEngine.UI.Image>()), typeof(DeathIconRemnant));
+            }
         }
 
         public static Ore Ore

@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -34,6 +36,14 @@ namespace Player
 
             Canvas ui = Kit.Canvas("UI");
             BulletinBoard bulletinBoard = Kit.Add<BulletinBoard>("BulletinBoard", ui.transform);
+            // The tooltips of the world (the death icons' among them) show here.
+            GameObject tooltip = Kit.UiObj("Tooltip", ui.transform);
+            tooltip.tag = "TooltipGraphic";
+            tooltip.AddComponent<CanvasGroup>();
+            TooltipGraphic tooltipGraphic = tooltip.AddComponent<TooltipGraphic>();
+            Kit.Wire(tooltipGraphic, "label", Kit.Label("Text", tooltip.transform));
+            Kit.Wire(tooltipGraphic, "rectTrans", tooltip.transform);
+            BuildMiniMap(ui.transform);
 
             CommandmentManager commandments = Kit.Add<CommandmentManager>("CommandmentManager");
             Map map = Kit.Add<Map>("Map");
@@ -136,6 +146,27 @@ namespace Player
             {
                 Kit.AutoWire(root);
             }
+        }
+
+        // The minimap, where each important message plays its video (a blank clip of five seconds) for a while.
+        private static void BuildMiniMap(Transform parent)
+        {
+            GameObject go = Kit.UiObj("MiniMap", parent);
+            go.SetActive(false);
+            MiniMap miniMap = go.AddComponent<MiniMap>();
+            Kit.Wire(miniMap, "_infoButton", Kit.Button("Info", go.transform, "?"));
+            Kit.Wire(miniMap, "videoPlayer", go.AddComponent<UnityEngine.Video.VideoPlayer>());
+            Type videoMessage = typeof(MiniMap).GetNestedType("VideoMessage", BindingFlags.NonPublic);
+            Array videos = Array.CreateInstance(videoMessage, Enum.GetValues(typeof(BulletinMessage.MsgType)).Length);
+            foreach (BulletinMessage.MsgType type in Enum.GetValues(typeof(BulletinMessage.MsgType)))
+            {
+                object video = Activator.CreateInstance(videoMessage, true);
+                Kit.Wire(video, "messageType", type);
+                Kit.Wire(video, "clip", EngineHost.CreateVideoClip(type.ToString(), 150, 30));
+                videos.SetValue(video, (int)type);
+            }
+            Kit.Wire(miniMap, "videoMessages", videos);
+            go.SetActive(true);
         }
 
         private static void WireValues(Values values)
