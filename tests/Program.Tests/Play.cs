@@ -37,14 +37,25 @@ namespace Program.Tests
             Assert.True(condition(), "not reached in " + most + " frames");
         }
 
-        /// <summary>A new game from the menu, through the loading screen, then out of the chronicler's room into the world.</summary>
-        public static Map NewGame()
+        /// <summary>A new game from the menu, through the loading screen, then out of the chronicler's room into the world.
+        /// The world scene holds what alsoInWorld adds, if given, besides its own objects.</summary>
+        public static Map NewGame(Action alsoInWorld = null)
         {
             Start();
+            if (alsoInWorld != null)
+            {
+                EngineHost.RegisterScene(Player.Game.WorldIndex, "World", () =>
+                {
+                    Player.WorldScene.Build();
+                    alsoInWorld();
+                });
+            }
             Click("Menu/Main/NewGame");
             Until(() => Map.current != null && Map.current.cities.Count > 0 && GameObject.Find("Underworld/UnderworldUI/Chronicler/ExitButton") != null);
             EngineHost.RunFrames(5);
             Click("Underworld/UnderworldUI/Chronicler/ExitButton");
+            // The way out pauses the game until the camera is back over the world.
+            Until(() => !AncestorScreen.Instance.Transitioning);
             return Map.current;
         }
     }

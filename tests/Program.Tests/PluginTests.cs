@@ -1,0 +1,140 @@
+using System.Collections.Generic;
+using System.Linq;
+using SmartLocalization;
+using TwitchUnity;
+using UnityEngine;
+using UnityEngine.Events;
+using Xunit;
+
+namespace Program.Tests
+{
+    public class PluginTests
+    {
+        [Fact]
+        public void ChatViewersJoinACityNameAFollowerAndVote()
+        {
+            TwitchVotes votes = null;
+            TwitchJoinCities joins = null;
+            Map map = Play.NewGame(() =>
+            {
+                // The streamer signed in before: the token is kept in the options.
+                Options.TwitchToken = "token";
+                Options.TwitchHeavyMessagesOn = true;
+                GameObject twitch = new GameObject("Twitch") { tag = TwitchAPI.TAG };
+                twitch.AddComponent<TwitchAPI>().ConnectToChatOnStart = true;
+                votes = twitch.AddComponent<TwitchVotes>();
+                EngineHost.Wire(votes, "gameController", twitch.AddComponent<GameController>());
+                joins = twitch.AddComponent<TwitchJoinCities>();
+            });
+            Chat.SentMessages.Clear();
+            City city = map.cities.Single();
+
+            Chat.PostViewerMessage("bob", "!like");
+            Chat.PostViewerMessage("alice", "!join " + city.CityName.ToLowerInvariant());
+            EngineHost.RunFrame();
+
+            Assert.True(TwitchAPI.Authorized);
+            Assert.Equal(1, joins.GetJoinedViewersCount(city));
+            Follower named = city.followers.Single(f => f.TwitchViewer.HasValue);
+            Assert.Equal("alice", named.TwitchViewer.Value.username);
+            Assert.Equal("Alice", named.CurrentName);
+            Assert.Contains("alice joined city " + city.CityName, Chat.SentMessages);
+
+            votes.AddNewCommandment(new Commandment(Word.Hungry, Verb.Produce, Word.Food, CommandmentManager.GetInstance()));
+            Assert.True(votes.IsVoting);
+            Chat.PostViewerMessage("bob", "!like");
+            Chat.PostViewerMessage("alice", "!dislike please");
+            EngineHost.RunFrames(2);
+
+            // Everyone who joined has voted, so the vote is over; bob never joined.
+            Assert.False(votes.IsVoting);
+            VoteData vote = votes.GetVoteData(city);
+            Assert.Equal(1, vote.GetTotalVotes);
+            Assert.Equal(0f, vote.GetCurrentYesRatio);
+            Assert.StartsWith("Voting has now started.", Chat.SentMessages[1]);
+            Assert.Equal("Voting has ended! Changing cities is now enabled.", Chat.SentMessages.Last());
+        }
+
+        [Fact]
+        public void CityNamesComeFromTheLanguageFileAndShowTheirKeysWithoutOne()
+        {
+            City city = Play.NewGame().cities.Single();
+            string symbolKey = (string)EngineHost.Read(city, "cityNameFirstLocalizationKey");
+            string areaKey = (string)EngineHost.Read(city, "cityNameSecondLocalizationKey");
+
+            Assert.Matches("^(Sun|Moon|Star|Wave|Tree|Stone|Fire|Wind) (Of|By) The [A-Z]", city.CityName);
+
+            // A language with no file holds no texts: the name shows its keys.
+            LanguageManager.Instance.ChangeLanguage("de");
+            try
+            {
+                Assert.Equal((symbolKey + " " + areaKey).ToCapitalizedWords(), city.CityName);
+                Assert.StartsWith("City_symbol_", city.CityName);
+            }
+            finally
+            {
+                LanguageManager.Instance.ChangeLanguage(Options.LanguageDefault);
+            }
+        }
+
+        [Fact]
+        public void SpeedKeysBoundAtStartupSetTheGameSpeedOutsideTheUnderworld()
+        {
+            Play.NewGame();
+            GameTimeSpeeds speeds = GameTimeSpeeds.Instance;
+            Hotkeys hotkeys = new GameObject("Hotkeys").AddComponent<Hotkeys>();
+            hotkeys.bindings = new[] { Bind(KeyAction.Speed3, () => speeds.SetSpeed(3)), Bind(KeyAction.Pause, () => speeds.SetSpeed(0)) };
+
+            EngineHost.PressKey(KeyCode.Alpha3);
+            EngineHost.RunFrame();
+            Assert.Equal(3, speeds.CurrentSpeedIndex);
+            Assert.Equal(4f, GameTime.GetInstance().timeScale);
+
+            EngineHost.PressKey(KeyCode.Space);
+            EngineHost.RunFrame();
+            Assert.Equal(0, speeds.CurrentSpeedIndex);
+
+            AncestorScreen.Instance.GoToChroniclerScreen();
+            Play.Until(() => !AncestorScreen.Instance.Transitioning);
+            EngineHost.PressKey(KeyCode.Alpha3);
+            EngineHost.RunFrame();
+            AncestorScreen.Instance.GoToOverworldScreen();
+            Play.Until(() => !AncestorScreen.Instance.Transitioning);
+            Assert.Equal(0, speeds.CurrentSpeedIndex);
+        }
+
+        private static Hotkeys.Binding Bind(string action, UnityAction onPress)
+        {
+            Hotkeys.Binding binding = new Hotkeys.Binding { action = action, onPress = new UnityEvent() };
+            binding.onPress.AddListener(onPress);
+            return binding;
+        }
+
+        [Fact]
+        public void EachDeathSetsTheSurvivorsNeedsToTheCitysLevel()
+        {
+            City city = Play.NewGame().cities.Single();
+            Need[] needs = { Need.Sustenance, Need.Offspring, Need.Fellowship, Need.Surplus, Need.Esteem, Need.Safety };
+            List<Follower> followers = city.followers.ToList();
+            for (int i = 0; i < followers.Count; i++)
+            {
+                followers[i].SetNeed(Need.Esteem, 0.3f * i);
+            }
+
+            followers[0].Kill(CauseOfDeath.OldAge);
+            Play.Until(() => !city.followers.Contains(followers[0]), 400);
+
+            Assert.True(city.followers.Count >= 2);
+            foreach (Need need in needs)
+            {
+                Assert.Single(city.followers.Select(f => f.Needs.Get(need).Value).Distinct());
+            }
+
+            // The next death borrows the levels' pooled dictionary that the first gave back.
+            followers[1].Kill(CauseOfDeath.OldAge);
+            Play.Until(() => !city.followers.Contains(followers[1]), 400);
+            Assert.Equal(followers.Count - 2, city.followers.Count);
+            Assert.Equal(0, EngineHost.ErrorCount);
+        }
+    }
+}
