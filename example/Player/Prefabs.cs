@@ -185,18 +185,15 @@ namespace Player
         {
             get
             {
-                return Make("DeathHut", go => Kit.Wire(go.GetComponent<global::DeathHut>(), "followerDeathIconPrefab", DeathIcon),
+                // The icon over the place of death: an image with the death's tooltip.
+                GameObject icon = Make("FollowerDeathIcon", go =>
+                {
+                    UnityEngine.UI.Image image = Kit.Image("Image", go.transform);
+                    image.gameObject.AddComponent<Tooltip>();
+                    Kit.Wire(go.GetComponent<DeathIconRemnant>(), "image", image);
+                }, typeof(DeathIconRemnant));
+                return Make("DeathHut", go => Kit.Wire(go.GetComponent<global::DeathHut>(), "followerDeathIconPrefab", icon),
                     typeof(global::DeathHut)).GetComponent<DeathHut>();
-            }
-        }
-
-        // The icon over a follower's death: a screen image with the tooltip that tells of it.
-        private static GameObject DeathIcon
-        {
-            get
-            {
-                return Make("DeathIcon", go => Kit.Wire(go.GetComponent<DeathIconRemnant>(), "image",
-                    Kit.Image("Icon", null).gameObject.AddComponent<Tooltip>().GetComponent<UnityEngine.UI.Image>()), typeof(DeathIconRemnant));
             }
         }
 

@@ -36,13 +36,6 @@ namespace Player
 
             Canvas ui = Kit.Canvas("UI");
             BulletinBoard bulletinBoard = Kit.Add<BulletinBoard>("BulletinBoard", ui.transform);
-            // The tooltips of the world (the death icons' among them) show here.
-            GameObject tooltip = Kit.UiObj("Tooltip", ui.transform);
-            tooltip.tag = "TooltipGraphic";
-            tooltip.AddComponent<CanvasGroup>();
-            TooltipGraphic tooltipGraphic = tooltip.AddComponent<TooltipGraphic>();
-            Kit.Wire(tooltipGraphic, "label", Kit.Label("Text", tooltip.transform));
-            Kit.Wire(tooltipGraphic, "rectTrans", tooltip.transform);
             BuildMiniMap(ui.transform);
 
             CommandmentManager commandments = Kit.Add<CommandmentManager>("CommandmentManager");
@@ -64,7 +57,9 @@ namespace Player
             Kit.Add<SFXPlayer>("SFXPlayer");
             Kit.Add<Log>("Log").tag = Log.TAG;
 
-            CalendarProgressionSystem calendar = Kit.Add<CalendarProgressionSystem>("Calendar");
+            CalendarProgressionSystem calendar = Kit.Add<CalendarProgressionSystem>("Calendar", ui.transform);
+            Kit.Wire(calendar, "periodTexts", new[] { Kit.Label("Period", calendar.transform) });
+            Kit.Wire(calendar, "cycleTexts", new[] { Kit.Label("Cycle", calendar.transform) });
             HistoryManager history = Kit.Add<HistoryManager>("HistoryManager");
             history.tag = HistoryManager.TAG;
             Kit.Wire(history, "values", Assets.Get<ChroniclerValues>());
@@ -91,6 +86,19 @@ namespace Player
             GameOverUI gameOver = Kit.Add<GameOverUI>("GameOver", ui.transform);
             Kit.Wire(gameOver, "map", map);
             Kit.Wire(gameOver, "gameTime", speeds);
+            ScreenFade fade = gameOver.gameObject.AddComponent<ScreenFade>();
+            fade.speed = 2f;
+            fade.ignoreTimeScale = true;
+            Kit.Wire(gameOver, "screenFade", fade);
+            Kit.Wire(gameOver, "giveUpDialog", MenuScenes.Dialog("GiveUp", gameOver.transform));
+
+            // The shared tooltip, which the death icons find by name.
+            GameObject tooltip = Kit.UiObj("Tooltip", ui.transform);
+            tooltip.tag = "TooltipGraphic";
+            tooltip.AddComponent<CanvasGroup>();
+            TooltipGraphic graphic = tooltip.AddComponent<TooltipGraphic>();
+            Kit.Wire(graphic, "label", Kit.Label("Text", tooltip.transform));
+            Kit.Wire(graphic, "rectTrans", tooltip.transform);
 
             AncestorScreen ancestorScreen = Kit.Add<AncestorScreen>("AncestorScreen", ui.transform);
             Kit.Wire(ancestorScreen, "_cameraRig", camera.transform);
