@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -34,20 +36,7 @@ namespace Player
 
             Canvas ui = Kit.Canvas("UI");
             BulletinBoard bulletinBoard = Kit.Add<BulletinBoard>("BulletinBoard", ui.transform);
-            MiniMap miniMap = Kit.UiObj("MiniMap", ui.transform).AddComponent<MiniMap>();
-            Kit.Wire(miniMap, "videoPlayer", Kit.UiObj("Video", miniMap.transform).AddComponent<UnityEngine.Video.VideoPlayer>());
-            // A short video, a blank placeholder, for each kind of message.
-            System.Type videoMessage = typeof(MiniMap).GetNestedType("VideoMessage", System.Reflection.BindingFlags.NonPublic);
-            System.Array types = System.Enum.GetValues(typeof(BulletinMessage.MsgType));
-            System.Array videos = System.Array.CreateInstance(videoMessage, types.Length);
-            for (int i = 0; i < types.Length; i++)
-            {
-                object video = System.Activator.CreateInstance(videoMessage, true);
-                Kit.Wire(video, "messageType", types.GetValue(i));
-                Kit.Wire(video, "clip", EngineHost.CreateVideoClip(types.GetValue(i).ToString(), 90, 30));
-                videos.SetValue(video, i);
-            }
-            Kit.Wire(miniMap, "videoMessages", videos);
+            BuildMiniMap(ui.transform);
 
             CommandmentManager commandments = Kit.Add<CommandmentManager>("CommandmentManager");
             Map map = Kit.Add<Map>("Map");
@@ -165,6 +154,27 @@ namespace Player
             {
                 Kit.AutoWire(root);
             }
+        }
+
+        // The minimap, where each important message plays its video (a blank clip of five seconds) for a while.
+        private static void BuildMiniMap(Transform parent)
+        {
+            GameObject go = Kit.UiObj("MiniMap", parent);
+            go.SetActive(false);
+            MiniMap miniMap = go.AddComponent<MiniMap>();
+            Kit.Wire(miniMap, "_infoButton", Kit.Button("Info", go.transform, "?"));
+            Kit.Wire(miniMap, "videoPlayer", go.AddComponent<UnityEngine.Video.VideoPlayer>());
+            Type videoMessage = typeof(MiniMap).GetNestedType("VideoMessage", BindingFlags.NonPublic);
+            Array videos = Array.CreateInstance(videoMessage, Enum.GetValues(typeof(BulletinMessage.MsgType)).Length);
+            foreach (BulletinMessage.MsgType type in Enum.GetValues(typeof(BulletinMessage.MsgType)))
+            {
+                object video = Activator.CreateInstance(videoMessage, true);
+                Kit.Wire(video, "messageType", type);
+                Kit.Wire(video, "clip", EngineHost.CreateVideoClip(type.ToString(), 150, 30));
+                videos.SetValue(video, (int)type);
+            }
+            Kit.Wire(miniMap, "videoMessages", videos);
+            go.SetActive(true);
         }
 
         private static void WireValues(Values values)
