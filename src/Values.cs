@@ -89,6 +89,8 @@ public class Values : MonoBehaviour
         if (!_startingFromWorld)
         {
             ApplyCustomGameOptions();
+            // Only the next world is the custom one; a later plain new game uses the assets.
+            _startingFromWorld = true;
         }
     }
 
