@@ -489,7 +489,8 @@ public class Map : GameTimeSystem, ITimeUnitUpdate, IAgeUpdate, ICycleUpdate
     private void PlaceBerryBushes(Island island)
     {
         var berryValues = Values.berries;
-        var candidates = island.tiles.Where(t => t.OnMainLand && t.IsWalkable() && t.isBiomeType && t.type != Tile.Type.Desert).ToList();
+        System.Func<Tile, bool> isVegetation = t => t.OnMainLand && t.IsWalkable() && t.isBiomeType && t.type != Tile.Type.Desert;
+        var candidates = island.tiles.Where(isVegetation).ToList();
         Shuffle(candidates);
 
         var clusterCenters = new List<Tile>();
@@ -513,7 +514,7 @@ public class Map : GameTimeSystem, ITimeUnitUpdate, IAgeUpdate, ICycleUpdate
                 if (bushCount <= 0)
                     break;
                 // A bush flags its own and its neighbours' tiles Avoid, which keeps bushes apart.
-                if (!spot.IsWalkable() || spot.HasAnyFlag() || spot.isClaimed)
+                if (!isVegetation(spot) || spot.HasAnyFlag() || spot.isClaimed)
                     continue;
 
                 var bush = PrefabHelper.Spawn(berryBushPrefab, spot.point, Quaternion.Euler(0f, Random.Range(0, 360), 0f), berryBushFolder);
