@@ -183,7 +183,25 @@ namespace Player
 
         public static DeathHut DeathHut
         {
-            get { return Make<DeathHut>("DeathHut", typeof(global::DeathHut)); }
+            get
+            {
+                return Make("DeathHut", go => Kit.Wire(go.GetComponent<global::DeathHut>(), "followerDeathIconPrefab", DeathIcon),
+                    typeof(global::DeathHut)).GetComponent<DeathHut>();
+            }
+        }
+
+        /// <summary>The icon a death hut shows where the follower died: an image with the tooltip that tells of the death.</summary>
+        private static GameObject DeathIcon
+        {
+            get
+            {
+                return Make("DeathIcon", go =>
+                {
+                    UnityEngine.UI.Image image = Kit.Image("Icon", go.transform);
+                    image.gameObject.AddComponent<Tooltip>();
+                    Kit.Wire(go.GetComponent<DeathIconRemnant>(), "image", image);
+                }, typeof(DeathIconRemnant));
+            }
         }
 
         public static Ore Ore

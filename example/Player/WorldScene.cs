@@ -33,7 +33,15 @@ namespace Player
             Kit.Wire(generator, "islandPrefab", Prefabs.Island);
 
             Canvas ui = Kit.Canvas("UI");
+            // The tooltip that the world's icons show their text in; a death icon finds it by name.
+            GameObject tooltip = Kit.UiObj("Tooltip", ui.transform);
+            tooltip.tag = "TooltipGraphic";
+            tooltip.AddComponent<CanvasGroup>();
+            Kit.Wire(tooltip.AddComponent<TooltipGraphic>(), "rectTrans", tooltip.transform);
             BulletinBoard bulletinBoard = Kit.Add<BulletinBoard>("BulletinBoard", ui.transform);
+            // The mini map, which plays a video with each important message of the bulletin board.
+            MiniMap miniMap = Kit.Add<MiniMap>("MiniMap", ui.transform);
+            Kit.Wire(miniMap, "videoPlayer", miniMap.gameObject.AddComponent<UnityEngine.Video.VideoPlayer>());
 
             CommandmentManager commandments = Kit.Add<CommandmentManager>("CommandmentManager");
             Map map = Kit.Add<Map>("Map");
