@@ -16,6 +16,8 @@ namespace Program.Tests
             EngineHost.Reset();
             EngineHost.LogLevel = LogType.Error;
             EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "program-tests", Guid.NewGuid().ToString("N"));
+            // The same world each run, so that a failure can be seen again.
+            UnityEngine.Random.InitState(20261213);
             Player.Game.Start();
         }
 

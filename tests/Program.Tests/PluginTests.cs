@@ -114,6 +114,8 @@ namespace Program.Tests
         public void EachDeathSetsTheSurvivorsNeedsToTheCitysLevel()
         {
             City city = Play.NewGame().cities.Single();
+            // A time unit or two first, as a follower's needs come to know it on their first update.
+            EngineHost.RunFrames(150);
             Need[] needs = { Need.Sustenance, Need.Offspring, Need.Fellowship, Need.Surplus, Need.Esteem, Need.Safety };
             List<Follower> followers = city.followers.ToList();
             for (int i = 0; i < followers.Count; i++)
