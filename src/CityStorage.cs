@@ -442,10 +442,11 @@ public class CityStorage : MonoBehaviour
     public bool HaveNumResourcesInAbundence(int count)
     {
         var numResources = 0;
-        // Food is skipped because its cap is not follower-based like the other stocks.
+        // Food is skipped because its cap is not follower-based like the other stocks, and
+        // Undefined because nothing is stored under it.
         foreach (Resource resource in System.Enum.GetValues(typeof(Resource)))
         {
-            if (resource != Resource.Food && IsResourceAboveAbundant(resource))
+            if (resource != Resource.Food && resource != Resource.Undefined && IsResourceAboveAbundant(resource))
             {
                 numResources += 1;
             }

@@ -1299,16 +1299,19 @@ public class Map : GameTimeSystem, ITimeUnitUpdate, IAgeUpdate, ICycleUpdate
     }
 
     /// <summary>
-    /// Followers and cities age, razed cities decay, habitats see whether to move, mines follow
-    /// their surroundings, ores show their overgrowth and regain chunks every oreUpdateFrequency
-    /// ages.
+    /// Followers and cities age (a follower past its age dies), razed cities decay, habitats see
+    /// whether to move, mines follow their surroundings, ores show their overgrowth and regain
+    /// chunks every oreUpdateFrequency ages.
     /// </summary>
     public void AgeUpdate()
     {
         foreach (var follower in followers.ToList())
         {
             if (follower)
+            {
                 follower.AgeUpdate();
+                follower.CheckDeath();
+            }
         }
 
         foreach (var city in cities.ToList())

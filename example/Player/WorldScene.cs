@@ -126,6 +126,7 @@ namespace Player
             Kit.Add<AssociationList>("AssociationList");
             Kit.Add<DoctrineManager>("DoctrineManager");
             Kit.Add<DynamicTargetFinder>("DynamicTargetFinder");
+            Kit.Add<DrawTradeRelationsLine>("TradeRelations");
             FeedbackControls feedback = Kit.Add<FeedbackControls>("FeedbackControls");
             Kit.Wire(feedback, "cityNameplatePrefab", Prefabs.Plain("CityNameplate", typeof(CityNameplate)));
             Kit.Add<RemnantManager>("RemnantManager");
