@@ -173,6 +173,23 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void AFollowerPastItsAgeDiesOfOldAgeWhenAnAgePasses()
+        {
+            Map map = Play.NewGame();
+            GameTime time = GameTime.GetInstance();
+            Follower old = map.followers[0];
+            Follower young = map.followers[1];
+            old.age = old.maxAge;
+            int totalAges = time.totalAges;
+
+            Play.Until(() => time.totalAges > totalAges, 400);
+
+            Assert.False(old.IsAlive);
+            Assert.Equal(CauseOfDeath.OldAge, old.causeOfDeath);
+            Assert.True(young.IsAlive);
+        }
+
+        [Fact]
         public void AStarvingFollowerDiesLeavesItsCityAndIsCounted()
         {
             Map map = Play.NewGame();
