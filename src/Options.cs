@@ -51,6 +51,7 @@ public static class Options
     {
         QualitySettings.SetQualityLevel(Quality, true);
         QualitySettings.vSyncCount = VSync ? 1 : 0;
+        Startup.UpdateInput(Keyboard);
 
         var resolution = Resolution;
         if (resolution.width > 0 && resolution.height > 0)

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -60,13 +61,52 @@ namespace Player
                         EngineHost.RunFrame();
                     }
                     return true;
+                case "set":
+                    string[] pathAndValue = argument.Split(new[] { ' ' }, 2);
+                    GameObject control = Find(pathAndValue[0], output);
+                    float number;
+                    if (control != null)
+                    {
+                        if (pathAndValue.Length < 2 || !float.TryParse(pathAndValue[1], NumberStyles.Float, CultureInfo.InvariantCulture, out number))
+                        {
+                            output.WriteLine("set takes a path and a number");
+                        }
+                        else if (control.GetComponent<Slider>() != null)
+                        {
+                            // As a drag would: the slider clamps it and raises its event.
+                            control.GetComponent<Slider>().value = number;
+                            output.WriteLine("set " + pathAndValue[0] + " to " + control.GetComponent<Slider>().value);
+                        }
+                        else if (control.GetComponent<Dropdown>() != null)
+                        {
+                            control.GetComponent<Dropdown>().value = (int)number;
+                            output.WriteLine("set " + pathAndValue[0] + " to " + control.GetComponent<Dropdown>().value);
+                        }
+                        else
+                        {
+                            output.WriteLine("no slider or dropdown at " + pathAndValue[0]);
+                        }
+                        EngineHost.RunFrame();
+                    }
+                    return true;
+                case "scroll":
+                    float notches;
+                    if (!float.TryParse(argument, NumberStyles.Float, CultureInfo.InvariantCulture, out notches))
+                    {
+                        output.WriteLine("scroll takes a number of notches (up is positive)");
+                        return true;
+                    }
+                    EngineHost.ScrollWheel(notches);
+                    EngineHost.RunFrames(2);
+                    output.WriteLine("scrolled " + notches);
+                    return true;
                 case "show":
                     Show(argument.Length == 0 ? null : argument, output);
                     return true;
                 case "quit":
                     return false;
                 default:
-                    output.WriteLine("unknown command: " + parts[0] + " (frames N, click <path>, key <KeyCode>, type <path> <text>, show [path], quit)");
+                    output.WriteLine("unknown command: " + parts[0] + " (frames N, click <path>, key <KeyCode>, type <path> <text>, set <path> <value>, scroll <notches>, show [path], quit)");
                     return true;
             }
         }
@@ -94,6 +134,11 @@ namespace Player
             {
                 Write(root.transform, PathOf(root.transform.parent), output);
             }
+        }
+
+        private static string Format(Vector3 v)
+        {
+            return string.Format(CultureInfo.InvariantCulture, "({0:0.0}, {1:0.0}, {2:0.0})", v.x, v.y, v.z);
         }
 
         private static string PathOf(Transform t)
@@ -134,6 +179,12 @@ namespace Player
                     line.Append(", ").Append(slider.value);
                 }
                 line.Append(']');
+            }
+            Camera camera = t.GetComponent<Camera>();
+            if (camera != null && camera.enabled)
+            {
+                // Where the view is: the camera's position and its rotation (pitch, yaw, roll in degrees).
+                line.Append(" [camera at ").Append(Format(t.position)).Append(", turned ").Append(Format(t.eulerAngles)).Append(']');
             }
             if (line.Length > 0)
             {

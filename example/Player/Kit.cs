@@ -93,6 +93,15 @@ namespace Player
             return field;
         }
 
+        /// <summary>Binds a keyboard action (a name of Startup.SetupInput) to a call, in the scene's Hotkeys object.</summary>
+        public static void Bind(string action, UnityAction call)
+        {
+            Hotkeys hotkeys = UnityEngine.Object.FindObjectOfType<Hotkeys>();
+            Hotkeys.Binding binding = new Hotkeys.Binding { action = action, onPress = new UnityEvent() };
+            binding.onPress.AddListener(call);
+            hotkeys.bindings = hotkeys.bindings.Concat(new[] { binding }).ToArray();
+        }
+
         /// <summary>Sets a field as the scene's wiring would, whatever its access.</summary>
         public static T Wire<T>(T target, string field, object value)
         {

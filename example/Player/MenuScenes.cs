@@ -185,6 +185,9 @@ namespace Player
             Kit.Wire(options, "playintroGO", Check("PlayIntro", gameplay, "Play intro", dirty));
             Kit.Wire(options, "invertedMouseDragGO", Check("InvertedMouseDrag", gameplay, "Inverted mouse drag", dirty));
             Kit.Wire(options, "symbolSubtitlesGO", Check("SymbolSubtitles", gameplay, "Symbol subtitles", dirty));
+            Kit.Wire(options, "creationHelperGO", Check("CreationHelper", gameplay, "Commandment creation helper", dirty));
+            // The helper itself stands in the world; the menu's page holds a stand-in for it.
+            Kit.Wire(options, "creationHelper", Kit.UiObj("CreationHelperPreview", page.transform));
             Kit.Wire(options, "cmdTabletTooltipGO", Check("CommandTabletTooltip", gameplay, "Command tablet tooltip", dirty));
             Kit.Wire(options, "terrainTooltipGO", Check("TerrainTooltip", gameplay, "Terrain tooltip", dirty));
             Kit.Wire(options, "mouseDragSpeedGO", Setting("MouseDragSpeed", gameplay, dirty));

@@ -16,7 +16,7 @@ namespace Player
                 ? args[0]
                 : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Program");
             Game.Start();
-            Console.WriteLine("Started. Commands: frames N, click <path>, key <KeyCode>, type <path> <text>, show [path], quit");
+            Console.WriteLine("Started. Commands: frames N, click <path>, key <KeyCode>, type <path> <text>, set <path> <value>, scroll <notches>, show [path], quit");
             Commands.Show(null, Console.Out);
             string line;
             while ((line = Console.ReadLine()) != null)

@@ -16,6 +16,9 @@ namespace Player
         public static void Build()
         {
             Values values = Kit.Add<Values>("Values");
+            // The keyboard's actions (Startup.SetupInput's names), each bound by the part of the scene that answers it.
+            Kit.Add<Hotkeys>("Hotkeys").bindings = new Hotkeys.Binding[0];
+            Kit.Add<FullscreenWindowManager>("FullscreenWindowManager");
             WireValues(values);
 
             GameTime gameTime = Kit.Add<GameTime>("GameTime");
@@ -28,6 +31,9 @@ namespace Player
             CameraTransform cameraTransform = camera.gameObject.AddComponent<CameraTransform>();
             Kit.Wire(cameraTransform, "cam", camera.transform);
             CameraController cameraController = camera.gameObject.AddComponent<CameraController>();
+            // Clicks on the world (FeedbackControls reads DragCamera.click), and the antialiasing option.
+            camera.gameObject.AddComponent<DragCamera>();
+            camera.gameObject.AddComponent<AAOptionHandler>();
 
             global::World world = Kit.Add<global::World>("World");
             world.tag = global::World.TAG;
@@ -55,6 +61,10 @@ namespace Player
             cityCreator.tag = CityCreator.TAG;
             Kit.Wire(cityCreator, "cityPrefab", Prefabs.City.gameObject);
             Kit.Add<SFXPlayer>("SFXPlayer");
+            // Twitch: signed in with the token kept in the options, the world joins the streamer's chat.
+            GameObject twitch = Kit.Obj("TwitchAPI");
+            twitch.tag = TwitchAPI.TAG;
+            twitch.AddComponent<TwitchAPI>().ConnectToChatOnStart = true;
             Kit.Add<Log>("Log").tag = Log.TAG;
 
             CalendarProgressionSystem calendar = Kit.Add<CalendarProgressionSystem>("Calendar", ui.transform);
@@ -104,7 +114,7 @@ namespace Player
             Kit.Wire(ancestorScreen, "_cameraRig", camera.transform);
             Kit.Wire(ancestorScreen, "_worldCamera", cameraController);
             Kit.Add<CommandmentHistoryTreeUI>("CommandmentHistory", ui.transform);
-            Kit.Add<ScriptableSpeed>("Speed", ui.transform);
+            BuildSpeed(ui.transform, speeds);
             GameObject music = Kit.Obj("Music");
             music.AddComponent<AudioSource>();
             music.AddComponent<AudioSource>();
@@ -155,6 +165,33 @@ namespace Player
             {
                 Kit.AutoWire(root);
             }
+        }
+
+        // The speed toggles, one group with the current speed's toggle on: a toggle turned on sets
+        // its speed (0 pauses), and the keys 1 to 3 and Space go through ScriptableSpeed.
+        private static void BuildSpeed(Transform parent, GameTimeSpeeds speeds)
+        {
+            ScriptableSpeed speed = Kit.Add<ScriptableSpeed>("Speed", parent);
+            ToggleGroup group = speed.gameObject.AddComponent<ToggleGroup>();
+            string[] names = { "pauseToggle", "speed1Toggle", "speed2Toggle", "speed3Toggle" };
+            for (int i = 0; i < names.Length; i++)
+            {
+                int index = i;
+                Toggle toggle = Kit.Toggle(names[i], speed.transform, i == 0 ? "Pause" : i + "x", i == 1);
+                toggle.group = group;
+                toggle.onValueChanged.AddListener(on =>
+                {
+                    if (on)
+                    {
+                        speeds.SetSpeed(index);
+                    }
+                });
+                Kit.Wire(speed, names[i], toggle);
+            }
+            Kit.Bind("Speed1", () => speed.SetSpeed(1));
+            Kit.Bind("Speed2", () => speed.SetSpeed(2));
+            Kit.Bind("Speed3", () => speed.SetSpeed(3));
+            Kit.Bind("Pause", speed.TogglePause);
         }
 
         // The minimap, where each important message plays its video (a blank clip of five seconds) for a while.

@@ -21,6 +21,26 @@ namespace Program.Tests
             Player.Game.Start();
         }
 
+        /// <summary>The player started again on the same data folder, as after quitting: what the game keeps on quit is written first.</summary>
+        public static void Restart()
+        {
+            string data = EngineHost.PersistentDataPath;
+            EngineHost.Quit();
+            EngineHost.Reset();
+            EngineHost.LogLevel = LogType.Error;
+            EngineHost.PersistentDataPath = data;
+            UnityEngine.Random.InitState(20261213);
+            Player.Game.Start();
+        }
+
+        /// <summary>A typed command of the player (example/Player/Commands.cs), as a person types it; gives back what it printed.</summary>
+        public static string Run(string command)
+        {
+            StringWriter output = new StringWriter();
+            Player.Commands.Run(command, output);
+            return output.ToString();
+        }
+
         public static void Click(string path)
         {
             GameObject target = GameObject.Find(path);

@@ -20,8 +20,7 @@ namespace Program.Tests
                 // The streamer signed in before: the token is kept in the options.
                 Options.TwitchToken = "token";
                 Options.TwitchHeavyMessagesOn = true;
-                GameObject twitch = new GameObject("Twitch") { tag = TwitchAPI.TAG };
-                twitch.AddComponent<TwitchAPI>().ConnectToChatOnStart = true;
+                GameObject twitch = GameObject.FindWithTag(TwitchAPI.TAG);
                 votes = twitch.AddComponent<TwitchVotes>();
                 EngineHost.Wire(votes, "gameController", twitch.AddComponent<GameController>());
                 joins = twitch.AddComponent<TwitchJoinCities>();
