@@ -72,6 +72,12 @@ namespace Program.Tests
                     alsoInWorld();
                 });
             }
+            return IntoTheWorld();
+        }
+
+        /// <summary>From the menu's main page: a new game, through the loading screen and out of the chronicler's room into the world.</summary>
+        public static Map IntoTheWorld()
+        {
             Click("Menu/Main/NewGame");
             Until(() => Map.current != null && Map.current.cities.Count > 0 && GameObject.Find("Underworld/UnderworldUI/Chronicler/ExitButton") != null);
             EngineHost.RunFrames(5);
