@@ -113,12 +113,43 @@ namespace Player
 
         private static GameObject Find(string path, TextWriter output)
         {
-            GameObject found = path.Length == 0 ? null : GameObject.Find(path);
+            GameObject found = path.Length == 0 ? null : path.Contains('#') ? FindNth(path) : GameObject.Find(path);
             if (found == null)
             {
                 output.WriteLine("no active object at " + path);
             }
             return found;
+        }
+
+        /// <summary>
+        /// A path whose names may say which of the active objects of that name is meant, counted
+        /// from 1 in the order show lists them: "Chronicle/Events/HistoryEvent#2".
+        /// </summary>
+        private static GameObject FindNth(string path)
+        {
+            Transform[] level = UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).ToArray();
+            Transform found = null;
+            foreach (string part in path.Trim('/').Split('/'))
+            {
+                int mark = part.LastIndexOf('#');
+                int number;
+                string name = part;
+                if (mark < 0 || !int.TryParse(part.Substring(mark + 1), out number))
+                {
+                    number = 1;
+                }
+                else
+                {
+                    name = part.Substring(0, mark);
+                }
+                found = level.Where(t => t.name == name && t.gameObject.activeInHierarchy).Skip(number - 1).FirstOrDefault();
+                if (found == null)
+                {
+                    return null;
+                }
+                level = found.Cast<Transform>().ToArray();
+            }
+            return found.gameObject;
         }
 
         /// <summary>
@@ -143,7 +174,15 @@ namespace Player
 
         private static string PathOf(Transform t)
         {
-            return t == null ? string.Empty : PathOf(t.parent) + t.name + "/";
+            return t == null ? string.Empty : PathOf(t.parent) + NameOf(t) + "/";
+        }
+
+        // The second and later active children of one name are told apart by their number.
+        private static string NameOf(Transform t)
+        {
+            int number = t.parent == null || !t.gameObject.activeInHierarchy ? 1
+                : t.parent.Cast<Transform>().TakeWhile(c => c != t).Count(c => c.name == t.name && c.gameObject.activeInHierarchy) + 1;
+            return number > 1 ? t.name + "#" + number : t.name;
         }
 
         private static void Write(Transform t, string prefix, TextWriter output)
@@ -152,7 +191,7 @@ namespace Player
             {
                 return;
             }
-            string path = prefix + t.name;
+            string path = prefix + NameOf(t);
             StringBuilder line = new StringBuilder();
             Text text = t.GetComponent<Text>();
             if (text != null && text.enabled && !string.IsNullOrEmpty(text.text))

@@ -1,4 +1,5 @@
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace Player
 {
@@ -25,9 +26,15 @@ namespace Player
             Canvas canvas = Kit.Canvas("UnderworldUI", root.transform);
             canvas.tag = "UnderWorldCanvas";
             ChroniclerScreen chronicler = Kit.UiObj("Chronicler", canvas.transform).AddComponent<ChroniclerScreen>();
-            Kit.Wire(chronicler, "switchUnderworldButton", Kit.Button("SwitchButton", chronicler.transform, "Advisors"));
-            Kit.Wire(chronicler, "exitUnderworldButton", Kit.Button("ExitButton", chronicler.transform, "To the world"));
+            // The way out, which the chronicler hides while a dialogue leads the way itself.
+            GameObject transitionButtons = Kit.UiObj("TransitionButtons", chronicler.transform);
+            Kit.Wire(chronicler, "transitionButtonsParent", transitionButtons);
+            Kit.Wire(chronicler, "switchUnderworldButton", Kit.Button("SwitchButton", transitionButtons.transform, "Advisors"));
+            Button exit = Kit.Button("ExitButton", transitionButtons.transform, "To the world");
+            Kit.Wire(chronicler, "exitUnderworldButton", exit);
+            Kit.Wire(chronicler, "exitUnderworldButtonText", exit.GetComponentInChildren<Text>());
             Kit.Wire(chronicler, "_canvasController", chronicler.gameObject.AddComponent<CanvasGroupController>());
+            UnderworldRooms.Build(root, chronicler);
             Kit.AutoWire(root);
             Kit.Wire(root.GetComponentInChildren<SpiralChunks>(true), "camera", camera);
         }

@@ -161,6 +161,7 @@ namespace Player
             context.bulletinBoard = bulletinBoard;
             context.gameOver = gameOver;
 
+            UnderworldRooms.BuildWorldButtons(ancestorScreen);
             foreach (GameObject root in UnityEngine.SceneManagement.SceneManager.GetSceneByBuildIndex(Game.WorldIndex).GetRootGameObjects())
             {
                 Kit.AutoWire(root);

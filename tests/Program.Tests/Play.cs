@@ -73,12 +73,29 @@ namespace Program.Tests
                 });
             }
             Click("Menu/Main/NewGame");
-            Until(() => Map.current != null && Map.current.cities.Count > 0 && GameObject.Find("Underworld/UnderworldUI/Chronicler/ExitButton") != null);
-            EngineHost.RunFrames(5);
-            Click("Underworld/UnderworldUI/Chronicler/ExitButton");
-            // The way out pauses the game until the camera is back over the world.
-            Until(() => !AncestorScreen.Instance.Transitioning);
+            // The chronicler's introduction, to its help question, which is answered no; its last
+            // message leads to the world, and the game is paused until the camera is back over it.
+            Talk(() => GameObject.Find(Bubble + "/Options/Right") != null);
+            Click(Bubble + "/Options/Right");
+            Talk(() => AncestorScreen.Instance.CurrentScreenMode == AncestorScreen.ScreenMode.Overworld && !AncestorScreen.Instance.Transitioning);
             return Map.current;
+        }
+
+        /// <summary>The chronicler's speech bubble, while it is shown.</summary>
+        public const string Bubble = "Underworld/UnderworldUI/Chronicler/SpeechBubble/Panel";
+
+        /// <summary>Runs frames, clicking on the chronicler's speech bubble whenever it takes a click, until the condition holds.</summary>
+        public static void Talk(Func<bool> condition, int most = 3000)
+        {
+            Until(() =>
+            {
+                GameObject next = GameObject.Find(Bubble + "/Continue");
+                if (next != null && next.GetComponent<UnityEngine.UI.Button>().IsInteractable())
+                {
+                    Click(Bubble + "/Continue");
+                }
+                return condition();
+            }, most);
         }
     }
 }

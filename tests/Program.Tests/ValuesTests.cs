@@ -107,14 +107,13 @@ namespace Program.Tests
             TutorialFlags.ClearAll();
             Play.Start();
             Play.Click("Menu/Main/NewGame");
-            Play.Until(() => Map.current != null && Map.current.cities.Count > 0 && GameObject.Find("Underworld/UnderworldUI/Chronicler/ExitButton") != null);
-            EngineHost.RunFrames(5);
+            Play.Talk(() => GameObject.Find(Play.Bubble + "/Options/Right") != null);
             Assert.True(TutorialFlags.IsSet(TutorialFlags.Flag.ChroniclerShown));
             Assert.True(TutorialFlags.IsSet(TutorialFlags.Flag.ChroniclerEverShown));
             Assert.True(TutorialFlags.IsSet(TutorialFlags.Flag.UnderworldShown));
 
-            Play.Click("Underworld/UnderworldUI/Chronicler/ExitButton");
-            Play.Until(() => !TutorialFlags.IsSet(TutorialFlags.Flag.UnderworldShown));
+            Play.Click(Play.Bubble + "/Options/Right");
+            Play.Talk(() => !TutorialFlags.IsSet(TutorialFlags.Flag.UnderworldShown));
             Assert.False(TutorialFlags.IsSet(TutorialFlags.Flag.ChroniclerShown));
             Assert.False(TutorialFlags.IsSet(TutorialFlags.Flag.AdvisorsShown));
             Assert.True(TutorialFlags.IsSet(TutorialFlags.Flag.ChroniclerEverShown));
