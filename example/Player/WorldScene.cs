@@ -162,6 +162,7 @@ namespace Player
             context.gameOver = gameOver;
             WorldTechTree.Build(ui.transform, techTree);
 
+            UnderworldRooms.BuildWorldButtons(ancestorScreen);
             foreach (GameObject root in UnityEngine.SceneManagement.SceneManager.GetSceneByBuildIndex(Game.WorldIndex).GetRootGameObjects())
             {
                 Kit.AutoWire(root);
