@@ -52,23 +52,25 @@ public static class BugReport
             using (var writer = XmlWriter.Create(stream, settings))
             {
                 writer.WriteStartDocument();
-                writer.WriteStartElement("soap:Envelope");
-                writer.WriteAttributeString("xmlns:soap", "http://schemas.xmlsoap.org/soap/envelope/");
-                writer.WriteAttributeString("xmlns:soapenc", "http://schemas.xmlsoap.org/soap/encoding/");
-                writer.WriteAttributeString("xmlns:tns", "http://futureware.biz/mantisconnect");
-                writer.WriteAttributeString("xmlns:types", "http://futureware.biz/mantisconnect/encodedTypes");
-                writer.WriteAttributeString("xmlns:xsi", "http://www.w3.org/2001/XMLSchema-instance");
-                writer.WriteAttributeString("xmlns:xsd", "http://www.w3.org/2001/XMLSchema");
-                writer.WriteStartElement("soap:Body");
-                writer.WriteAttributeString("soap:encodingStyle", "http://schemas.xmlsoap.org/soap/encoding/");
+                // Prefixed names go through the prefix overloads; a null namespace is the one declared
+                // for the prefix on the envelope.
+                writer.WriteStartElement("soap", "Envelope", "http://schemas.xmlsoap.org/soap/envelope/");
+                writer.WriteAttributeString("xmlns", "soap", null, "http://schemas.xmlsoap.org/soap/envelope/");
+                writer.WriteAttributeString("xmlns", "soapenc", null, "http://schemas.xmlsoap.org/soap/encoding/");
+                writer.WriteAttributeString("xmlns", "tns", null, "http://futureware.biz/mantisconnect");
+                writer.WriteAttributeString("xmlns", "types", null, "http://futureware.biz/mantisconnect/encodedTypes");
+                writer.WriteAttributeString("xmlns", "xsi", null, "http://www.w3.org/2001/XMLSchema-instance");
+                writer.WriteAttributeString("xmlns", "xsd", null, "http://www.w3.org/2001/XMLSchema");
+                writer.WriteStartElement("soap", "Body", null);
+                writer.WriteAttributeString("soap", "encodingStyle", null, "http://schemas.xmlsoap.org/soap/encoding/");
                 // This element and those above it are closed by the five WriteEndElement calls at
                 // the end; add or remove one in step with any change here.
-                writer.WriteStartElement("tns:mc_issue_add");
+                writer.WriteStartElement("tns", "mc_issue_add", null);
 
                 WriteString(writer, "username", USERNAME);
                 WriteString(writer, "password", PASSWORD);
                 writer.WriteStartElement("issue");
-                writer.WriteAttributeString("xsi:type", "tns:IssueData");
+                writer.WriteAttributeString("xsi", "type", null, "tns:IssueData");
                 WriteObjectRefName(writer, "project", PROJECT_NAME);
                 WriteString(writer, "category", CATEGORY);
                 WriteObjectRefName(writer, "reproducibility", REPRODUCIBILITY);
@@ -106,7 +108,7 @@ public static class BugReport
                 WriteString(writer, "os", os);
 
                 writer.WriteStartElement("additional_information");
-                writer.WriteAttributeString("xsi:type", "xsd:string");
+                writer.WriteAttributeString("xsi", "type", null, "xsd:string");
 
                 // WriteValue escapes text, so user and game text cannot break the XML.
                 writer.WriteValue(string.Format("Game version: {0}\n", Config.version));
@@ -234,7 +236,7 @@ public static class BugReport
     static void WriteString(XmlWriter writer, string name, string value)
     {
         writer.WriteStartElement(name);
-        writer.WriteAttributeString("xsi:type", "xsd:string");
+        writer.WriteAttributeString("xsi", "type", null, "xsd:string");
         writer.WriteValue(value);
         writer.WriteEndElement();
     }
@@ -245,7 +247,7 @@ public static class BugReport
     static void WriteObjectRefName(XmlWriter writer, string name, string value)
     {
         writer.WriteStartElement(name);
-        writer.WriteAttributeString("xsi:type", "tns:ObjectRef");
+        writer.WriteAttributeString("xsi", "type", null, "tns:ObjectRef");
         WriteString(writer, "name", value);
         writer.WriteEndElement();
     }

@@ -76,9 +76,9 @@ public class DebugControls : MonoBehaviour
                 var city2 = cities[1];
 
                 CityOpinion opinion = city1.cityRelations.GetOpinionByCity(city2);
-                // F6 raises the first city's concern for the second to the threshold, then tries
-                // to start a war.
-                opinion.Concern = Values.diplomacy.minimumConcernToAllianceOrWar;
+                // F6 raises the first city's concern for the second past the threshold (a war needs
+                // more than it), then tries to start a war.
+                opinion.Concern = Values.diplomacy.minimumConcernToAllianceOrWar + 1f;
                 city1.cProps.diplomacy.TryCreateWar(opinion);
             }
         }

@@ -2,13 +2,16 @@ using UnityEngine;
 
 /// <summary>
 /// The game's log, as a bug report attaches it. Its backend collects the messages; the scene
-/// object sets up a UnityLog backend if none is set yet.
+/// object sets up a UnityLog backend if none is set yet. The first one (Startup's) lives through
+/// scene loads, so that a report from any scene finds it.
 /// </summary>
 public class Log : MonoBehaviour
 {
     public const string TAG = "Log";
 
     public static UnityLog Backend { get; set; }
+
+    private static Log persistent;
 
     public static Log GetInstance()
     {
@@ -20,6 +23,11 @@ public class Log : MonoBehaviour
         if (Backend == null)
         {
             Backend = new UnityLog();
+        }
+        if (!persistent)
+        {
+            persistent = this;
+            DontDestroyOnLoad(gameObject);
         }
     }
 

@@ -100,13 +100,30 @@ namespace Player
                     EngineHost.RunFrames(2);
                     output.WriteLine("scrolled " + notches);
                     return true;
+                case "signin":
+                    // The browser's answer to the sign-in page: the token reaches the waiting sign-in (TwitchUnity.AuthServer).
+                    TwitchUnity.AuthServer.PostToken(argument);
+                    EngineHost.RunFrame();
+                    output.WriteLine("the sign-in page answered with the token " + argument);
+                    return true;
+                case "chat":
+                    string[] viewerAndText = argument.Split(new[] { ' ' }, 2);
+                    if (viewerAndText.Length < 2)
+                    {
+                        output.WriteLine("chat takes a viewer and a text");
+                        return true;
+                    }
+                    TwitchUnity.Chat.PostViewerMessage(viewerAndText[0], viewerAndText[1]);
+                    EngineHost.RunFrame();
+                    output.WriteLine(viewerAndText[0] + " wrote in the chat: " + viewerAndText[1]);
+                    return true;
                 case "show":
                     Show(argument.Length == 0 ? null : argument, output);
                     return true;
                 case "quit":
                     return false;
                 default:
-                    output.WriteLine("unknown command: " + parts[0] + " (frames N, click <path>, key <KeyCode>, type <path> <text>, set <path> <value>, scroll <notches>, show [path], quit)");
+                    output.WriteLine("unknown command: " + parts[0] + " (frames N, click <path>, key <KeyCode>, type <path> <text>, set <path> <value>, scroll <notches>, signin <token>, chat <viewer> <text>, show [path], quit)");
                     return true;
             }
         }
@@ -157,7 +174,7 @@ namespace Player
             Text text = t.GetComponent<Text>();
             if (text != null && text.enabled && !string.IsNullOrEmpty(text.text))
             {
-                line.Append(" \"").Append(text.text.Replace("\n", " / ")).Append('"');
+                line.Append(" \"").Append(text.text.Replace("\r", "").Replace("\n", " / ")).Append('"');
             }
             InputField input = t.GetComponent<InputField>();
             if (input != null)

@@ -82,6 +82,7 @@ namespace Player
                 BuildOptions(canvas.transform, menu, scale),
                 BuildGraveyard(canvas.transform, menu)
             });
+            MenuExtras.Build(canvas.transform, menu);
         }
 
         /// <summary>Loads the newest save that this version can read.</summary>

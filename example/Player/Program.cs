@@ -15,8 +15,14 @@ namespace Player
             EngineHost.PersistentDataPath = args.Length > 0
                 ? args[0]
                 : Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Program");
+            // PLAYER_HOSTS="bugs.example=127.0.0.1:8089,...": hosts whose web requests go to a server of this machine.
+            foreach (string mapping in (Environment.GetEnvironmentVariable("PLAYER_HOSTS") ?? string.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                string[] hostAndAddress = mapping.Split('=');
+                EngineHost.MapHost(hostAndAddress[0].Trim(), hostAndAddress[1].Trim());
+            }
             Game.Start();
-            Console.WriteLine("Started. Commands: frames N, click <path>, key <KeyCode>, type <path> <text>, set <path> <value>, scroll <notches>, show [path], quit");
+            Console.WriteLine("Started. Commands: frames N, click <path>, key <KeyCode>, type <path> <text>, set <path> <value>, scroll <notches>, signin <token>, chat <viewer> <text>, show [path], quit");
             Commands.Show(null, Console.Out);
             string line;
             while ((line = Console.ReadLine()) != null)

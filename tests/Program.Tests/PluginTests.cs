@@ -13,36 +13,51 @@ namespace Program.Tests
         [Fact]
         public void ChatViewersJoinACityNameAFollowerAndVote()
         {
-            TwitchVotes votes = null;
-            TwitchJoinCities joins = null;
-            Map map = Play.NewGame(() =>
-            {
-                // The streamer signed in before: the token is kept in the options.
-                Options.TwitchToken = "token";
-                Options.TwitchHeavyMessagesOn = true;
-                GameObject twitch = GameObject.FindWithTag(TwitchAPI.TAG);
-                votes = twitch.AddComponent<TwitchVotes>();
-                EngineHost.Wire(votes, "gameController", twitch.AddComponent<GameController>());
-                joins = twitch.AddComponent<TwitchJoinCities>();
-            });
-            Chat.SentMessages.Clear();
-            City city = map.cities.Single();
+            // The streamer signs in on the options page, with an answer in the chat for each viewer.
+            Play.Start();
+            Play.Click("Menu/Main/Options");
+            Play.Click("Menu/Options/Twitch/HeavyMessages");
+            Play.Click("Menu/Options/Apply");
+            Play.Click("Menu/Options/Twitch/Login/Connect");
+            Play.Click("Menu/Options/Twitch/Login/ConfirmConnect/Yes");
+            Play.Run("signin sometoken");
+            Play.Until(() => GameObject.Find("Menu/Options/Twitch/Login/LoginInfo") != null, 10);
+            Assert.Equal("Logged in as: Streamer", Shown("Menu/Options/Twitch/Login/LoginInfo/Status"));
+            Assert.Equal("Disconnect", Shown("Menu/Options/Twitch/Login/Connect/Text"));
+            Play.Click("Menu/Options/Back");
 
-            Chat.PostViewerMessage("bob", "!like");
-            Chat.PostViewerMessage("alice", "!join " + city.CityName.ToLowerInvariant());
+            // A new game, out of the chronicler's room into the world, which joins the chat.
+            Play.Click("Menu/Main/NewGame");
+            Play.Until(() => Map.current != null && Map.current.cities.Count > 0 && GameObject.Find("Underworld/UnderworldUI/Chronicler/ExitButton") != null);
+            EngineHost.RunFrames(5);
+            Play.Click("Underworld/UnderworldUI/Chronicler/ExitButton");
+            Play.Until(() => !AncestorScreen.Instance.Transitioning);
+            GameObject twitch = GameObject.FindWithTag(TwitchAPI.TAG);
+            TwitchVotes votes = twitch.GetComponent<TwitchVotes>();
+            TwitchJoinCities joins = twitch.GetComponent<TwitchJoinCities>();
+            Chat.SentMessages.Clear();
+            City city = Map.current.cities.Single();
+
+            Play.Run("chat bob !like");
+            Play.Run("chat bob !leave");
+            Play.Run("chat alice !join " + city.CityName.ToLowerInvariant());
             EngineHost.RunFrame();
 
             Assert.True(TwitchAPI.Authorized);
             Assert.Equal(1, joins.GetJoinedViewersCount(city));
+            Assert.Equal("1", Shown("FeedbackControls/cityNameplateParent/CityNameplate(Clone)/joinedViewers"));
             Follower named = city.followers.Single(f => f.TwitchViewer.HasValue);
             Assert.Equal("alice", named.TwitchViewer.Value.username);
             Assert.Equal("Alice", named.CurrentName);
-            Assert.Contains("alice joined city " + city.CityName, Chat.SentMessages);
+            Assert.Equal(new[] { "bob is not joined to any city.", "alice joined city " + city.CityName }, Chat.SentMessages);
 
-            votes.AddNewCommandment(new Commandment(Word.Hungry, Verb.Produce, Word.Food, CommandmentManager.GetInstance()));
+            // A proclaimed commandment goes to the vote (as CommandmentManager hands it on).
+            Commandment commandment = new Commandment(Word.Hungry, Verb.Produce, Word.Food, CommandmentManager.GetInstance());
+            votes.AddNewCommandment(commandment);
             Assert.True(votes.IsVoting);
-            Chat.PostViewerMessage("bob", "!like");
-            Chat.PostViewerMessage("alice", "!dislike please");
+            Assert.NotNull(GameObject.Find("UI/TwitchVotes/Panel"));
+            Play.Run("chat bob !like");
+            Play.Run("chat alice !dislike please");
             EngineHost.RunFrames(2);
 
             // Everyone who joined has voted, so the vote is over; bob never joined.
@@ -50,8 +65,16 @@ namespace Program.Tests
             VoteData vote = votes.GetVoteData(city);
             Assert.Equal(1, vote.GetTotalVotes);
             Assert.Equal(0f, vote.GetCurrentYesRatio);
-            Assert.StartsWith("Voting has now started.", Chat.SentMessages[1]);
+            Assert.Contains(city.cProps.faith.GetCommandmentFaithList(), faith => faith.commandment == commandment);
+            Assert.StartsWith("Voting has now started.", Chat.SentMessages[2]);
             Assert.Equal("Voting has ended! Changing cities is now enabled.", Chat.SentMessages.Last());
+            Play.Click("UI/TwitchVotes/Panel/Continue");
+            Assert.Equal("Continue Game", Shown("UI/TwitchVotes/Panel/Continue/Text"));
+        }
+
+        private static string Shown(string path)
+        {
+            return GameObject.Find(path).GetComponent<UnityEngine.UI.Text>().text;
         }
 
         [Fact]
