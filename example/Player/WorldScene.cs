@@ -163,6 +163,8 @@ namespace Player
             WorldTechTree.Build(ui.transform, techTree);
 
             UnderworldRooms.BuildWorldButtons(ancestorScreen);
+            WorldExtras.Build(ui.transform, map, world, cameraController, commandments, speeds);
+
             foreach (GameObject root in UnityEngine.SceneManagement.SceneManager.GetSceneByBuildIndex(Game.WorldIndex).GetRootGameObjects())
             {
                 Kit.AutoWire(root);

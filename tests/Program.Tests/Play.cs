@@ -75,14 +75,17 @@ namespace Program.Tests
             return IntoTheWorld();
         }
 
-        /// <summary>From the menu's main page: a new game, through the loading screen and out of the chronicler's room into the world.</summary>
-        public static Map IntoTheWorld()
+        /// <summary>A new game from the menu (its main page's, or the start button given), through the loading screen and out of the chronicler's room into the world.</summary>
+        public static Map IntoTheWorld(string start = "Menu/Main/NewGame")
         {
-            Click("Menu/Main/NewGame");
+            Click(start);
             // The chronicler's introduction, to its help question, which is answered no; its last
             // message leads to the world, and the game is paused until the camera is back over it.
-            Talk(() => GameObject.Find(Bubble + "/Options/Right") != null);
-            Click(Bubble + "/Options/Right");
+            // With the tutorial option off he only greets, and his exit button leads out.
+            const string exit = "Underworld/UnderworldUI/Chronicler/TransitionButtons/ExitButton";
+            string way = Options.Tutorial ? Bubble + "/Options/Right" : exit;
+            Talk(() => !LoadingScreen.isActive && !AncestorScreen.Instance.Transitioning && GameObject.Find(way) != null);
+            Click(way);
             Talk(() => AncestorScreen.Instance.CurrentScreenMode == AncestorScreen.ScreenMode.Overworld && !AncestorScreen.Instance.Transitioning);
             return Map.current;
         }
