@@ -19,9 +19,10 @@ public class Thought
 
     /// <summary>
     /// What a triggered thought is about: a follower, a city or a resource. Its text fills the
-    /// thought's string.
+    /// thought's string. One target is often held by several followers (a thought triggered in all
+    /// of a city's followers) and by their picked thoughts, so it is saved as one shared reference.
     /// </summary>
-    [ProtoContract]
+    [ProtoContract(AsReferenceDefault = true)]
     public class ArgumentTarget
     {
         [ProtoMember(1, AsReference = true)]

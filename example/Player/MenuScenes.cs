@@ -79,7 +79,7 @@ namespace Player
             {
                 main,
                 BuildCustomGame(canvas.transform, menu, newGame),
-                BuildOptions(canvas.transform, menu, scale),
+                BuildOptions(canvas.transform, menu.PopPage, scale),
                 BuildGraveyard(canvas.transform, menu)
             });
         }
@@ -162,7 +162,7 @@ namespace Player
         }
 
         // The options page: every change marks it dirty; Apply saves through Options, Reset puts the defaults back.
-        private static GameObject BuildOptions(Transform parent, Menu menu, CanvasScale scale)
+        internal static GameObject BuildOptions(Transform parent, UnityAction back, CanvasScale scale, GameObject creationHelper = null)
         {
             GameObject page = Kit.UiObj("Options", parent);
             Kit.Label("Title", page.transform, "Options");
@@ -186,8 +186,8 @@ namespace Player
             Kit.Wire(options, "invertedMouseDragGO", Check("InvertedMouseDrag", gameplay, "Inverted mouse drag", dirty));
             Kit.Wire(options, "symbolSubtitlesGO", Check("SymbolSubtitles", gameplay, "Symbol subtitles", dirty));
             Kit.Wire(options, "creationHelperGO", Check("CreationHelper", gameplay, "Commandment creation helper", dirty));
-            // The helper itself stands in the world; the menu's page holds a stand-in for it.
-            Kit.Wire(options, "creationHelper", Kit.UiObj("CreationHelperPreview", page.transform));
+            // The helper itself stands in the world, whose page is given it; the menu's page holds a stand-in for it.
+            Kit.Wire(options, "creationHelper", creationHelper ?? Kit.UiObj("CreationHelperPreview", page.transform));
             Kit.Wire(options, "cmdTabletTooltipGO", Check("CommandTabletTooltip", gameplay, "Command tablet tooltip", dirty));
             Kit.Wire(options, "terrainTooltipGO", Check("TerrainTooltip", gameplay, "Terrain tooltip", dirty));
             Kit.Wire(options, "mouseDragSpeedGO", Setting("MouseDragSpeed", gameplay, dirty));
@@ -228,7 +228,7 @@ namespace Player
 
             Kit.Wire(options, "applyButtons", new[] { Kit.Button("Apply", page.transform, "Apply", options.Save) });
             Kit.Button("Reset", page.transform, "Reset to default", options.ResetToDefault);
-            Kit.Button("Back", page.transform, "Back", menu.PopPage);
+            Kit.Button("Back", page.transform, "Back", back);
             return page;
         }
 

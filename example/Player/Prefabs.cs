@@ -117,6 +117,10 @@ namespace Player
                     {
                         Kit.Wire(models, job + "Prefab", Plain("Worker " + job, typeof(FollowerAnimation), typeof(WorkerSound)));
                     }
+                    // The frustration balloon is hidden until a need frustrates the follower.
+                    GameObject frustration = Kit.Obj("frustrationUI", go.transform);
+                    frustration.SetActive(false);
+                    Kit.Wire(go.GetComponent<global::Follower>(), "frustrationUI", frustration.AddComponent<FollowerFrustrationUI>());
                 }, typeof(BoxCollider), typeof(Sylatro.FollowerAgent), typeof(FollowerNeeds),
                     typeof(FollowerModels), typeof(FollowerAnimation), typeof(ThoughtCollection), typeof(global::Follower)).GetComponent<Follower>();
             }

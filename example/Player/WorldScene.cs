@@ -160,6 +160,7 @@ namespace Player
             context.statistics = statistics;
             context.bulletinBoard = bulletinBoard;
             context.gameOver = gameOver;
+            WorldSaveMenu.Build(ui, context);
 
             foreach (GameObject root in UnityEngine.SceneManagement.SceneManager.GetSceneByBuildIndex(Game.WorldIndex).GetRootGameObjects())
             {

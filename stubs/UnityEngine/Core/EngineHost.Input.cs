@@ -86,7 +86,7 @@ namespace UnityEngine
             return pressed != null;
         }
 
-        /// <summary>Types text into the object's InputField: it takes the focus, its text is replaced as the characters
+        /// <summary>Types text into the object's InputField: it takes the focus for a frame, its text is replaced as the characters
         /// come (onValueChanged for each change), then the typing ends (onEndEdit). False if the object has no active,
         /// interactable InputField.</summary>
         public static bool TypeText(GameObject target, string text)
@@ -96,6 +96,9 @@ namespace UnityEngine
             {
                 return false;
             }
+            // A click into the field focuses it a frame before the first character, as a person types.
+            field.ActivateInputField();
+            RunFrame();
             field.Type(text ?? string.Empty);
             return true;
         }

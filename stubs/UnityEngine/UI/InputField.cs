@@ -103,6 +103,15 @@ namespace UnityEngine.UI
             m_OnValueChanged.Invoke(m_Text);
         }
 
+        /// <summary>Gives the field the focus, as a click into it does.</summary>
+        public void ActivateInputField()
+        {
+            if (IsActive() && IsInteractable())
+            {
+                m_AllowInput = true;
+            }
+        }
+
         /// <summary>Ends the typing: the field loses the focus and onEndEdit gets the text.</summary>
         public void DeactivateInputField()
         {

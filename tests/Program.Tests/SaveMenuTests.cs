@@ -1,0 +1,100 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+namespace Program.Tests
+{
+    /// <summary>Continue in a fresh start, the world's pause menu and its save under a name, and a long game's save.</summary>
+    public class SaveMenuTests
+    {
+        static void Continue()
+        {
+            Play.Click("Menu/Main/Continue");
+            Play.Until(() => Object.FindObjectOfType<GameInitializer>() == null && Map.current != null);
+        }
+
+        // What the player sees of the world: the city's name and followers, and the calendar.
+        static string Screen()
+        {
+            return Play.Run("show FeedbackControls") + Play.Run("show UI/Calendar");
+        }
+
+        [Fact]
+        public void ContinueInAFreshStartBringsTheSameWorldBack()
+        {
+            Play.NewGame();
+            EngineHost.RunFrames(100);
+            string world = Screen();
+
+            Play.Restart();
+            Continue();
+
+            Assert.Equal(world, Screen());
+            Assert.Equal(0, EngineHost.ErrorCount);
+        }
+
+        [Fact]
+        public void ThePauseMenuSavesUnderANameAndExitsToTheMenu()
+        {
+            Play.NewGame();
+            Play.Until(() => AncestorScreen.Instance.CurrentScreenMode == AncestorScreen.ScreenMode.Overworld);
+            Play.Run("key Escape");
+            Assert.NotNull(GameObject.Find("UI/PauseMenu"));
+            Play.Run("key Escape");
+            Assert.Null(GameObject.Find("UI/PauseMenu"));
+
+            Play.Run("key Escape");
+            Play.Click("UI/PauseMenu/SaveAndExit");
+            Play.Until(() => GameObject.Find("UI/SaveName") != null);
+            Button enter = GameObject.Find("UI/SaveName/Enter").GetComponent<Button>();
+            Play.Run("type UI/SaveName/Name ");
+            Assert.False(enter.interactable);
+            Play.Run("type UI/SaveName/Name Ur");
+            Play.Click("UI/SaveName/Enter");
+            Play.Until(() => GameObject.Find("Menu/Main/Continue") != null);
+
+            Assert.Equal("UR", SaveFile.Get().GetAll().Single().name);
+            Continue();
+            Assert.Equal("UR", SaveDataContext.Get().name.ValueOr(string.Empty));
+            Assert.Equal(0, EngineHost.ErrorCount);
+        }
+
+        // A thought that a city triggers in all its followers is one argument that each of them
+        // holds; the save must keep it one, however long the game ran.
+        [Fact]
+        public void AGameOfSixtyAgesWithThreeCitiesSavesEveryAgeAndLoads()
+        {
+            Map map = Play.NewGame();
+            global::World world = global::World.GetInstance();
+            while (map.cities.Count < 3)
+            {
+                // What the developer key F2 does: a city with four followers on a random island.
+                Island island = world.islands.Random().value;
+                IslandGetters.FindAnyCityLocation(island).Do(found =>
+                {
+                    City city = map.CreateCity(island, found._1, found._2.ToList(), map.CreateFollowerDomain(found._1), true);
+                    for (int i = 0; i < 4; i++)
+                    {
+                        city.BirthFollower(null, null);
+                    }
+                });
+            }
+            GameTimeSpeeds.Instance.SetSpeed(3);
+            GameTime time = GameTime.GetInstance();
+            for (int age = time.totalAges + 1; age <= 60; age++)
+            {
+                Play.Until(() => time.totalAges >= age);
+                Assert.True(SaveDataContext.Get().SaveCurrentGame(), "no save at age " + age);
+            }
+            string[] cities = map.cities.Select(c => c.CityName + " " + c.followers.Count).ToArray();
+            int errors = EngineHost.ErrorCount;
+
+            map = SaveTests.SaveAndContinue();
+
+            Assert.Equal(cities, map.cities.Select(c => c.CityName + " " + c.followers.Count));
+            Assert.Equal(errors, EngineHost.ErrorCount);
+        }
+    }
+}
