@@ -164,6 +164,7 @@ namespace Player
 
             UnderworldRooms.BuildWorldButtons(ancestorScreen);
             WorldExtras.Build(ui.transform, map, world, cameraController, commandments, speeds);
+            WorldSaveMenu.Build(ui, context);
 
             foreach (GameObject root in UnityEngine.SceneManagement.SceneManager.GetSceneByBuildIndex(Game.WorldIndex).GetRootGameObjects())
             {
