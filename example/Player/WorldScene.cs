@@ -160,6 +160,7 @@ namespace Player
             context.statistics = statistics;
             context.bulletinBoard = bulletinBoard;
             context.gameOver = gameOver;
+            WorldMessages.Build(ui.transform);
 
             foreach (GameObject root in UnityEngine.SceneManagement.SceneManager.GetSceneByBuildIndex(Game.WorldIndex).GetRootGameObjects())
             {

@@ -168,12 +168,11 @@ namespace Tutorial {
         }
 
         /// <summary>
-        /// A fresh game starts with the tutorial off; a loaded game keeps the state OnDeserialized
-        /// set up.
+        /// A fresh game starts with the chains off, and Update turns them on while the option is
+        /// on; a loaded game keeps the state OnDeserialized set up.
         /// </summary>
         private void Start() {
             if (!_loadedGame) {
-                Options.Tutorial = false;
                 TurnOff();
             }
         }

@@ -78,6 +78,10 @@ namespace Program.Tests
             Click("Underworld/UnderworldUI/Chronicler/ExitButton");
             // The way out pauses the game until the camera is back over the world.
             Until(() => !AncestorScreen.Instance.Transitioning);
+            // A first-time hint pauses the game until it is closed: the one of the game's speed, shown
+            // on arrival, is closed, and the others are off for the tests of the other parts.
+            Click("UI/InformationPanel/Panel/Pages/GameSpeed/Close");
+            InformationPanel.instance.popupsEnabled = false;
             return Map.current;
         }
     }
