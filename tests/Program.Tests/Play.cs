@@ -87,6 +87,10 @@ namespace Program.Tests
             Talk(() => !LoadingScreen.isActive && !AncestorScreen.Instance.Transitioning && GameObject.Find(way) != null);
             Click(way);
             Talk(() => AncestorScreen.Instance.CurrentScreenMode == AncestorScreen.ScreenMode.Overworld && !AncestorScreen.Instance.Transitioning);
+            // A first-time hint pauses the game until it is closed: the one of the game's speed, shown
+            // on arrival, is closed, and the others are off for the tests of the other parts.
+            Click("UI/InformationPanel/Panel/Pages/GameSpeed/Close");
+            InformationPanel.instance.popupsEnabled = false;
             return Map.current;
         }
 

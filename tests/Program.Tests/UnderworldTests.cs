@@ -33,6 +33,7 @@ namespace Program.Tests
             Play.Click(Play.Bubble + "/Options/Right");
             Assert.False(Options.Tutorial);
             Play.Talk(() => AncestorScreen.Instance.CurrentScreenMode == AncestorScreen.ScreenMode.Overworld && !AncestorScreen.Instance.Transitioning);
+            Play.Click("UI/InformationPanel/Panel/Pages/GameSpeed/Close"); // the first-time hint, which holds the game
 
             // The first death lights the advisors' button; the dead wait in the advisors' room.
             Button advisors = GameObject.Find("UI/AncestorScreen/AdvisorButton").GetComponent<Button>();
