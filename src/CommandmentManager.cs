@@ -12,7 +12,7 @@ using UnityEngine.UI;
 using Object = UnityEngine.Object;
 
 [ProtoContract]
-public class CommandmentManager : GameTimeSystem, ITimeUpdate, ITimeUnitUpdate, ICycleUpdate
+public class CommandmentManager : GameTimeSystem, ITimeUpdate, ITimeUnitUpdate, IAgeUpdate, ICycleUpdate
 {
 	private const string NotEnoughCurrencyKey = "GOD_CURRENCY_NOTENOUGH";
 	

@@ -90,6 +90,7 @@ public class WordTreeDiscovery : GameTimeSystem, ITimeUnitUpdate, ICycleUpdate
 		// Read before the check only so the warning can report the current amount.
 		int influence = GodCurrency.instance.CurrentInfluence;
 		if (GodCurrency.instance.HasCurrency (cost)) {
+			GodCurrency.instance.SpendCurrency (cost, true);
 			WordDiscovery.instance.SetWordToDiscovered (word, false);
 		} else {
 			Debug.LogWarningFormat ("Tried to confirm purchase of {0} but do not have enouch currency. (has {1}, need {2})", word, influence, cost);

@@ -159,6 +159,12 @@ namespace Player
             {
                 line.Append(" \"").Append(text.text.Replace("\n", " / ")).Append('"');
             }
+            // The texts in the world, as the balloons over followers.
+            TextMesh mesh = t.GetComponent<TextMesh>();
+            if (mesh != null && !string.IsNullOrEmpty(mesh.text))
+            {
+                line.Append(" \"").Append(mesh.text.Replace("\n", " / ")).Append('"');
+            }
             InputField input = t.GetComponent<InputField>();
             if (input != null)
             {
