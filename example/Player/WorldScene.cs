@@ -167,6 +167,8 @@ namespace Player
             WorldSaveMenu.Build(ui, context);
             WorldMessages.Build(ui.transform);
 
+            WorldCommandments.Build(ui.transform, commandments);
+
             foreach (GameObject root in UnityEngine.SceneManagement.SceneManager.GetSceneByBuildIndex(Game.WorldIndex).GetRootGameObjects())
             {
                 Kit.AutoWire(root);
