@@ -155,7 +155,7 @@ namespace Player
             string path = prefix + t.name;
             StringBuilder line = new StringBuilder();
             Text text = t.GetComponent<Text>();
-            if (text != null && text.enabled && !string.IsNullOrEmpty(text.text))
+            if (text != null && text.enabled && text.color.a > 0f && !string.IsNullOrEmpty(text.text))
             {
                 line.Append(" \"").Append(text.text.Replace("\n", " / ")).Append('"');
             }
@@ -179,6 +179,12 @@ namespace Player
                     line.Append(", ").Append(slider.value);
                 }
                 line.Append(']');
+            }
+            Image image = t.GetComponent<Image>();
+            if (image != null && image.enabled && image.type == Image.Type.Filled)
+            {
+                // A bar or dial: how full it is.
+                line.Append(string.Format(CultureInfo.InvariantCulture, " [fill {0:0.00}]", image.fillAmount));
             }
             Camera camera = t.GetComponent<Camera>();
             if (camera != null && camera.enabled)

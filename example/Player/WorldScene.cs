@@ -138,7 +138,7 @@ namespace Player
             Kit.Add<DynamicTargetFinder>("DynamicTargetFinder");
             Kit.Add<DrawTradeRelationsLine>("TradeRelations");
             FeedbackControls feedback = Kit.Add<FeedbackControls>("FeedbackControls");
-            Kit.Wire(feedback, "cityNameplatePrefab", Prefabs.Plain("CityNameplate", typeof(CityNameplate)));
+            WorldSelection.Build(feedback, ui.transform, camera);
             Kit.Add<RemnantManager>("RemnantManager");
             Kit.Add<GlobalGameStatsManager>("GlobalGameStatsManager");
             Kit.Add<Camera>("MiniMapCamera").gameObject.AddComponent<MiniMapCamera>();

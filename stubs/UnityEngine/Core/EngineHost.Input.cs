@@ -86,9 +86,9 @@ namespace UnityEngine
             return pressed != null;
         }
 
-        /// <summary>Types text into the object's InputField: it takes the focus, its text is replaced as the characters
-        /// come (onValueChanged for each change), then the typing ends (onEndEdit). False if the object has no active,
-        /// interactable InputField.</summary>
+        /// <summary>Types text into the object's InputField: it takes the focus for a frame, as a click into it gives,
+        /// then its text is replaced as the characters come (onValueChanged for each change; no text deletes it), then
+        /// the typing ends (onEndEdit). False if the object has no active, interactable InputField.</summary>
         public static bool TypeText(GameObject target, string text)
         {
             InputField field = target == null ? null : target.GetComponent<InputField>();
@@ -96,6 +96,8 @@ namespace UnityEngine
             {
                 return false;
             }
+            field.ActivateInputField();
+            RunFrame();
             field.Type(text ?? string.Empty);
             return true;
         }

@@ -103,6 +103,15 @@ namespace UnityEngine.UI
             m_OnValueChanged.Invoke(m_Text);
         }
 
+        /// <summary>The field takes the focus, as a click into it gives.</summary>
+        public void ActivateInputField()
+        {
+            if (IsActive() && IsInteractable())
+            {
+                m_AllowInput = true;
+            }
+        }
+
         /// <summary>Ends the typing: the field loses the focus and onEndEdit gets the text.</summary>
         public void DeactivateInputField()
         {
@@ -118,7 +127,8 @@ namespace UnityEngine.UI
         }
 
         /// <summary>The host types into the field: it takes the focus (its text all selected, so the first character
-        /// typed replaces it), each character the content type accepts is added and told, then the typing ends.</summary>
+        /// typed replaces it, and nothing typed deletes it), each character the content type accepts is added and told,
+        /// then the typing ends.</summary>
         internal void Type(string typed)
         {
             if (!IsActive() || !IsInteractable())
@@ -126,6 +136,11 @@ namespace UnityEngine.UI
                 return;
             }
             m_AllowInput = true;
+            if (typed.Length == 0 && m_Text.Length > 0)
+            {
+                m_Text = string.Empty;
+                SendOnValueChangedAndUpdateLabel();
+            }
             bool replaceSelection = true;
             foreach (char c in typed)
             {
