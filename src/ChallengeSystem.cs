@@ -38,9 +38,10 @@ public class ChallengeSystem : GameTimeSystem, IPeriodUpdate
 		int periodsPerCycle = gameTime.agesPerCycle / gameTime.agesPerPeriod;
 		int currentPeriod = ( gameTime.totalPeriods % periodsPerCycle ) + 1;
 
+		// A challenge of a city that is gone from the map is not checked again.
 		foreach( var challenge in challenges )
 		{
-			if( !challenge.completed )
+			if( !challenge.completed && challenge.city )
 				challenge.CheckCompletion();
 		}
 

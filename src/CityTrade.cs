@@ -568,7 +568,10 @@ public class CityTrade : GameTimeSystem, IAgeUpdate
 		Tile somewhereNearDestinationCow = null;
 		List<Tile> cacheCloseNeigbors = ListPool<Tile>.Instance.Borrow();
 		IslandGetters.GetCloseNeighbors(island, cacheCloseNeigbors, walkToTileTheirCity.x, walkToTileTheirCity.y);
-		// The cow stops on a random neighbour of the meeting tile rather than on it.
+		// The cow stops on a random neighbour of the meeting tile rather than on it, one it can walk
+		// to (a mountain or the sea gives no path); with none, on the meeting tile.
+		cacheCloseNeigbors.RemoveAll(t => !t.IsWalkable());
+		if (cacheCloseNeigbors.Count == 0) cacheCloseNeigbors.Add(walkToTileTheirCity);
 		somewhereNearDestinationCow = cacheCloseNeigbors[UnityEngine.Random.Range(0, cacheCloseNeigbors.Count)];
 		ListPool<Tile>.Instance.Release(cacheCloseNeigbors);
 		instanceTradeCow.agent.AddOrder(Order.Create().SetAndClear(Task.Trade)

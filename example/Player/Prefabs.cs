@@ -78,7 +78,12 @@ namespace Player
         {
             get
             {
-                return Make("City", go => Kit.Wire(go.GetComponent<global::City>(), "cityEvolutionPrefab", CityEvolution), typeof(AudioSource), typeof(MeshFilter), typeof(CityProperties), typeof(CityStorage),
+                return Make("City", go =>
+                {
+                    Kit.Wire(go.GetComponent<global::City>(), "cityEvolutionPrefab", CityEvolution);
+                    // The city's leader, who cheers a won war and mourns a lost one.
+                    go.GetComponent<global::City>().cityLeaderAnimator = Kit.Add<CityLeaderAnimation>("CityLeader", go.transform);
+                }, typeof(AudioSource), typeof(MeshFilter), typeof(CityProperties), typeof(CityStorage),
                     typeof(CityDiplomacy), typeof(CityTrade), typeof(CityFaith), typeof(CityPredictions), typeof(CityMonument),
                     typeof(CityExpertise), typeof(CityTraits), typeof(ThoughtCollection), typeof(CitySound), typeof(CityTiers),
                     typeof(CityReactions), typeof(Sylatro.Influence), typeof(CityRelations), typeof(FillerHuts), typeof(global::City)).GetComponent<City>();
@@ -148,7 +153,9 @@ namespace Player
             switch (model)
             {
                 case global::SimpleFollower.Model.Cow:
-                    return Make("Model " + model, null, typeof(FollowerAnimation), typeof(CowDetails));
+                    // The trade cow: it moos as it sets out, and can be selected to show what it hauls.
+                    return Make("Model " + model, go => go.GetComponent<SpecificObject>().objectType = SelectPopup.Mode.TradeCow,
+                        typeof(FollowerAnimation), typeof(AudioSource), typeof(AnimalSound), typeof(SpecificObject), typeof(CowDetails));
                 case global::SimpleFollower.Model.Child:
                     return Make("Model " + model, go => go.GetComponent<SpecificObject>().objectType = SelectPopup.Mode.Child,
                         typeof(FollowerAnimation), typeof(SpecificObject), typeof(Child));

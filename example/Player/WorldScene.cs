@@ -161,6 +161,8 @@ namespace Player
             context.bulletinBoard = bulletinBoard;
             context.gameOver = gameOver;
 
+            WorldDiplomacy.Build(ui.transform);
+
             foreach (GameObject root in UnityEngine.SceneManagement.SceneManager.GetSceneByBuildIndex(Game.WorldIndex).GetRootGameObjects())
             {
                 Kit.AutoWire(root);

@@ -1,0 +1,158 @@
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Player
+{
+    /// <summary>
+    /// The relations between the cities in the world scene: the relations tablet (DiplomacyUIController,
+    /// bound to Dispositions, N) with a group per city and a bar per other city, the diplomacy lines
+    /// between the cities (DiplomacyRelationsDrawer, under the feedback controls) with their toggle,
+    /// the diplomacy popup that FeedbackControls opens, and the trade cow's page of the select popup.
+    /// </summary>
+    public static class WorldDiplomacy
+    {
+        public static void Build(Transform ui)
+        {
+            FeedbackControls feedback = Object.FindObjectOfType<FeedbackControls>();
+
+            // The tablet: closed until shown; its escape item closes it as the right windows do.
+            GameObject window = Kit.UiObj("Diplomacy", ui);
+            window.SetActive(false);
+            DiplomacyUIController tablet = window.AddComponent<DiplomacyUIController>();
+            EscapeMenuItem escape = window.AddComponent<EscapeMenuItem>();
+            Kit.Wire(tablet, "cityGroupPrefab", CityGroupPrefab());
+            Kit.Wire(tablet, "tabletSurface", Kit.UiObj("Surface", window.transform).transform);
+            Kit.Wire(tablet, "escapeMenu", escape);
+            Kit.Wire(tablet, "rightWindows", RightWindows(ui, escape));
+
+            // The lines and their toggle, which can be turned on once there is a second city.
+            Toggle toggle = Kit.Toggle("DispositionButton", ui, "Relations");
+            GameObject drawerObject = Kit.Obj("DiplomacyRelationsDrawer", feedback.transform);
+            drawerObject.SetActive(false);
+            DiplomacyRelationsDrawer drawer = drawerObject.AddComponent<DiplomacyRelationsDrawer>();
+            Kit.Wire(drawer, "toggle", toggle);
+            drawer.diplomacyUIController = tablet;
+            drawer.diplomacyLinePrefab = LinePrefab();
+            drawer.buttonOnSprite = Kit.UiObj("On", toggle.transform);
+            drawer.buttonOnSprite.SetActive(false);
+            drawerObject.SetActive(true);
+            toggle.onValueChanged.AddListener(drawer.ShowDiplomacy);
+            ((UnityEngine.Events.UnityEvent)EngineHost.Read(escape, "closeEvent")).AddListener(() => drawer.ShowDiplomacy(false));
+            Kit.Bind("Dispositions", drawer.ToggleShow);
+            Kit.Wire(feedback, "diplomacyRelationsDrawer", drawer);
+            Kit.Wire(feedback, "_diplomacyPopup", Popup(ui));
+
+            TradeCowPage();
+        }
+
+        // The right side's windows, of which one shows at a time: the scene's one, or a new one.
+        private static RightWindows RightWindows(Transform ui, EscapeMenuItem window)
+        {
+            RightWindows windows = InScene<RightWindows>() ?? Kit.Add<RightWindows>("RightWindows", ui);
+            EscapeMenuItem[] held = (EscapeMenuItem[])EngineHost.Read(windows, "windows") ?? new EscapeMenuItem[0];
+            Kit.Wire(windows, "windows", held.Concat(new[] { window }).ToArray());
+            return windows;
+        }
+
+        // The world scene's one object with that component, active or not.
+        private static T InScene<T>() where T : Component
+        {
+            return UnityEngine.SceneManagement.SceneManager.GetSceneByBuildIndex(Game.WorldIndex).GetRootGameObjects()
+                .SelectMany(root => root.GetComponentsInChildren<T>(true)).FirstOrDefault();
+        }
+
+        /// <summary>A city's group on the tablet: its name, then a bar for each other city.</summary>
+        private static GameObject CityGroupPrefab()
+        {
+            CityOpinionButton bar = EngineHost.BuildAsset(() =>
+            {
+                GameObject go = Kit.UiObj("CityOpinion", null);
+                CityOpinionButton button = go.AddComponent<CityOpinionButton>();
+                button.ourTargetCityButton = TargetCityButton("OurCity", go.transform, out button.ourCitySprite);
+                button.relationSprite = Kit.Image("Relation", go.transform);
+                button.feelingText = Kit.Label("Feeling", go.transform);
+                button.theirTargetCityButton = TargetCityButton("TheirCity", go.transform, out button.theirCitySprite);
+                Kit.AutoWire(go);
+                return button;
+            });
+            return EngineHost.BuildAsset(() =>
+            {
+                GameObject go = Kit.UiObj("DiplomacyCityGroup", null);
+                DiplomacyCityGroupUI group = go.AddComponent<DiplomacyCityGroupUI>();
+                group.cityNameHeader = Kit.Label("CityName", go.transform);
+                group.dispositionBarPrefab = bar;
+                Kit.AutoWire(go);
+                return go;
+            });
+        }
+
+        // A city's symbol, which takes the camera to the city; its tooltip is the city's name.
+        private static TargetCityButton TargetCityButton(string name, Transform parent, out Image symbol)
+        {
+            symbol = Kit.Image(name, parent);
+            TargetCityButton button = symbol.gameObject.AddComponent<TargetCityButton>();
+            button.tooltip = symbol.gameObject.AddComponent<Tooltip>();
+            return button;
+        }
+
+        /// <summary>
+        /// The popup of two cities' relation: their names and symbols, the feeling, the war and
+        /// alliance inclinations with a hint, and the recent changes (in the game's own layout group,
+        /// which the entries reflow). It is closed until FeedbackControls opens it.
+        /// </summary>
+        private static DiplomacyUI.DiplomacyPopup Popup(Transform ui)
+        {
+            GameObject go = Kit.UiObj("DiplomacyPopup", ui);
+            go.SetActive(false);
+            DiplomacyUI.DiplomacyPopup popup = go.AddComponent<DiplomacyUI.DiplomacyPopup>();
+            Transform hint = Kit.UiObj("Inclinations", go.transform).transform;
+            Kit.Wire(popup, "_inclinationHelpParent", Kit.UiObj("Hint", hint));
+            Transform history = Kit.UiObj("History", go.transform).transform;
+            history.gameObject.AddComponent<UI.FormLayoutGroup>();
+            DiplomacyUI.HistoryEntry[] entries = new DiplomacyUI.HistoryEntry[3];
+            for (int i = 0; i < entries.Length; i++)
+            {
+                entries[i] = Kit.UiObj("Entry " + i, history).AddComponent<DiplomacyUI.HistoryEntry>();
+                Kit.Wire(entries[i], "parentTrans", entries[i].transform);
+            }
+            Kit.Wire(popup, "_historyEntries", entries);
+            Kit.Wire(popup, "_infoPageName", "Relations");
+            return popup;
+        }
+
+        /// <summary>
+        /// The select popup's page for a trade cow, which shows what it hauls; added to the scene's
+        /// select popup, when it has one.
+        /// </summary>
+        private static void TradeCowPage()
+        {
+            SelectPopup select = InScene<SelectPopup>();
+            if (select == null)
+            {
+                return;
+            }
+            SelectTradeCowPage page = Kit.Add<SelectTradeCowPage>("TradeCowPage", select.transform);
+            page.gameObject.SetActive(false);
+            Kit.Wire(page, "haulImage", Kit.Image("Haul", page.transform));
+            Kit.Wire(page, "informationPageName", "Trade");
+            SelectPage[] pages = (SelectPage[])EngineHost.Read(select, "pages") ?? new SelectPage[0];
+            Kit.Wire(select, "pages", pages.Concat(new SelectPage[] { page }).ToArray());
+        }
+
+        /// <summary>Half a line from a city towards another, with the feeling's icon and an icon at its end.</summary>
+        private static GameObject LinePrefab()
+        {
+            return EngineHost.BuildAsset(() =>
+            {
+                GameObject go = Kit.Obj("DiplomacyLine");
+                DiplomacyRelationsLine line = go.AddComponent<DiplomacyRelationsLine>();
+                line.thisLineRenderer = go.AddComponent<LineRenderer>();
+                line.thisLinesIcon = Kit.Add<SpriteRenderer>("Icon", go.transform);
+                line.thisLineEndIcon = Kit.Add<SpriteRenderer>("EndIcon", go.transform).gameObject;
+                Kit.AutoWire(go);
+                return go;
+            });
+        }
+    }
+}

@@ -1,0 +1,110 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>Relations between cities: the relations tablet, a war to its end, a trade deal, and a city that is gone.</summary>
+    public class DiplomacyTests
+    {
+        // A second city of four followers, founded as the developer key F2 founds one, here on the first city's
+        // island, where the game places a new city apart from the others.
+        private static City FoundCity(Map map)
+        {
+            Island island = map.cities[0].island;
+            var location = island.FindCityLocation().value;
+            City city = map.CreateCity(island, location._1, location._2.ToList(), map.CreateFollowerDomain(location._1), true);
+            for (int i = 0; i < 4; i++)
+            {
+                city.BirthFollower(null, null);
+            }
+            return city;
+        }
+
+        [Fact]
+        public void AWarIsLaidOutFoughtAndEndedOnceWithItsMessageAndTheLosersLeaderMourns()
+        {
+            Map map = Play.NewGame();
+            City first = map.cities[0];
+            City second = FoundCity(map);
+            GameTimeSpeeds.Instance.SetSpeed(3);
+            Play.Until(() => first.WarriorCount > 0 && second.WarriorCount > 0, 20000);
+
+            // N: the tablet has a group per city, with a bar showing its feeling for the other one.
+            Play.Run("key N");
+            Assert.Equal(new[] { first.CityName, second.CityName }.OrderBy(n => n),
+                Object.FindObjectsOfType<DiplomacyCityGroupUI>().Select(g => g.cityNameHeader.text).OrderBy(n => n));
+            Assert.Equal(2, Object.FindObjectsOfType<CityOpinionButton>().Count(b => b.feelingText.text.Length > 0));
+
+            // What F6 does, with a concern above the threshold.
+            CityOpinion opinion = first.cityRelations.GetOpinionByCity(second);
+            for (int i = 0; i < 20 && map.war.CurrentWars.Count == 0; i++)
+            {
+                opinion.Concern = Values.diplomacy.minimumConcernToAllianceOrWar + 1;
+                first.cProps.diplomacy.TryCreateWar(opinion);
+            }
+            War.Instance war = map.war.CurrentWars.Single();
+            Assert.NotEmpty(war.battleground);
+            Assert.True(opinion.atWar);
+
+            Play.Until(() => map.war.CurrentWars.Count == 0, 10000);
+            EngineHost.RunFrames(100);
+            var messages = (List<BulletinMessage>)EngineHost.Read(BulletinBoard.instance, "messages");
+            Assert.Single(messages, m => m.titleKeys.Any(k => k.text == "BULLETIN_MSG_WARENDED_TITLE"));
+            City loser = war.attackerWin ? second : first;
+            City winner = war.attackerWin ? first : second;
+            Assert.True(loser.cityLeaderAnimator.GetComponent<Animator>().GetBool("Defeated"));
+            Assert.True(winner.cityLeaderAnimator.GetComponent<Animator>().GetBool("Victorious"));
+            Assert.False(opinion.atWar);
+        }
+
+        [Fact]
+        public void ATradeDealMovesGoodsBetweenTheCitiesStoragesWithItsCow()
+        {
+            Map map = Play.NewGame();
+            City buyer = map.cities[0];
+            City seller = FoundCity(map);
+            // The seller has gems to spare (as the developer key F4 fills a store), the buyer none.
+            int sellerGems = seller.cProps.storage.totalGems = (int)seller.cProps.storage.GemsMax;
+            int sellerWealth = seller.cProps.storage.GetWealth;
+            GameTimeSpeeds.Instance.SetSpeed(3);
+
+            // The buyer's desire for gems grows an age at a time until it trades.
+            Play.Until(() => buyer.cProps.trade.activeTradeDeals.Count > 0, 20000);
+            TradeDeal deal = buyer.cProps.trade.activeTradeDeals.Single();
+            Assert.Equal(Resource.Gems, deal.resourceBought);
+            Assert.Equal(sellerGems - deal.boughtAmount, seller.cProps.storage.totalGems);
+            Assert.Equal(deal.boughtAmount, buyer.cProps.storage.totalGems);
+            Assert.True(seller.cProps.storage.GetWealth > sellerWealth);
+
+            // The cow walks out towards the seller, and home again once the deal is done.
+            SimpleFollower cow = deal.tradeCow;
+            Assert.NotNull(cow.GetComponentInChildren<CowDetails>());
+            float start = Vector3.Distance(cow.transform.position, seller.transform.position);
+            Play.Until(() => Vector3.Distance(cow.transform.position, seller.transform.position) < start / 2);
+            Play.Until(() => cow == null && buyer.cProps.trade.activeTradeDeals.Count == 0, 5000);
+        }
+
+        [Fact]
+        public void ACityGoneWithAnOpenChallengeLeavesNoExceptionInLaterPeriods()
+        {
+            Map map = Play.NewGame();
+            City city = FoundCity(map);
+            var challenges = Object.FindObjectOfType<ChallengeSystem>();
+            foreach (Follower follower in city.followers)
+            {
+                follower.age = follower.retirementAge + 2;
+            }
+            challenges.PeriodUpdate(); // as the calendar turns a period
+            Assert.Contains(challenges.GetChallengeListByPeriod(CalendarProgressionSystem.instance.CurrentPeriod), c => c.city == city);
+
+            // Removed as the developer key F7 removes a city.
+            city.island.cities.Remove(city);
+            map.RemoveCity(city);
+            EngineHost.RunFrame();
+            challenges.PeriodUpdate();
+            challenges.PeriodUpdate();
+        }
+    }
+}
