@@ -169,6 +169,8 @@ namespace Player
 
             WorldCommandments.Build(ui.transform, commandments);
 
+            WorldDiplomacy.Build(ui.transform);
+
             foreach (GameObject root in UnityEngine.SceneManagement.SceneManager.GetSceneByBuildIndex(Game.WorldIndex).GetRootGameObjects())
             {
                 Kit.AutoWire(root);
