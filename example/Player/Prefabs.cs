@@ -259,6 +259,49 @@ namespace Player
             get { return Make("HarbourBuilding", null, typeof(global::HarbourBuilding)); }
         }
 
+        /// <summary>
+        /// The building of an expertise: a model for each of its three tiers, shown as each is
+        /// finished, and the notice that rises over it. Its tiers' metal costs are in values.txt.
+        /// </summary>
+        public static ExpertiseBuilding ExpertiseBuilding(ExpertiseType type)
+        {
+            return Make("ExpertiseBuilding " + type, go =>
+            {
+                global::ExpertiseBuilding building = go.GetComponent<global::ExpertiseBuilding>();
+                building.expertiseType = type;
+                Kit.Wire(building, "modelTiers", Tiers(go));
+                Kit.Wire(building, "tweenNotification", Plain("TweenedNotification prefab", typeof(TweenedNotification)).GetComponent<TweenedNotification>());
+            }, typeof(AudioSource), typeof(global::ExpertiseBuilding)).GetComponent<ExpertiseBuilding>();
+        }
+
+        /// <summary>
+        /// A monument of its type: an object for each of its three tiers, its monument sounds, and
+        /// the resources that its second and third tiers ask (values.txt).
+        /// </summary>
+        public static GameObject Monument(MonumentType type)
+        {
+            return Make("Monument " + type, go =>
+            {
+                MonumentObject monument = go.GetComponent<MonumentObject>();
+                monument.monumentTypeIndex = (int)type;
+                Kit.Wire(monument, "tierObjects", Tiers(go));
+                Type building = typeof(BuildingAudio).GetNestedType("Building", System.Reflection.BindingFlags.NonPublic);
+                Kit.Wire(go.GetComponent<BuildingAudio>(), "buildingType", Enum.Parse(building, "Monument"));
+            }, typeof(AudioSource), typeof(BuildingAudio), typeof(MonumentObject));
+        }
+
+        // A building's models of its three tiers, none shown until a tier is built.
+        private static GameObject[] Tiers(GameObject building)
+        {
+            GameObject[] tiers = new GameObject[3];
+            for (int i = 0; i < tiers.Length; i++)
+            {
+                tiers[i] = Kit.Obj("Tier " + (i + 1), building.transform);
+                tiers[i].SetActive(false);
+            }
+            return tiers;
+        }
+
         public static GameObject Plain(string name, params Type[] components)
         {
             return Make(name, null, components);

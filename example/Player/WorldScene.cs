@@ -171,6 +171,8 @@ namespace Player
 
             WorldDiplomacy.Build(ui.transform);
 
+            WorldCities.Build();
+
             foreach (GameObject root in UnityEngine.SceneManagement.SceneManager.GetSceneByBuildIndex(Game.WorldIndex).GetRootGameObjects())
             {
                 Kit.AutoWire(root);

@@ -1222,10 +1222,31 @@ namespace Sylatro
         static Tile AddBuildExpertiseOrder(TaskQueue queue, PotentialTask task, FollowerAgent agent, Follower follower, Tile lastTile, int timeUnitsAvailable)
         {
             CityExpertise expertise = follower.homeCity.cProps.expertise;
-            ExpertiseType[] acquired = { expertise.firstAcquiredExpertise, expertise.secondAcquiredExpertise };
-            for (int i = 0; i < acquired.Length; i++)
+            // What the city qualifies for: a new building is placed on a free tile by the city,
+            // as a farm finds its tile; an upgrade takes on its next tier's cost.
+            var qualified = ListPool<ExpertiseType>.Instance.Borrow();
+            expertise.QualifiedForNextBuildTier(qualified);
+            foreach (ExpertiseType type in qualified)
             {
-                ExpertiseBuilding building = expertise.GetExpertiseBuilding(acquired[i]);
+                ExpertiseBuilding existing = expertise.GetExpertiseBuilding(type);
+                if (existing != null)
+                {
+                    existing.AddProjectCost();
+                }
+                else if (expertise.HasFreeExpertiseSlot)
+                {
+                    var site = GetBestTarget(follower, lastTile, timeUnitsAvailable, queue, task, follower.homeCity.influence.tiles, null, BuildFarm.isValidTargetWithExtras);
+                    if (site.path != null)
+                        expertise.AddData(type, site.item);
+                }
+            }
+            ListPool<ExpertiseType>.Instance.Release(qualified);
+
+            // Every building of the city is built on, also before its first tier makes its
+            // expertise one of the two acquired.
+            foreach (ExpertiseType type in Enum<ExpertiseType>.Values)
+            {
+                ExpertiseBuilding building = expertise.GetExpertiseBuilding(type);
                 if (building == null || building.BuildingProject == null)
                     continue;
 

@@ -1,0 +1,53 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Program.Tests
+{
+    /// <summary>Cities that grow: the buildings of their expertise, and monuments.</summary>
+    public class CityGrowthTests
+    {
+        [Fact]
+        public void AnExpertiseBuildingIsPlacedByTheCityAndBuiltTierByTierAsItsLevelRises()
+        {
+            City city = Play.NewGame().cities[0];
+            CityExpertise expertise = city.cProps.expertise;
+            // Full stores (the developer key F4): food enough for the granary's first level, and metal to build with.
+            Play.Run("key F4");
+            Assert.Equal(1, expertise.GetLevel(ExpertiseType.Granary));
+            Play.Run("key Alpha3");
+
+            Play.Until(() => expertise.GetExpertiseBuilding(ExpertiseType.Granary) != null, 6000);
+            ExpertiseBuilding building = expertise.GetExpertiseBuilding(ExpertiseType.Granary);
+            Assert.Same(city, building.City);
+            Assert.True(building.centerTile.RealDistance(city.centerTile) <= city.influence.tiles.Max(t => t.RealDistance(city.centerTile)));
+            Play.Until(() => building.CurrentTier == 1, 6000);
+            Assert.Equal(ExpertiseType.Granary, expertise.firstAcquiredExpertise);
+
+            // The first tier lets the level rise; at level 2 the next tier's cost is taken on and built.
+            Play.Run("key F4");
+            Play.Until(() => expertise.GetLevel(ExpertiseType.Granary) == 2, 6000);
+            Play.Until(() => building.CurrentTier == 2, 9000);
+            Assert.Equal(0, EngineHost.ErrorCount);
+        }
+
+        [Fact]
+        public void ACityFaithfulLongEnoughWithResourcesInAbundanceErectsItsMonument()
+        {
+            City city = Play.NewGame().cities[0];
+            CityMonument monument = city.cProps.monument;
+            Assert.False(monument.BuildIsPossible);
+            // Faithful for the ages the monument asks, and stores full (the developer key F4).
+            city.cProps.faith.ChangeCurrentFaithUnits(Values.cityFaith.maximumFaithUnits);
+            EngineHost.Wire(monument, "faithfulAges", (int)EngineHost.Read(monument, "agesRequired"));
+            Play.Run("key F4");
+            Assert.True(monument.BuildIsPossible);
+
+            Play.Until(() => monument.IsErected, 6000);
+            Assert.Equal(MonumentTier.One, monument.Tier);
+            Assert.Equal((int)monument.Type, monument.MonumentObject.monumentTypeIndex);
+            Assert.Equal(monument.centerTile.point, monument.MonumentObject.transform.position);
+            Assert.Equal(0, EngineHost.ErrorCount);
+        }
+    }
+}
