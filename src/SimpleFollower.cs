@@ -176,6 +176,14 @@ public class SimpleFollower : MonoBehaviour, IFollower, IActionPerformer
     {
         SpawnModel();
         if (billboardTask != SFBillboard.Task.None) SetBillboard(billboardTask);
+        // Its orders are restored once the whole world is: they may lead to an island that is
+        // still being loaded.
+        Map.current.OnWorldDeserializesationFinished += RestoreOrders;
+    }
+
+    private void RestoreOrders()
+    {
+        Map.current.OnWorldDeserializesationFinished -= RestoreOrders;
         agent.OnDeserialized();
     }
 

@@ -35,6 +35,11 @@ namespace Player
                     {
                         build(go);
                     }
+                    // People cross the sea in a boat of their own, which moves them between its waypoints.
+                    foreach (FollowerAnimation person in go.GetComponentsInChildren<FollowerAnimation>(true))
+                    {
+                        Kit.Wire(person, "boat", Kit.Obj("Boat", person.transform).AddComponent<BoatAnimation>().gameObject);
+                    }
                     Kit.AutoWire(go);
                     foreach (AnimationBase animation in go.GetComponentsInChildren<AnimationBase>(true))
                     {
