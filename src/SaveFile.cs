@@ -63,7 +63,7 @@ public class SaveFile
     }
 
     /// <summary>
-    /// Returns null, after logging, when the file is missing or its header can't be read.
+    /// Returns null, after a warning, when the file is missing or its header can't be read.
     /// </summary>
     public SaveData.Header LoadHeader(string path)
     {
@@ -76,7 +76,7 @@ public class SaveFile
         }
         catch (Exception e)
         {
-            Debug.LogException(e);
+            Debug.LogWarningFormat("{0} is no save that can be read: {1}", path, e.Message);
         }
         return null;
     }
@@ -103,7 +103,7 @@ public class SaveFile
         }
         catch (Exception e)
         {
-            Debug.LogException(e);
+            Debug.LogWarningFormat("{0} can't be loaded: {1}", context.savePath, e.Message);
             return SaveData.SupportResult.Unreadable;
         }
         return SaveData.SupportResult.Supported;
