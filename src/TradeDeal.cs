@@ -1,7 +1,7 @@
 using UnityEngine;
 
 [System.Serializable]
-[ProtoBuf.ProtoContract]
+[ProtoBuf.ProtoContract(AsReferenceDefault = true)]
 public class TradeDeal
 {
 

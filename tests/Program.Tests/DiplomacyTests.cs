@@ -10,7 +10,7 @@ namespace Program.Tests
     {
         // A second city of four followers, founded as the developer key F2 founds one, here on the first city's
         // island, where the game places a new city apart from the others.
-        private static City FoundCity(Map map)
+        internal static City FoundCity(Map map)
         {
             Island island = map.cities[0].island;
             var location = island.FindCityLocation().value;

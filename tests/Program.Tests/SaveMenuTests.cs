@@ -6,7 +6,7 @@ using Object = UnityEngine.Object;
 
 namespace Program.Tests
 {
-    /// <summary>Continue in a fresh start, the world's pause menu and its save under a name, and a long game's save.</summary>
+    /// <summary>Continue in a fresh start, the world's pause menu and its save under a name, a long game's save and one during a trade deal.</summary>
     public class SaveMenuTests
     {
         static void Continue()
@@ -94,6 +94,31 @@ namespace Program.Tests
             map = SaveTests.SaveAndContinue();
 
             Assert.Equal(cities, map.cities.Select(c => c.CityName + " " + c.followers.Count));
+            Assert.Equal(errors, EngineHost.ErrorCount);
+        }
+
+        // A deal is one object in both cities' lists, held again by its traders and their orders.
+        [Fact]
+        public void AGameSavesAndLoadsWhileATradeDealIsUnderWay()
+        {
+            Map map = Play.NewGame();
+            City seller = DiplomacyTests.FoundCity(map);
+            seller.cProps.storage.totalGems = (int)seller.cProps.storage.GemsMax;
+            // With food in store (as F4 fills it) no follower starves: a neighbour's death is a thought
+            // of the living that holds the dead follower.
+            map.cities.ForEach(c => c.cProps.storage.AddFood(Values.storage.maxStoredFoodInCity));
+            GameTimeSpeeds.Instance.SetSpeed(3);
+            Play.Until(() => map.cities[0].cProps.trade.activeTradeDeals.Count > 0, 20000);
+            TradeDeal deal = map.cities[0].cProps.trade.activeTradeDeals[0];
+            // The traders meet and trade, the cow waiting nearby.
+            Play.Until(() => deal.trader1.agent.CurrentAction is Sylatro.Actions.Trader && deal.tradeCow.agent.CurrentAction is Sylatro.Actions.WaitForSemaphore);
+            int errors = EngineHost.ErrorCount;
+
+            map = SaveTests.SaveAndContinue();
+
+            deal = map.cities[0].cProps.trade.activeTradeDeals[0];
+            Assert.Contains(deal, map.cities[1].cProps.trade.activeTradeDeals);
+            Assert.Same(deal, deal.trader1.TradeDeal);
             Assert.Equal(errors, EngineHost.ErrorCount);
         }
     }
