@@ -55,6 +55,24 @@ public static class SaveData
         }
         foreach (var type in contracts)
             AddAutoMembers(model, type);
+        foreach (var type in contracts)
+            AddItemReferences(model, type);
+    }
+
+    /// <summary>
+    /// A list or array of a type saved by reference (AsReferenceDefault) holds its items by
+    /// reference too, as a single member of that type does, so that an item held elsewhere as well
+    /// stays one instance; protobuf-net applies the type's default to single members only.
+    /// </summary>
+    private static void AddItemReferences(RuntimeTypeModel model, Type type)
+    {
+        foreach (var member in model[type].GetFields())
+        {
+            var contract = member.ItemType == null ? null
+                : (ProtoContractAttribute)Attribute.GetCustomAttribute(member.ItemType, typeof(ProtoContractAttribute), false);
+            if (contract != null && contract.AsReferenceDefault && !member.ItemType.IsValueType)
+                member.AsReference = true;
+        }
     }
 
     /// <summary>

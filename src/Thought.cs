@@ -25,8 +25,15 @@ public class Thought
     [ProtoContract(AsReferenceDefault = true)]
     public class ArgumentTarget
     {
-        [ProtoMember(1, AsReference = true)]
         public Follower follower;
+        // A follower who has died is saved as none, as it reads once it is gone: loading it would
+        // bring it back as a follower of no city.
+        [ProtoMember(1, AsReference = true)]
+        private Follower savedFollower
+        {
+            get { return follower != null && follower.IsAlive ? follower : null; }
+            set { follower = value; }
+        }
         [ProtoMember(2, AsReference = true)]
         public City city;
         [ProtoMember(3)]

@@ -61,6 +61,27 @@ namespace Program.Tests
             Assert.Equal(0, EngineHost.ErrorCount);
         }
 
+        // The neighbours of a follower who starved think of the dead; the game loaded after goes on.
+        [Fact]
+        public void AGameLoadedAfterAFollowerStarvedGoesOn()
+        {
+            Map map = Play.NewGame();
+            EngineHost.RunFrames(120);
+            map.cities[0].followers[0].Kill(CauseOfDeath.NoFood);
+            Play.Until(() => map.followers.Any(f => f.currentThoughtTriggers.ContainsKey(ThoughtTrigger.SadNeighbourDeathStarved)));
+            int followers = map.followers.Count;
+
+            map = SaveTests.SaveAndContinue();
+            // The chronicler greets the god back; the dialogue's end leads to the world.
+            Play.Talk(() => AncestorScreen.Instance.CurrentScreenMode == AncestorScreen.ScreenMode.Overworld && !AncestorScreen.Instance.Transitioning);
+            float time = GameTime.GetInstance().totalTime;
+            EngineHost.RunFrames(300);
+
+            Assert.True(GameTime.GetInstance().totalTime > time);
+            Assert.Equal(followers, map.followers.Count);
+            Assert.Equal(0, EngineHost.ErrorCount);
+        }
+
         // A thought that a city triggers in all its followers is one argument that each of them
         // holds; the save must keep it one, however long the game ran.
         [Fact]
