@@ -88,6 +88,8 @@ namespace Player
                     Kit.Wire(go.GetComponent<global::City>(), "cityEvolutionPrefab", CityEvolution);
                     // The city's leader, who cheers a won war and mourns a lost one.
                     go.GetComponent<global::City>().cityLeaderAnimator = Kit.Add<CityLeaderAnimation>("CityLeader", go.transform);
+                    // The small huts that fill the city's free land (art: a blank placeholder).
+                    Kit.Wire(go.GetComponent<FillerHuts>(), "fillerHutVariants", new List<GameObject> { Plain("FillerHut") });
                 }, typeof(AudioSource), typeof(MeshFilter), typeof(CityProperties), typeof(CityStorage),
                     typeof(CityDiplomacy), typeof(CityTrade), typeof(CityFaith), typeof(CityPredictions), typeof(CityMonument),
                     typeof(CityExpertise), typeof(CityTraits), typeof(ThoughtCollection), typeof(CitySound), typeof(CityTiers),
