@@ -14,7 +14,7 @@ public class CityDiplomacy : MonoBehaviour
 {
     private City thisCity;
 
-    [ProtoMember(1, OverwriteList = true, AsReference = true)]
+    [ProtoMember(1, OverwriteList = true)]
     private List<War.Instance> currentWars;
     /// <summary>
     /// Wars are only removed in Update, so a war that has ended still counts here until the next

@@ -31,7 +31,7 @@ public class CityTrade : GameTimeSystem, IAgeUpdate
 	[ProtoMember(1, AsReference = true)]
 	private List<City> potentialTradePartners = Memory.New<List<City>>();
 
-	[ProtoMember(2, AsReference = true)]
+	[ProtoMember(2)]
 	public List<TradeDeal> activeTradeDeals = Memory.New<List<TradeDeal>>();
 
 	[ProtoMember(6)]

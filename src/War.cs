@@ -16,7 +16,7 @@ public class War : MonoBehaviour
     }
 
     [NonSerialized]
-    [ProtoMember(1, AsReference = true)]
+    [ProtoMember(1)]
     List<Instance> currentWars = Memory.New<List<Instance>>();
     #endregion
     
@@ -44,7 +44,7 @@ public class War : MonoBehaviour
         public bool attackerWin = true;
         [ProtoMember(4)]
         public Tile centerTile;
-        [ProtoMember(5, AsReference = true)]
+        [ProtoMember(5)]
         public List<Tile> battleground = Memory.New<List<Tile>>();
 
         public List<Tile> attackerFormation = Memory.New<List<Tile>>();
@@ -53,14 +53,14 @@ public class War : MonoBehaviour
         public Tile attackLeaderTile;
         public Tile defendLeaderTile;
 
-        [ProtoMember(8, AsReference = true)]
+        [ProtoMember(8)]
         public List<SimpleFollower> attackers = Memory.New<List<SimpleFollower>>();
-        [ProtoMember(9, AsReference = true)]
+        [ProtoMember(9)]
         public List<SimpleFollower> defenders = Memory.New<List<SimpleFollower>>();
 
-        [ProtoMember(10, AsReference = true)]
+        [ProtoMember(10)]
         public List<SimpleFollower> queuedAttackers = Memory.New<List<SimpleFollower>>();
-        [ProtoMember(11, AsReference = true)]
+        [ProtoMember(11)]
         public List<SimpleFollower> queuedDefenders = Memory.New<List<SimpleFollower>>();
 
         [ProtoMember(12)]
