@@ -11,6 +11,9 @@ namespace Player
     /// <summary>The typed commands that stand in for mouse and keyboard.</summary>
     public static class Commands
     {
+        /// <summary>The commands, as the player lists them.</summary>
+        public const string Usage = "frames N, click <path>, key <KeyCode>, type <path> <text>, set <path> <value>, scroll <notches>, signin <token>, chat <viewer> <text>, show [path], quit";
+
         /// <summary>Carries out one command line; false when the player should stop.</summary>
         public static bool Run(string line, TextWriter output)
         {
@@ -123,7 +126,7 @@ namespace Player
                 case "quit":
                     return false;
                 default:
-                    output.WriteLine("unknown command: " + parts[0] + " (frames N, click <path>, key <KeyCode>, type <path> <text>, set <path> <value>, scroll <notches>, signin <token>, chat <viewer> <text>, show [path], quit)");
+                    output.WriteLine("unknown command: " + parts[0] + " (" + Usage + ")");
                     return true;
             }
         }

@@ -93,6 +93,40 @@ namespace Player
             return field;
         }
 
+        /// <summary>A window, closed until something opens it.</summary>
+        public static GameObject Panel(string name, Transform parent)
+        {
+            GameObject go = UiObj(name, parent);
+            go.SetActive(false);
+            return go;
+        }
+
+        /// <summary>A toggle on the screen that opens and closes the window.</summary>
+        public static Toggle Opener(string name, Transform parent, string caption, GameObject window)
+        {
+            Toggle toggle = Toggle(name, parent, caption);
+            toggle.onValueChanged.AddListener(window.SetActive);
+            return toggle;
+        }
+
+        /// <summary>The window's item of the escape menu, tied to its object: Escape closes it.</summary>
+        public static EscapeMenuItem TiedItem(GameObject window)
+        {
+            return Wire(window.AddComponent<EscapeMenuItem>(), "tieToGameObject", true);
+        }
+
+        /// <summary>
+        /// Adds a window to the scene's windows on the right, of which one shows at a time; the first
+        /// one added makes the RightWindows beside it.
+        /// </summary>
+        public static RightWindows RightWindow(EscapeMenuItem window)
+        {
+            RightWindows windows = UnityEngine.Object.FindObjectOfType<RightWindows>(true) ?? Add<RightWindows>("RightWindows", window.transform.parent);
+            EscapeMenuItem[] held = (EscapeMenuItem[])EngineHost.Read(windows, "windows") ?? new EscapeMenuItem[0];
+            Wire(windows, "windows", held.Concat(new[] { window }).ToArray());
+            return windows;
+        }
+
         /// <summary>Binds a keyboard action (a name of Startup.SetupInput) to a call, in the scene's Hotkeys object.</summary>
         public static void Bind(string action, UnityAction call)
         {

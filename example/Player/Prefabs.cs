@@ -309,6 +309,26 @@ namespace Player
             return tiers;
         }
 
+        private static readonly Dictionary<string, GameObject> madeUi = new Dictionary<string, GameObject>();
+
+        /// <summary>A prefab of the UI, made once: a UI object that build fills; what it leaves unset is wired as the scene's are.</summary>
+        public static GameObject Ui(string name, Action<GameObject> build)
+        {
+            GameObject prefab;
+            if (!madeUi.TryGetValue(name, out prefab))
+            {
+                prefab = EngineHost.BuildAsset(() =>
+                {
+                    GameObject go = Kit.UiObj(name, null);
+                    build(go);
+                    Kit.AutoWire(go);
+                    return go;
+                });
+                madeUi[name] = prefab;
+            }
+            return prefab;
+        }
+
         public static GameObject Plain(string name, params Type[] components)
         {
             return Make(name, null, components);

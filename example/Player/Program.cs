@@ -22,7 +22,7 @@ namespace Player
                 EngineHost.MapHost(hostAndAddress[0].Trim(), hostAndAddress[1].Trim());
             }
             Game.Start();
-            Console.WriteLine("Started. Commands: frames N, click <path>, key <KeyCode>, type <path> <text>, set <path> <value>, scroll <notches>, signin <token>, chat <viewer> <text>, show [path], quit");
+            Console.WriteLine("Started. Commands: " + Commands.Usage);
             Commands.Show(null, Console.Out);
             string line;
             while ((line = Console.ReadLine()) != null)

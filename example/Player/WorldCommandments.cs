@@ -20,10 +20,10 @@ namespace Player
     {
         public static void Build(Transform ui, CommandmentManager commandments)
         {
-            GameObject wordTablet = Panel("WordTablet", ui);
-            GameObject tablet = Panel("CommandmentTablet", ui);
-            Toggle tabletToggle = Opener("CommandmentTabletToggle", ui, "Tablet", tablet);
-            Toggle wordTabletToggle = Opener("WordTabletToggle", ui, "Word tablet", wordTablet);
+            GameObject wordTablet = Kit.Panel("WordTablet", ui);
+            GameObject tablet = Kit.Panel("CommandmentTablet", ui);
+            Toggle tabletToggle = Kit.Opener("CommandmentTabletToggle", ui, "Tablet", tablet);
+            Toggle wordTabletToggle = Kit.Opener("WordTabletToggle", ui, "Word tablet", wordTablet);
             Kit.Bind("CommandTablet", () => tabletToggle.isOn = !tabletToggle.isOn);
             Kit.Bind("WordTablet", () => wordTabletToggle.isOn = !wordTabletToggle.isOn);
 
@@ -54,22 +54,6 @@ namespace Player
             return Kit.UiObj(name, parent).AddComponent<T>();
         }
 
-        // A window, closed until something opens it.
-        private static GameObject Panel(string name, Transform parent)
-        {
-            GameObject go = Kit.UiObj(name, parent);
-            go.SetActive(false);
-            return go;
-        }
-
-        // A toggle on the screen that opens and closes a window.
-        private static Toggle Opener(string name, Transform parent, string caption, GameObject window)
-        {
-            Toggle toggle = Kit.Toggle(name, parent, caption);
-            toggle.onValueChanged.AddListener(window.SetActive);
-            return toggle;
-        }
-
         // A button whose image is its graphic, as the tabs recolour it.
         private static Button Tab(string name, Transform parent, string caption)
         {
@@ -91,26 +75,6 @@ namespace Player
             Kit.Wire(dropdown, "m_CaptionText", caption);
             Kit.Wire(dropdown, "m_Options", options.Select(o => new Dropdown.OptionData(o)).ToList());
             return dropdown;
-        }
-
-        private static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
-
-        /// <summary>A UI prefab, made once; what its builder leaves unset is wired as in a scene.</summary>
-        private static GameObject Prefab(string name, Action<GameObject> build)
-        {
-            GameObject prefab;
-            if (!prefabs.TryGetValue(name, out prefab))
-            {
-                prefab = EngineHost.BuildAsset(() =>
-                {
-                    GameObject go = Kit.UiObj(name, null);
-                    build(go);
-                    Kit.AutoWire(go);
-                    return go;
-                });
-                prefabs[name] = prefab;
-            }
-            return prefab;
         }
 
         // ---- The word tablet ----
@@ -222,7 +186,7 @@ namespace Player
         {
             get
             {
-                return Prefab("WordButton", go =>
+                return Prefabs.Ui("WordButton", go =>
                 {
                     go.AddComponent<Image>();
                     go.AddComponent<Button>();
@@ -237,7 +201,7 @@ namespace Player
         {
             get
             {
-                return Prefab("TargetCityButton", go =>
+                return Prefabs.Ui("TargetCityButton", go =>
                 {
                     go.AddComponent<Image>();
                     TargetCityButton button = go.AddComponent<TargetCityButton>();
@@ -293,7 +257,7 @@ namespace Player
         {
             get
             {
-                return Prefab("TabletItem", go =>
+                return Prefabs.Ui("TabletItem", go =>
                 {
                     TabletItem item = go.AddComponent<TabletItem>();
                     Kit.Wire(item, "text", Kit.Label("Text", go.transform));
@@ -313,7 +277,7 @@ namespace Player
         {
             Kit.Wire(tree, "contentTransform", Kit.UiObj("Content", tree.transform).transform);
             Kit.Wire(tree, "tabletItemPrefab", HistoryItem.GetComponent<HistoryTabletItem>());
-            Kit.Wire(tree, "arrowPrefab", Prefab("HistoryArrow", go =>
+            Kit.Wire(tree, "arrowPrefab", Prefabs.Ui("HistoryArrow", go =>
             {
                 HistoryTabletArrow arrow = go.AddComponent<HistoryTabletArrow>();
                 foreach (string part in new[] { "condition", "action", "target" })
@@ -321,8 +285,7 @@ namespace Player
                     Kit.Wire(arrow, part + "Arrow", Kit.Label(part, go.transform, "v " + part).gameObject);
                 }
             }).GetComponent<HistoryTabletArrow>());
-            EscapeMenuItem window = tree.gameObject.AddComponent<EscapeMenuItem>();
-            Kit.Wire(window, "tieToGameObject", true);
+            Kit.TiedItem(tree.gameObject);
             Kit.Button("Close", tree.transform, "Close", tree.Close);
             tree.gameObject.SetActive(false);
         }
@@ -331,7 +294,7 @@ namespace Player
         {
             get
             {
-                return Prefab("HistoryTablet", go =>
+                return Prefabs.Ui("HistoryTablet", go =>
                 {
                     HistoryTabletItem item = go.AddComponent<HistoryTabletItem>();
                     Kit.Wire(item, "canvasGroup", go.AddComponent<CanvasGroup>());
@@ -374,7 +337,7 @@ namespace Player
             Kit.Wire(notification, "popupParent", Kit.UiObj("Popups", notification.transform).transform);
             Kit.Wire(notification, "wordTabletSpawnParent", Kit.UiObj("Notifications", wordTablet).transform);
             Kit.Wire(notification, "cmdTabletSpawnParent", Kit.UiObj("Notifications", tablet).transform);
-            Kit.Wire(notification, "mouseNotifyPrefab", Prefab("CurrencyPopup", go =>
+            Kit.Wire(notification, "mouseNotifyPrefab", Prefabs.Ui("CurrencyPopup", go =>
             {
                 go.AddComponent<CanvasGroup>();
                 GodCurrencyNotificationPopup popup = go.AddComponent<GodCurrencyNotificationPopup>();
@@ -383,15 +346,14 @@ namespace Player
             }).GetComponent<GodCurrencyNotificationPopup>());
 
             // The global faith screen, one of the windows on the right.
-            GameObject window = Panel("FaithPopup", ui);
-            EscapeMenuItem item = window.AddComponent<EscapeMenuItem>();
-            Kit.Wire(item, "tieToGameObject", true);
+            GameObject window = Kit.Panel("FaithPopup", ui);
+            EscapeMenuItem item = Kit.TiedItem(window);
             FaithPopup faith = window.AddComponent<FaithPopup>();
-            Toggle toggle = Opener("FaithToggle", ui, "Faith", window);
+            Toggle toggle = Kit.Opener("FaithToggle", ui, "Faith", window);
             Kit.Wire(faith, "toggle", toggle);
-            Kit.Wire(faith, "rightWindows", RightWindows(ui, item));
+            Kit.Wire(faith, "rightWindows", Kit.RightWindow(item));
             Kit.Wire(faith, "_infoButton", Kit.Button("Info", window.transform, "?"));
-            Kit.Wire(faith, "cityFollowerCountPrefab", Prefab("CityFollowerCount", go =>
+            Kit.Wire(faith, "cityFollowerCountPrefab", Prefabs.Ui("CityFollowerCount", go =>
             {
                 CityFollowerCountUI count = go.AddComponent<CityFollowerCountUI>();
                 count.cityName = Kit.Label("Name", go.transform);
@@ -417,15 +379,6 @@ namespace Player
             button.citySymbol = Kit.Image("Symbol", go.transform);
             button.tooltip = go.AddComponent<Tooltip>();
             return button;
-        }
-
-        // The windows on the right share one RightWindows: the scene's, or one made here.
-        private static RightWindows RightWindows(Transform ui, EscapeMenuItem window)
-        {
-            RightWindows windows = UnityEngine.Object.FindObjectOfType<RightWindows>(true) ?? Ui<RightWindows>("RightWindows", ui);
-            EscapeMenuItem[] held = (EscapeMenuItem[])EngineHost.Read(windows, "windows") ?? new EscapeMenuItem[0];
-            Kit.Wire(windows, "windows", held.Concat(new[] { window }).ToArray());
-            return windows;
         }
 
         // ---- Associations ----
@@ -455,9 +408,8 @@ namespace Player
             AssociationTreeUI tree = treeObject.AddComponent<AssociationTreeUI>();
             GameObject window = Kit.UiObj("Window", treeObject.transform);
             window.SetActive(false);
-            Opener("AssociationsToggle", ui, "Associations", window);
-            EscapeMenuItem item = window.AddComponent<EscapeMenuItem>();
-            Kit.Wire(item, "tieToGameObject", true);
+            Kit.Opener("AssociationsToggle", ui, "Associations", window);
+            EscapeMenuItem item = Kit.TiedItem(window);
             UnityEvent opened = new UnityEvent();
             opened.AddListener(tree.OnOpened);
             Kit.Wire(item, "openEvent", opened);
@@ -468,7 +420,7 @@ namespace Player
             GameObject card = AssociationCard;
             Kit.Wire(tree, "wordCard", card.GetComponent<AssociationTreeObject>());
             Kit.Wire(tree, "verbCard", card.GetComponent<AssociationTreeObject>());
-            GameObject empty = Prefab("EmptyCard", go => { });
+            GameObject empty = Prefabs.Ui("EmptyCard", go => { });
             Kit.Wire(tree, "emptyCard", empty);
             Transform words = Kit.UiObj("Words", window.transform).transform;
             Transform verbs = Kit.UiObj("Verbs", window.transform).transform;
@@ -503,7 +455,7 @@ namespace Player
         {
             get
             {
-                return Prefab("AssociationCard", go =>
+                return Prefabs.Ui("AssociationCard", go =>
                 {
                     AssociationTreeObject card = go.AddComponent<AssociationTreeObject>();
                     Kit.Wire(card, "background", go.AddComponent<Image>());
@@ -530,9 +482,9 @@ namespace Player
 
         private static void BuildWordTree(Transform ui)
         {
-            GameObject window = Panel("WordTree", ui);
+            GameObject window = Kit.Panel("WordTree", ui);
             WordTreeUI tree = window.AddComponent<WordTreeUI>();
-            Kit.Wire(tree, "toggles", new[] { Opener("WordTreeToggle", ui, "Word tree", window) });
+            Kit.Wire(tree, "toggles", new[] { Kit.Opener("WordTreeToggle", ui, "Word tree", window) });
             Kit.Wire(tree, "itemUIPrefab", WordTreeItem);
             Kit.Wire(tree, "tierParents", Enumerable.Range(0, 4).Select(i => Kit.UiObj("Tier" + i, window.transform).transform).ToArray());
             Button random = Kit.Button("Random", window.transform, string.Empty, tree.OnUnlockRandomWordButtonPressed);
@@ -540,13 +492,8 @@ namespace Player
             Kit.Wire(tree, "randomButtonText", random.GetComponentInChildren<Text>(true));
             Kit.Wire(tree, "confirmDialog", MenuScenes.Dialog("ConfirmDialog", window.transform));
             Kit.Wire(tree, "messageDialog", MenuScenes.Dialog("MessageDialog", window.transform));
-            // It closes the world overview as it opens: the scene's, or a closed one.
-            WorldOverviewUI overview = UnityEngine.Object.FindObjectOfType<WorldOverviewUI>(true);
-            if (overview == null)
-            {
-                overview = Panel("WorldOverview", ui).AddComponent<WorldOverviewUI>();
-            }
-            Kit.Wire(tree, "worldOverviewUI", overview);
+            // It closes the world overview (WorldScreens) as it opens.
+            Kit.Wire(tree, "worldOverviewUI", UnityEngine.Object.FindObjectOfType<WorldOverviewUI>(true));
         }
 
         // A word of the tree: its icon, its cost while locked, a mark once unlocked; a click asks to buy it.
@@ -554,7 +501,7 @@ namespace Player
         {
             get
             {
-                return Prefab("WordTreeItem", go =>
+                return Prefabs.Ui("WordTreeItem", go =>
                 {
                     WordTreeItemUI item = go.AddComponent<WordTreeItemUI>();
                     Kit.Wire(item, "backgroundImage", go.AddComponent<Image>());

@@ -24,7 +24,7 @@ namespace Player
             Kit.Wire(tablet, "cityGroupPrefab", CityGroupPrefab());
             Kit.Wire(tablet, "tabletSurface", Kit.UiObj("Surface", window.transform).transform);
             Kit.Wire(tablet, "escapeMenu", escape);
-            Kit.Wire(tablet, "rightWindows", RightWindows(ui, escape));
+            Kit.Wire(tablet, "rightWindows", Kit.RightWindow(escape));
 
             // The lines and their toggle, which can be turned on once there is a second city.
             Toggle toggle = Kit.Toggle("DispositionButton", ui, "Relations");
@@ -44,22 +44,6 @@ namespace Player
             Kit.Wire(feedback, "_diplomacyPopup", Popup(ui));
 
             TradeCowPage();
-        }
-
-        // The right side's windows, of which one shows at a time: the scene's one, or a new one.
-        private static RightWindows RightWindows(Transform ui, EscapeMenuItem window)
-        {
-            RightWindows windows = InScene<RightWindows>() ?? Kit.Add<RightWindows>("RightWindows", ui);
-            EscapeMenuItem[] held = (EscapeMenuItem[])EngineHost.Read(windows, "windows") ?? new EscapeMenuItem[0];
-            Kit.Wire(windows, "windows", held.Concat(new[] { window }).ToArray());
-            return windows;
-        }
-
-        // The world scene's one object with that component, active or not.
-        private static T InScene<T>() where T : Component
-        {
-            return UnityEngine.SceneManagement.SceneManager.GetSceneByBuildIndex(Game.WorldIndex).GetRootGameObjects()
-                .SelectMany(root => root.GetComponentsInChildren<T>(true)).FirstOrDefault();
         }
 
         /// <summary>A city's group on the tablet: its name, then a bar for each other city.</summary>
@@ -123,15 +107,11 @@ namespace Player
 
         /// <summary>
         /// The select popup's page for a trade cow, which shows what it hauls; added to the scene's
-        /// select popup, when it has one.
+        /// select popup (WorldSelection).
         /// </summary>
         private static void TradeCowPage()
         {
-            SelectPopup select = InScene<SelectPopup>();
-            if (select == null)
-            {
-                return;
-            }
+            SelectPopup select = UnityEngine.Object.FindObjectOfType<SelectPopup>(true);
             SelectTradeCowPage page = Kit.Add<SelectTradeCowPage>("TradeCowPage", select.transform);
             page.gameObject.SetActive(false);
             Kit.Wire(page, "haulImage", Kit.Image("Haul", page.transform));

@@ -62,7 +62,7 @@ namespace Player
         {
             GameObject panel = Kit.UiObj("PauseMenu", ui.transform);
             panel.SetActive(false);
-            EscapeMenuItem menu = TiedItem(panel);
+            EscapeMenuItem menu = Kit.TiedItem(panel);
             ((UnityEvent)EngineHost.Read(menu, "openEvent")).AddListener(() => context.gameTimeSpeeds.PushOverrideSpeed(0));
             ((UnityEvent)EngineHost.Read(menu, "closeEvent")).AddListener(context.gameTimeSpeeds.PopOverrideSpeed);
 
@@ -78,7 +78,7 @@ namespace Player
             GameObject options = MenuScenes.BuildOptions(ui.transform, () => optionsItem.Close(), scale, creationHelper);
             Kit.Wire(options.GetComponent<OptionsBehavior>(), "bulletinBoard", context.bulletinBoard);
             options.SetActive(false);
-            optionsItem = TiedItem(options);
+            optionsItem = Kit.TiedItem(options);
 
             Kit.Button("Resume", panel.transform, "Resume", menu.Close);
             Kit.Button("Options", panel.transform, "Options", optionsItem.Open);
@@ -91,12 +91,6 @@ namespace Player
             Kit.Wire(controls, "layers", new List<EscapeMenuControls.Layer> { new EscapeMenuControls.Layer { menus = { optionsItem } } });
             Kit.Bind("Back", controls.OnEscapePress);
             return panel;
-        }
-
-        // A window whose open state follows its object's.
-        private static EscapeMenuItem TiedItem(GameObject window)
-        {
-            return Kit.Wire(window.AddComponent<EscapeMenuItem>(), "tieToGameObject", true);
         }
     }
 }

@@ -23,39 +23,20 @@ namespace Player
             BuildWaterDrainage(ui);
         }
 
-        // A toggle on the screen that opens and closes a window.
-        private static Toggle Opener(string name, Transform parent, string caption, GameObject window)
-        {
-            Toggle toggle = Kit.Toggle(name, parent, caption);
-            toggle.onValueChanged.AddListener(window.SetActive);
-            return toggle;
-        }
-
-        private static GameObject Prefab(string name, System.Action<GameObject> build)
-        {
-            return EngineHost.BuildAsset(() =>
-            {
-                GameObject go = Kit.UiObj(name, null);
-                build(go);
-                Kit.AutoWire(go);
-                return go;
-            });
-        }
-
         /// <summary>
         /// The overview, which its toggle opens once there are two cities (WorldOverviewUIToggle);
         /// the O key toggles it from then on.
         /// </summary>
         private static WorldOverviewUI BuildOverview(Transform ui)
         {
-            GameObject window = WorldSelection.Panel("WorldOverview", ui);
+            GameObject window = Kit.Panel("WorldOverview", ui);
             WorldOverviewUI overview = window.AddComponent<WorldOverviewUI>();
-            Toggle toggle = Opener("WorldOverviewToggle", ui, "World", window);
+            Toggle toggle = Kit.Opener("WorldOverviewToggle", ui, "World", window);
             Kit.Wire(toggle.gameObject.AddComponent<WorldOverviewUIToggle>(), "worldOverviewUI", overview);
             overview.toggle = toggle;
             overview.cityInfoUIParent = Kit.UiObj("Cities", window.transform).transform;
-            overview.cityInfoUIPrefab = Prefab("CityInfo", CityInfo).GetComponent<CityInfoUI>();
-            overview.emptyCityInfoUIPrefab = Prefab("EmptyCityInfo", go => go.AddComponent<Image>());
+            overview.cityInfoUIPrefab = Prefabs.Ui("CityInfo", CityInfo).GetComponent<CityInfoUI>();
+            overview.emptyCityInfoUIPrefab = Prefabs.Ui("EmptyCityInfo", go => go.AddComponent<Image>());
             Kit.Wire(overview, "_infoButton", Kit.Button("Info", window.transform, "?"));
             Kit.Bind("WorldOverview", overview.ToggleShow);
             return overview;
@@ -92,14 +73,14 @@ namespace Player
         private static void BuildCalendar(Transform ui)
         {
             CalendarGUI calendar = Kit.Add<CalendarGUI>("CalendarGUI", ui);
-            GameObject panel = WorldSelection.Panel("Panel", calendar.transform);
+            GameObject panel = Kit.Panel("Panel", calendar.transform);
             calendar.panelAnim = panel.AddComponent<Animator>();
             panel.AddComponent<ClosingClip>();
             Kit.Wire(calendar, "escapeItem", calendar.gameObject.AddComponent<EscapeMenuItem>());
             Kit.Wire(calendar, "periodVisualParent", Kit.UiObj("Periods", panel.transform).transform);
             Kit.Wire(calendar, "scrollbar", Kit.UiObj("Scrollbar", panel.transform).AddComponent<Scrollbar>());
             GameObject cityIcon = EngineHost.BuildAsset(() => WorldSelection.CityIconIn(null).gameObject);
-            Kit.Wire(calendar, "periodVisualPrefab", Prefab("Period", go =>
+            Kit.Wire(calendar, "periodVisualPrefab", Prefabs.Ui("Period", go =>
             {
                 CalendarPeriodVisual period = go.AddComponent<CalendarPeriodVisual>();
                 Kit.Wire(period, "cityIconPrefab", cityIcon);
@@ -121,11 +102,11 @@ namespace Player
         /// </summary>
         private static void BuildWaterDrainage(Transform ui)
         {
-            GameObject window = WorldSelection.Panel("WaterDrainage", ui);
+            GameObject window = Kit.Panel("WaterDrainage", ui);
             WaterDrainageUI water = window.AddComponent<WaterDrainageUI>();
-            Kit.Wire(water, "toggle", Opener("WaterDrainageToggle", ui, "Water", window));
+            Kit.Wire(water, "toggle", Kit.Opener("WaterDrainageToggle", ui, "Water", window));
             Kit.Wire(water, "_infoPageButton", Kit.Button("Info", window.transform, "?"));
-            Kit.Wire(water, "islandTabPrefab", Prefab("Island", go =>
+            Kit.Wire(water, "islandTabPrefab", Prefabs.Ui("Island", go =>
             {
                 Kit.Image("Background", go.transform);
                 Kit.Label("Name", go.transform);
@@ -133,7 +114,7 @@ namespace Player
             }).GetComponent<Toggle>());
             Kit.Wire(water, "islandTabGroup", Kit.UiObj("Islands", window.transform).AddComponent<ToggleGroup>());
             Kit.Wire(water, "pieChart", Kit.UiObj("Chart", window.transform).AddComponent<PieChart>());
-            Kit.Wire(water, "chartDotPrefab", Prefab("Drain", go =>
+            Kit.Wire(water, "chartDotPrefab", Prefabs.Ui("Drain", go =>
             {
                 Kit.Image("Dot", go.transform);
                 Kit.Label("Name", go.transform);

@@ -35,14 +35,6 @@ namespace Player
             WorldScreens.Build(ui, cityPopup);
         }
 
-        /// <summary>A window, closed until something opens it.</summary>
-        public static GameObject Panel(string name, Transform parent)
-        {
-            GameObject go = Kit.UiObj(name, parent);
-            go.SetActive(false);
-            return go;
-        }
-
         /// <summary>An icon of a city (CityIcon: its symbol, a tooltip; a click selects the city and goes there).</summary>
         public static CityIcon CityIconIn(Transform parent, string name = "CityIcon")
         {
@@ -81,12 +73,9 @@ namespace Player
         // A window on the right: it closes when another one opens, and tells FeedbackControls so as it closes.
         private static void RightWindow(GameObject window, UnityEngine.Events.UnityAction onClose)
         {
-            EscapeMenuItem item = window.AddComponent<EscapeMenuItem>();
-            Kit.Wire(item, "tieToGameObject", true);
+            EscapeMenuItem item = Kit.TiedItem(window);
             ((UnityEngine.Events.UnityEvent)EngineHost.Read(item, "closeEvent")).AddListener(onClose);
-            RightWindows windows = UnityEngine.Object.FindObjectOfType<RightWindows>(true) ?? Kit.Add<RightWindows>("RightWindows", window.transform.parent);
-            EscapeMenuItem[] held = (EscapeMenuItem[])EngineHost.Read(windows, "windows") ?? new EscapeMenuItem[0];
-            Kit.Wire(windows, "windows", held.Concat(new[] { item }).ToArray());
+            Kit.RightWindow(item);
         }
 
         /// <summary>The nameplate over each city: its name, symbol, followers and faith; a click on it selects the city.</summary>
@@ -107,7 +96,7 @@ namespace Player
 
         private static CityPopup BuildCityPopup(Transform ui)
         {
-            GameObject window = Panel("CityPopup", ui);
+            GameObject window = Kit.Panel("CityPopup", ui);
             CityPopup popup = window.AddComponent<CityPopup>();
             Kit.Wire(popup, "nameField", NameField(window.transform));
             Kit.Wire(popup, "followerListParent", Kit.UiObj("Followers", window.transform).transform);
@@ -135,7 +124,7 @@ namespace Player
         /// </summary>
         private static FollowerPopup BuildFollowerPopup(Transform ui, FeedbackControls feedback)
         {
-            GameObject window = Panel("FollowerPopup", ui);
+            GameObject window = Kit.Panel("FollowerPopup", ui);
             FollowerPopup popup = window.AddComponent<FollowerPopup>();
             Transform t = window.transform;
             Kit.Wire(popup, "nameField", NameField(t));
@@ -165,7 +154,7 @@ namespace Player
 
         private static SimpleFollowerPopup BuildSimpleFollowerPopup(Transform ui)
         {
-            GameObject window = Panel("SimpleFollowerPopup", ui);
+            GameObject window = Kit.Panel("SimpleFollowerPopup", ui);
             SimpleFollowerPopup popup = window.AddComponent<SimpleFollowerPopup>();
             Kit.Wire(popup, "CityIcon", CityIconIn(window.transform));
             Kit.Wire(popup, "_infoButton", Kit.Button("Info", window.transform, "?"));
@@ -177,7 +166,7 @@ namespace Player
         /// <summary>The popup of a selected thing (ore, animal, farm, ...): one page for each kind, made ready by the scene's Initializer.</summary>
         private static void BuildSelectPopup(Transform ui)
         {
-            GameObject window = Panel("SelectPopup", ui);
+            GameObject window = Kit.Panel("SelectPopup", ui);
             SelectPopup popup = window.AddComponent<SelectPopup>();
             Kit.Wire(popup, "_infoButton", Kit.Button("Info", window.transform, "?"));
             Type[] kinds =
