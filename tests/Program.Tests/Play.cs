@@ -13,22 +13,22 @@ namespace Program.Tests
         /// <summary>A fresh run: every scene object gone, a new data folder, the first scene loaded and the menu reached.</summary>
         public static void Start()
         {
-            EngineHost.Reset();
-            EngineHost.LogLevel = LogType.Error;
-            EngineHost.PersistentDataPath = Path.Combine(Path.GetTempPath(), "program-tests", Guid.NewGuid().ToString("N"));
-            // The same world each run, so that a failure can be seen again.
-            UnityEngine.Random.InitState(20261213);
-            Player.Game.Start();
+            StartOn(Path.Combine(Path.GetTempPath(), "program-tests", Guid.NewGuid().ToString("N")));
         }
 
         /// <summary>The player started again on the same data folder, as after quitting: what the game keeps on quit is written first.</summary>
         public static void Restart()
         {
-            string data = EngineHost.PersistentDataPath;
             EngineHost.Quit();
+            StartOn(EngineHost.PersistentDataPath);
+        }
+
+        private static void StartOn(string data)
+        {
             EngineHost.Reset();
             EngineHost.LogLevel = LogType.Error;
             EngineHost.PersistentDataPath = data;
+            // The same world each run, so that a failure can be seen again.
             UnityEngine.Random.InitState(20261213);
             Player.Game.Start();
         }

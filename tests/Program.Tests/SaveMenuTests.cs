@@ -2,19 +2,12 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
-using Object = UnityEngine.Object;
 
 namespace Program.Tests
 {
     /// <summary>Continue in a fresh start, the world's pause menu and its save under a name, a long game's save and one during a trade deal.</summary>
     public class SaveMenuTests
     {
-        static void Continue()
-        {
-            Play.Click("Menu/Main/Continue");
-            Play.Until(() => Object.FindObjectOfType<GameInitializer>() == null && Map.current != null);
-        }
-
         // What the player sees of the world: the city's name and followers, and the calendar.
         static string Screen()
         {
@@ -29,7 +22,7 @@ namespace Program.Tests
             string world = Screen();
 
             Play.Restart();
-            Continue();
+            SaveTests.Continue();
 
             Assert.Equal(world, Screen());
             Assert.Equal(0, EngineHost.ErrorCount);
@@ -56,7 +49,7 @@ namespace Program.Tests
             Play.Until(() => GameObject.Find("Menu/Main/Continue") != null);
 
             Assert.Equal("UR", SaveFile.Get().GetAll().Single().name);
-            Continue();
+            SaveTests.Continue();
             Assert.Equal("UR", SaveDataContext.Get().name.ValueOr(string.Empty));
             Assert.Equal(0, EngineHost.ErrorCount);
         }

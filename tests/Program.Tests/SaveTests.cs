@@ -19,6 +19,12 @@ namespace Program.Tests
             GameInitializer.SwitchMenu();
             Play.Until(() => GameObject.Find("Menu/Main/Continue") != null);
             Assert.True(GameObject.Find("Menu/Main/Continue").GetComponent<Button>().interactable);
+            return Continue();
+        }
+
+        /// <summary>Continue on the menu's main page: the newest save loads; returns the loaded map.</summary>
+        internal static Map Continue()
+        {
             Play.Click("Menu/Main/Continue");
             Play.Until(() => Object.FindObjectOfType<GameInitializer>() == null && Map.current != null);
             return Map.current;
