@@ -37,7 +37,16 @@ namespace Player
                     return true;
                 case "click":
                     GameObject target = Find(argument, output);
-                    if (target != null)
+                    if (target != null && target.GetComponent<RectTransform>() == null)
+                    {
+                        // An object of the world: the pointer goes over it, and the mouse button of the game's
+                        // CameraDrag binding (Startup.SetupInput: Mouse0) is pressed for a frame and released the next.
+                        EngineHost.PointAt(target);
+                        EngineHost.PressMouseButton(0);
+                        EngineHost.RunFrames(3);
+                        output.WriteLine("clicked " + argument);
+                    }
+                    else if (target != null)
                     {
                         output.WriteLine(EngineHost.Click(target) ? "clicked " + argument : "nothing to click at " + argument);
                         EngineHost.RunFrame();

@@ -12,6 +12,27 @@ namespace Player
     {
         private static readonly Dictionary<string, GameObject> made = new Dictionary<string, GameObject>();
 
+        /// <summary>The layers of what a click in the world picks, as FeedbackControls' masks read them.</summary>
+        public const int CityLayer = 8, MainBuildingLayer = 9, HutLayer = 10, FollowerLayer = 11, SelectionLayer = 12;
+
+        // A click in the world picks it: it is on its layer, with a collider.
+        private static GameObject Pickable(GameObject go, int layer)
+        {
+            go.layer = layer;
+            if (go.GetComponent<Collider>() == null)
+            {
+                go.AddComponent<BoxCollider>();
+            }
+            return go;
+        }
+
+        // Selectable as its kind of thing: the select popup opens its page.
+        private static void Selectable(GameObject go, SelectPopup.Mode mode)
+        {
+            go.GetComponent<SpecificObject>().objectType = mode;
+            Pickable(go, SelectionLayer);
+        }
+
         /// <summary>A prefab: an object with these components (the first one's parts wired), made once.</summary>
         private static GameObject Make(string name, Action<GameObject> build, params Type[] components)
         {
@@ -90,6 +111,9 @@ namespace Player
                     go.GetComponent<global::City>().cityLeaderAnimator = Kit.Add<CityLeaderAnimation>("CityLeader", go.transform);
                     // The small huts that fill the city's free land (art: a blank placeholder).
                     Kit.Wire(go.GetComponent<FillerHuts>(), "fillerHutVariants", new List<GameObject> { Plain("FillerHut") });
+                    // Its land, and its main building in the middle, where a click selects the city.
+                    Pickable(go, CityLayer);
+                    Pickable(Kit.Obj("MainBuilding", go.transform), MainBuildingLayer);
                 }, typeof(AudioSource), typeof(MeshFilter), typeof(CityProperties), typeof(CityStorage),
                     typeof(CityDiplomacy), typeof(CityTrade), typeof(CityFaith), typeof(CityPredictions), typeof(CityMonument),
                     typeof(CityExpertise), typeof(CityTraits), typeof(ThoughtCollection), typeof(CitySound), typeof(CityTiers),
@@ -133,6 +157,7 @@ namespace Player
                     GameObject frustration = Kit.Obj("frustrationUI", go.transform);
                     frustration.SetActive(false);
                     Kit.Wire(go.GetComponent<global::Follower>(), "frustrationUI", frustration.AddComponent<FollowerFrustrationUI>());
+                    Pickable(go, FollowerLayer);
                 }, typeof(BoxCollider), typeof(Sylatro.FollowerAgent), typeof(FollowerNeeds),
                     typeof(FollowerModels), typeof(FollowerAnimation), typeof(ThoughtCollection), typeof(global::Follower)).GetComponent<Follower>();
             }
@@ -140,7 +165,7 @@ namespace Player
 
         public static Hut Hut
         {
-            get { return Make<Hut>("Hut", typeof(global::Hut)); }
+            get { return Make("Hut", go => Pickable(go, HutLayer), typeof(global::Hut)).GetComponent<Hut>(); }
         }
 
         public static SimpleFollower SimpleFollower
@@ -155,6 +180,7 @@ namespace Player
                         models[(int)model] = SimpleFollowerModel(model);
                     }
                     Kit.Wire(go.GetComponent<global::SimpleFollower>(), "modelPrefabs", models);
+                    Pickable(go, FollowerLayer);
                 }, typeof(Sylatro.SimpleFollowerAgent), typeof(global::SimpleFollower)).GetComponent<SimpleFollower>();
             }
         }
@@ -165,10 +191,10 @@ namespace Player
             {
                 case global::SimpleFollower.Model.Cow:
                     // The trade cow: it moos as it sets out, and can be selected to show what it hauls.
-                    return Make("Model " + model, go => go.GetComponent<SpecificObject>().objectType = SelectPopup.Mode.TradeCow,
+                    return Make("Model " + model, go => Selectable(go, SelectPopup.Mode.TradeCow),
                         typeof(FollowerAnimation), typeof(AudioSource), typeof(AnimalSound), typeof(SpecificObject), typeof(CowDetails));
                 case global::SimpleFollower.Model.Child:
-                    return Make("Model " + model, go => go.GetComponent<SpecificObject>().objectType = SelectPopup.Mode.Child,
+                    return Make("Model " + model, go => Selectable(go, SelectPopup.Mode.Child),
                         typeof(FollowerAnimation), typeof(SpecificObject), typeof(Child));
                 default:
                     return Make("Model " + model, null, typeof(FollowerAnimation));
@@ -186,7 +212,9 @@ namespace Player
                     foreach (string data in new[] { "farmData", "mineData", "cityData", "monumentData", "hutData", "migrateBoatData" })
                     {
                         object value = EngineHost.Read(site, data);
-                        EngineHost.Wire(value, "prefab", Plain("Site", typeof(SpecificObject)));
+                        // The hut site tells what the city's locked huts wait for.
+                        EngineHost.Wire(value, "prefab", data == "hutData" ? Make("HutSite", go => Selectable(go, SelectPopup.Mode.HutConstruction), typeof(SpecificObject))
+                            : Plain("Site", typeof(SpecificObject)));
                         EngineHost.Wire(value, "decorationPrefabs", new List<GameObject> { Plain("Decoration") });
                         EngineHost.Wire(site, data, value);
                     }
@@ -217,7 +245,7 @@ namespace Player
 
         public static Ore Ore
         {
-            get { return Make<Ore>("Ore", typeof(SpecificObject), typeof(global::Ore)); }
+            get { return Make("Ore", go => Selectable(go, SelectPopup.Mode.Ore), typeof(SpecificObject), typeof(global::Ore)).GetComponent<Ore>(); }
         }
 
         public static OreMesh OreMesh(string kind)
@@ -230,15 +258,18 @@ namespace Player
             get
             {
                 // Its models: growing, grown with berries, grown without, withered.
-                return Make("BerryBush", go => Kit.Wire(go.GetComponent<global::BerryBush>(), "models",
-                    new[] { Kit.Obj("Growing", go.transform), Kit.Obj("Berries", go.transform), Kit.Obj("Picked", go.transform), Kit.Obj("Withered", go.transform) }),
-                    typeof(SpecificObject), typeof(global::BerryBush)).GetComponent<BerryBush>();
+                return Make("BerryBush", go =>
+                {
+                    Kit.Wire(go.GetComponent<global::BerryBush>(), "models",
+                        new[] { Kit.Obj("Growing", go.transform), Kit.Obj("Berries", go.transform), Kit.Obj("Picked", go.transform), Kit.Obj("Withered", go.transform) });
+                    Selectable(go, SelectPopup.Mode.Berries);
+                }, typeof(SpecificObject), typeof(global::BerryBush)).GetComponent<BerryBush>();
             }
         }
 
         public static FishSchool FishSchool
         {
-            get { return Make<FishSchool>("FishSchool", typeof(SpecificObject), typeof(global::FishSchool)); }
+            get { return Make("FishSchool", go => Selectable(go, SelectPopup.Mode.FishSchools), typeof(SpecificObject), typeof(global::FishSchool)).GetComponent<FishSchool>(); }
         }
 
         /// <summary>
@@ -258,7 +289,14 @@ namespace Player
                 T animal = go.GetComponent<T>();
                 animal.aValues = Assets.Animal(typeof(T).Name);
                 Kit.Wire(animal, "babyAnimalPrefab", Animal<T>(young, name).gameObject);
+                Selectable(go, SelectPopup.Mode.Animal);
             }, typeof(Animator), typeof(Sylatro.AnimalAgent), typeof(SpecificObject), typeof(AnimalAnimation), typeof(T)).GetComponent<T>();
+        }
+
+        /// <summary>What a click on a farm picks; the farm sets itself on it.</summary>
+        public static GameObject FarmSelectable
+        {
+            get { return Make("FarmSelectable", go => Selectable(go, SelectPopup.Mode.Farm), typeof(SpecificObject)); }
         }
 
         public static GameObject HarbourBuilding
@@ -278,6 +316,7 @@ namespace Player
                 building.expertiseType = type;
                 Kit.Wire(building, "modelTiers", Tiers(go));
                 Kit.Wire(building, "tweenNotification", Plain("TweenedNotification prefab", typeof(TweenedNotification)).GetComponent<TweenedNotification>());
+                Pickable(go, SelectionLayer);
             }, typeof(AudioSource), typeof(global::ExpertiseBuilding)).GetComponent<ExpertiseBuilding>();
         }
 
@@ -294,6 +333,7 @@ namespace Player
                 Kit.Wire(monument, "tierObjects", Tiers(go));
                 Type building = typeof(BuildingAudio).GetNestedType("Building", System.Reflection.BindingFlags.NonPublic);
                 Kit.Wire(go.GetComponent<BuildingAudio>(), "buildingType", Enum.Parse(building, "Monument"));
+                Pickable(go, SelectionLayer);
             }, typeof(AudioSource), typeof(BuildingAudio), typeof(MonumentObject));
         }
 

@@ -283,7 +283,7 @@ namespace Player
             Kit.Wire(map, "hippoPrefab", Prefabs.Animal<Hippo>());
             Kit.Wire(map, "harbourBuildingDeckPrefabs", new[] { Prefabs.HarbourBuilding });
             Kit.Wire(map, "harbourBuildingWaterPrefabs", new[] { Prefabs.HarbourBuilding });
-            Kit.Wire(map, "farmSelectablePrefab", Prefabs.Plain("FarmSelectable", typeof(SpecificObject)));
+            Kit.Wire(map, "farmSelectablePrefab", Prefabs.FarmSelectable);
             foreach (string farmPart in new[] { "farmHousePrefab", "abandonedFarmHousePrefab", "fireParticle", "smallCropPrefab", "mediumCropPrefab", "bigCropPrefab" })
             {
                 Kit.Wire(map, farmPart, Prefabs.Plain(farmPart));

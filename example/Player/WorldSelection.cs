@@ -20,6 +20,12 @@ namespace Player
             camera.transform.position = new Vector3(0f, 330f, -100f);
             camera.transform.rotation = Quaternion.Euler(60f, 0f, 0f);
 
+            // What a click in the world picks, each on its layer.
+            feedback.cityLayer = 1 << Prefabs.CityLayer;
+            feedback.mainBuildingLayer = 1 << Prefabs.MainBuildingLayer;
+            feedback.hutLayer = 1 << Prefabs.HutLayer;
+            feedback.followerLayer = 1 << Prefabs.FollowerLayer;
+            feedback.selectionLayer = 1 << Prefabs.SelectionLayer;
             Kit.Wire(feedback, "cityNameplatePrefab", Nameplate());
             CityPopup cityPopup = BuildCityPopup(ui);
             Kit.Wire(feedback, "cityPopup", cityPopup);

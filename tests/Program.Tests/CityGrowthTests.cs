@@ -23,6 +23,9 @@ namespace Program.Tests
             Assert.True(building.centerTile.RealDistance(city.centerTile) <= city.influence.tiles.Max(t => t.RealDistance(city.centerTile)));
             Play.Until(() => building.CurrentTier == 1, 6000);
             Assert.Equal(ExpertiseType.Granary, expertise.firstAcquiredExpertise);
+            // A click on it shows its page.
+            Play.Run("click " + Play.PathOf(building.transform));
+            Assert.Contains("SelectExpertisePage/tierHeaderText: \"TIER 1\"", Play.Run("show UI/SelectPopup"));
 
             // The first tier lets the level rise; at level 2 the next tier's cost is taken on and built.
             Play.Run("key F4");
@@ -47,6 +50,8 @@ namespace Program.Tests
             Assert.Equal(MonumentTier.One, monument.Tier);
             Assert.Equal((int)monument.Type, monument.MonumentObject.monumentTypeIndex);
             Assert.Equal(monument.centerTile.point, monument.MonumentObject.transform.position);
+            Play.Run("click " + Play.PathOf(monument.MonumentObject.transform));
+            Assert.NotNull(GameObject.Find("UI/SelectPopup/SelectMonumentPage"));
             Assert.Equal(0, EngineHost.ErrorCount);
         }
     }

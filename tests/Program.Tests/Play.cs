@@ -49,6 +49,12 @@ namespace Program.Tests
             EngineHost.RunFrame();
         }
 
+        /// <summary>The object's path, the names from the root, as a click takes it.</summary>
+        public static string PathOf(Transform t)
+        {
+            return t.parent == null ? t.name : PathOf(t.parent) + "/" + t.name;
+        }
+
         /// <summary>Runs frames until the condition holds; fails after the most frames given.</summary>
         public static void Until(Func<bool> condition, int most = 2000)
         {

@@ -75,5 +75,43 @@ namespace Program.Tests
             Assert.Null(GameObject.Find("UI/WorldOverview"));
             Assert.Contains("[text field: \"" + map.cities[0].CityName.ToUpper() + "\"]", Play.Run("show UI/CityPopup/Name"));
         }
+
+        [Fact]
+        public void AClickInTheWorldPicksWhatIsUnderThePointer()
+        {
+            Map map = Play.NewGame();
+            City city = map.cities[0];
+            Animal animal = Object.FindObjectsOfType<Animal>().First(a => a.animalType == AnimalType.Antelope);
+            Assert.Equal("clicked " + Play.PathOf(animal.transform) + "\n", Play.Run("click " + Play.PathOf(animal.transform)));
+            string page = Play.Run("show UI/SelectPopup");
+            Assert.Contains("SelectAnimalPage/animalTypeText: \"POPUP_SELECTABLE_ANIMAL_TITLE_ANTELOPE\"", page);
+            Assert.Contains("SelectAnimalPage/habitatValueText: \"" + animal.aValues.habitatPreferredTypes[0] + "\"", page);
+
+            // The main building selects its city; its land around it does not.
+            Play.Run("click " + Play.PathOf(city.transform));
+            Assert.Null(GameObject.Find("UI/CityPopup"));
+            Play.Run("click " + Play.PathOf(city.transform) + "/MainBuilding");
+            Assert.Contains("[text field: \"" + city.CityName.ToUpper() + "\"]", Play.Run("show UI/CityPopup/Name"));
+            Assert.Null(GameObject.Find("UI/SelectPopup"));
+
+            // A hut picks its follower, a second click on it lets go; a follower is picked by its model too.
+            Hut hut = city.GetComponentsInChildren<Hut>().First();
+            Play.Run("click " + Play.PathOf(hut.transform));
+            Assert.Same(hut.follower, FeedbackControls.instance.activeFollower);
+            Assert.Null(GameObject.Find("UI/CityPopup"));
+            Assert.Contains("Name: [text field: \"" + hut.follower.CurrentName.ToUpper() + "\"]", Play.Run("show UI/FollowerPopup"));
+            Play.Run("click " + Play.PathOf(hut.transform));
+            Assert.Null(FeedbackControls.instance.activeFollower);
+            Assert.Null(GameObject.Find("UI/FollowerPopup"));
+            Follower other = city.followers.First(f => f != hut.follower);
+            Play.Run("click " + Play.PathOf(other.GetComponentsInChildren<FollowerAnimation>().Last().transform));
+            Assert.Same(other, FeedbackControls.instance.activeFollower);
+
+            // The island's ground lets go of everything.
+            Play.Run("click " + Play.PathOf(global::World.GetInstance().islands[0].transform));
+            Assert.Null(FeedbackControls.instance.activeFollower);
+            Assert.Null(GameObject.Find("UI/FollowerPopup"));
+            Assert.Equal(0, EngineHost.ErrorCount);
+        }
     }
 }

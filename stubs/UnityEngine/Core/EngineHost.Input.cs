@@ -1,5 +1,6 @@
 // Part of the engine stand-in, and not Unity's API: the host's input: keys and mouse buttons it presses, the mouse,
-// the wheel, the screen size, clicks on objects and text typed into input fields. Nothing is pressed otherwise.
+// the wheel, the screen size, clicks on objects, the object of the world the pointer is over and text typed into input
+// fields. Nothing is pressed otherwise.
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -18,6 +19,9 @@ namespace UnityEngine
         // The object the pointer is over (the last one clicked), and it with its parents, which had the pointer enter.
         private static GameObject pointerEnter;
         private static readonly List<GameObject> hovered = new List<GameObject>();
+
+        // The object of the world (not the UI) that the host holds the pointer over.
+        private static GameObject worldPointer;
 
         /// <summary>Presses a key (or mouse button) for one frame: down in the next frame, up in the one after.</summary>
         public static void PressKey(KeyCode key)
@@ -49,6 +53,24 @@ namespace UnityEngine
         {
             mousePosition = position;
             MovePointerTo(null, NewPointerEventData());
+            worldPointer = null;
+        }
+
+        /// <summary>Holds the pointer over an object of the world, off the UI: the mouse goes to the object's point on the main
+        /// camera's screen from the next frame on, and a ray from the camera under the pointer meets the object (Physics),
+        /// until the mouse moves or a click goes elsewhere.</summary>
+        public static void PointAt(GameObject target)
+        {
+            Camera camera = Camera.main;
+            Vector3 point = camera != null ? camera.WorldToScreenPoint(target.transform.position) : mousePosition;
+            SetMousePosition(new Vector3(point.x, point.y, 0f));
+            worldPointer = target;
+        }
+
+        /// <summary>The object of the world the pointer is over, if it is still there and active.</summary>
+        internal static GameObject WorldPointer
+        {
+            get { return worldPointer != null && worldPointer.activeInHierarchy ? worldPointer : null; }
         }
 
         /// <summary>Turns the mouse wheel by so many notches (up is positive) in the next frame.</summary>
@@ -72,6 +94,7 @@ namespace UnityEngine
         {
             PointerEventData data = NewPointerEventData();
             MovePointerTo(target, data);
+            worldPointer = null;
 
             GameObject pressed = ExecuteEvents.ExecuteHierarchy<IPointerDownHandler>(target, h => h.OnPointerDown(data));
             if (pressed == null)
@@ -199,6 +222,7 @@ namespace UnityEngine
             pendingScroll = 0f;
             pointerEnter = null;
             hovered.Clear();
+            worldPointer = null;
             LayoutRebuilder.Clear();
             Cursor.visible = true;
             Cursor.lockState = CursorLockMode.None;

@@ -1,4 +1,5 @@
-// Part of the engine stand-in (replaces Unity): Collider, BoxCollider and MeshCollider, which keep their shape; no physics query meets them.
+// Part of the engine stand-in (replaces Unity): Collider, BoxCollider and MeshCollider, which keep their shape; a ray from the camera under the pointer meets the
+// collider of the object of the world that the host holds the pointer over, and those of its parents (Physics).
 namespace UnityEngine
 {
     public class Collider : Component
