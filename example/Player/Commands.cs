@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace Player
@@ -37,9 +38,10 @@ namespace Player
                     return true;
                 case "click":
                     GameObject target = Find(argument, output);
-                    if (target != null && target.GetComponent<RectTransform>() == null)
+                    if (target != null && target.GetComponent<RectTransform>() == null
+                        && !target.GetComponentsInParent<MonoBehaviour>().Any(b => b is IPointerClickHandler || b is IPointerDownHandler))
                     {
-                        // An object of the world: the pointer goes over it, and the mouse button of the game's
+                        // An object of the world that is no control: the pointer goes over it, and the mouse button of the game's
                         // CameraDrag binding (Startup.SetupInput: Mouse0) is pressed for a frame and released the next.
                         EngineHost.PointAt(target);
                         EngineHost.PressMouseButton(0);
