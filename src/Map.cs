@@ -683,13 +683,18 @@ public class Map : GameTimeSystem, ITimeUnitUpdate, IAgeUpdate, ICycleUpdate
     }
 
     /// <summary>
-    /// Takes a city off the map and its island for good and destroys it.
+    /// Takes a city off the map and its island for good, with its followers and the other cities'
+    /// relations to it, and destroys it.
     /// </summary>
     public void RemoveCity(City city)
     {
         cities.Remove(city);
         if (city.island != null)
             city.island.cities.Remove(city);
+        foreach (var follower in city.followers)
+            followers.Remove(follower);
+        foreach (var other in cities)
+            other.cityRelations.RemoveCityFromRelationsList(city);
 
         if (FeedbackControls.instance)
             FeedbackControls.instance.RemoveCity(city);

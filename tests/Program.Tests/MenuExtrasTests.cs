@@ -107,8 +107,11 @@ namespace Program.Tests
             Play.Run("key F6");
             Assert.True(first.cityRelations.GetOpinionByCity(second).atWar);
 
+            // The city goes with its followers (the main count's) and the other's relation to it.
             Play.Run("key F7");
             Assert.Same(second, map.cities.Single());
+            Assert.Equal(second.followers.Count.ToString(), Shown("UI/MainUI/followersAmountText"));
+            Play.Run("key N");
             EngineHost.RunFrames(30);
             Assert.Equal(0, EngineHost.ErrorCount);
         }
