@@ -1,9 +1,9 @@
 using UnityEngine;
 
 /// <summary>
-/// The game's log, as a bug report attaches it. Its backend collects the messages; the scene
-/// object sets up a UnityLog backend if none is set yet. The first one (Startup's) lives through
-/// scene loads, so that a report from any scene finds it.
+/// The game's log, as a bug report attaches it. Its backend reads the messages from the log that
+/// Unity keeps; the scene object sets up a UnityLog backend if none is set yet. The first one
+/// (Startup's) lives through scene loads, so that a report from any scene finds it.
 /// </summary>
 public class Log : MonoBehaviour
 {

@@ -1,40 +1,23 @@
-using System.Collections.Generic;
-using System.Text;
+using System.IO;
 using UnityEngine;
 
 /// <summary>
-/// A log backend that keeps the latest messages Unity logs (errors with their stack traces).
+/// A log backend over the log that Unity keeps: the player's log file, which holds every message
+/// of the run, also those logged before this backend was set.
 /// </summary>
 public class UnityLog
 {
-    private const int maxMessages = 500;
-
-    private readonly Queue<string> messages = new Queue<string>();
-
-    public UnityLog()
-    {
-        Application.logMessageReceived += OnLogMessageReceived;
-    }
-
-    private void OnLogMessageReceived(string condition, string stackTrace, LogType type)
-    {
-        bool isError = type == LogType.Error || type == LogType.Exception || type == LogType.Assert;
-        messages.Enqueue(isError
-            ? string.Format("[{0}] {1}\n{2}", type, condition, stackTrace)
-            : string.Format("[{0}] {1}", type, condition));
-        while (messages.Count > maxMessages)
-        {
-            messages.Dequeue();
-        }
-    }
-
     public string GetLogString()
     {
-        var builder = new StringBuilder();
-        foreach (var message in messages)
+        string path = Application.consoleLogPath;
+        if (!File.Exists(path))
         {
-            builder.AppendLine(message);
+            return string.Empty;
         }
-        return builder.ToString();
+        using (var stream = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+        using (var reader = new StreamReader(stream))
+        {
+            return reader.ReadToEnd();
+        }
     }
 }

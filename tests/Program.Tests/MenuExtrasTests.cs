@@ -63,7 +63,7 @@ namespace Program.Tests
                 Assert.Equal("The bug report was sent. Thank you!", Shown("Menu/BugReport/Message/Text"));
                 string issue = File.ReadAllText(Directory.GetFiles(folder).Single());
                 Assert.Contains("Summary: The river dries up in winter", issue);
-                Assert.Contains("Log:\n[Log] Something went wrong in the menu", issue);
+                Assert.Contains("[Log] Something went wrong in the menu\n", issue);
                 Play.Click("Menu/BugReport/Message/Ok");
                 Assert.NotNull(GameObject.Find("Menu/Main"));
             }
@@ -83,7 +83,7 @@ namespace Program.Tests
         }
 
         [Fact]
-        public void DeveloperKeysFoundACityStartAWarAndRemoveTheFirstCity()
+        public void DeveloperKeysFoundACityStartAWarRemoveTheFirstCityAndLogTheFollowers()
         {
             // A world of one island (the hard island preset), as a war is fought on one island.
             Play.Start();
@@ -114,6 +114,13 @@ namespace Program.Tests
             Play.Run("key N");
             EngineHost.RunFrames(30);
             Assert.Equal(0, EngineHost.ErrorCount);
+
+            // Each follower's info, in the log that a bug report from the menu attaches.
+            Play.Run("key F11");
+            string info = "[Log] Name: " + second.followers[0].name + "\n";
+            GameInitializer.SwitchMenu();
+            Play.Until(() => GameObject.Find("Menu/Main") != null);
+            Assert.Contains(info, Log.GetInstance().GetLogString());
         }
     }
 }

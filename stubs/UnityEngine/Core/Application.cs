@@ -25,15 +25,6 @@ namespace UnityEngine
 
     public static class Application
     {
-        public delegate void LogCallback(string condition, string stackTrace, LogType type);
-
-        public static event LogCallback logMessageReceived;
-
-        internal static void RaiseLogMessage(string message, LogType type)
-        {
-            logMessageReceived?.Invoke(message, type == LogType.Exception ? Environment.StackTrace : string.Empty, type);
-        }
-
         private static string persistentDataPathValue;
 
         public static string persistentDataPath
@@ -48,6 +39,12 @@ namespace UnityEngine
                 return persistentDataPathValue;
             }
             internal set { persistentDataPathValue = value; }
+        }
+
+        /// <summary>The player's log file, Player.log in the data folder, where Debug keeps every message.</summary>
+        public static string consoleLogPath
+        {
+            get { return Path.Combine(persistentDataPath, "Player.log"); }
         }
 
         public static bool isPlaying { get { return true; } }

@@ -1,5 +1,6 @@
-// Part of the engine stand-in (replaces Unity): Debug, which writes the game's log to standard error.
+// Part of the engine stand-in (replaces Unity): Debug, which writes the game's log to standard error and to Player.log.
 using System;
+using System.IO;
 
 namespace UnityEngine
 {
@@ -20,13 +21,30 @@ namespace UnityEngine
             {
                 EngineHost.ErrorCount++;
             }
-            Application.RaiseLogMessage(message, type);
             // Exceptions are as severe as errors, though the engine numbers them last.
             LogType severity = type == LogType.Exception ? LogType.Error : type;
             if (EngineHost.LogLevel >= severity)
             {
                 Console.Error.WriteLine("[" + type + "] " + message);
             }
+            WriteLogFile("[" + type + "] " + message);
+        }
+
+        private static string logPath;
+        private static StreamWriter logFile;
+
+        // Every message, as the player keeps them in its log file (Application.consoleLogPath, in
+        // the data folder), begun anew in each data folder that the run takes.
+        private static void WriteLogFile(string line)
+        {
+            string path = Application.consoleLogPath;
+            if (path != logPath)
+            {
+                logFile?.Dispose();
+                logPath = path;
+                logFile = new StreamWriter(new FileStream(path, FileMode.Create, FileAccess.Write, FileShare.ReadWrite)) { AutoFlush = true };
+            }
+            logFile.WriteLine(line);
         }
 
         public static void Log(object message) { Write(LogType.Log, Convert.ToString(message)); }
