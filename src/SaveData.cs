@@ -62,7 +62,8 @@ public static class SaveData
     /// <summary>
     /// A list or array of a type saved by reference (AsReferenceDefault) holds its items by
     /// reference too, as a single member of that type does, so that an item held elsewhere as well
-    /// stays one instance; protobuf-net applies the type's default to single members only.
+    /// stays one instance; protobuf-net applies the type's default to single members only. The
+    /// same holds in the lists of a generic contract that a member holds (ProtoWrap.Queue's items).
     /// </summary>
     private static void AddItemReferences(RuntimeTypeModel model, Type type)
     {
@@ -72,6 +73,8 @@ public static class SaveData
                 : (ProtoContractAttribute)Attribute.GetCustomAttribute(member.ItemType, typeof(ProtoContractAttribute), false);
             if (contract != null && contract.AsReferenceDefault && !member.ItemType.IsValueType)
                 member.AsReference = true;
+            if (member.MemberType.IsGenericType && Attribute.IsDefined(member.MemberType, typeof(ProtoContractAttribute), false))
+                AddItemReferences(model, member.MemberType);
         }
     }
 

@@ -45,8 +45,15 @@ namespace Program.Tests
         public void ContinueLoadsTheSavedGameBack()
         {
             Map map = Play.NewGame();
+            // A grown child waits in the full city's queue for a hut, held by its parent as well.
+            City city = map.cities[0];
+            Follower parent = city.followers[0];
+            // Born as DeliverChild has a child born.
+            ChildData child = city.SpawnChild(parent);
+            parent.children.Add(child);
+            child.myAge = city.GetChildMoveOutAge;
             GameTime.GetInstance().QueueTime(25f);
-            EngineHost.RunFrames(2);
+            Play.Until(() => city.grownChildrenQueue.Count > 0);
             SaveDataContext context = SaveDataContext.Get();
             context.name = Option.Some("Ur");
             string[] world = World(map);
@@ -65,6 +72,8 @@ namespace Program.Tests
             // Only the frames of the loading itself have passed since.
             Assert.InRange(GameTime.GetInstance().totalTime - time, 0f, 1f);
             Assert.Equal(history, HistoryManager.GetInstance().historyEvents.Select(e => e.type));
+            city = map.cities[0];
+            Assert.Same(city.followers.Single(f => f.CurrentName == parent.CurrentName).children.Single(), city.grownChildrenQueue.Single());
         }
 
         [Fact]
