@@ -8,7 +8,8 @@ namespace Player
     /// The relations between the cities in the world scene: the relations tablet (DiplomacyUIController,
     /// bound to Dispositions, N) with a group per city and a bar per other city, the diplomacy lines
     /// between the cities (DiplomacyRelationsDrawer, under the feedback controls) with their toggle,
-    /// the diplomacy popup that FeedbackControls opens, and the trade cow's page of the select popup.
+    /// the diplomacy popup that FeedbackControls opens, the lines of the trade routes (drawn for a
+    /// selected city), and the trade cow's page of the select popup.
     /// </summary>
     public static class WorldDiplomacy
     {
@@ -42,6 +43,7 @@ namespace Player
             Kit.Bind("Dispositions", drawer.ToggleShow);
             Kit.Wire(feedback, "diplomacyRelationsDrawer", drawer);
             Kit.Wire(feedback, "_diplomacyPopup", Popup(ui));
+            Kit.Wire(Object.FindObjectOfType<DrawTradeRelationsLine>(), "relationsLinePrefab", TradeLinePrefab());
 
             TradeCowPage();
         }
@@ -118,6 +120,43 @@ namespace Player
             Kit.Wire(page, "informationPageName", "Trade");
             SelectPage[] pages = (SelectPage[])EngineHost.Read(select, "pages") ?? new SelectPage[0];
             Kit.Wire(select, "pages", pages.Concat(new SelectPage[] { page }).ToArray());
+        }
+
+        /// <summary>
+        /// A trade route between two cities: a line each way, drawn with a material (RelationsLine
+        /// scales its arrows' texture to the width), and on either side an icon for each resource.
+        /// </summary>
+        private static GameObject TradeLinePrefab()
+        {
+            return EngineHost.BuildAsset(() =>
+            {
+                GameObject go = Kit.Obj("TradeLine");
+                RelationsLine line = go.AddComponent<RelationsLine>();
+                line.outgoingLine = TradeLineRenderer("Outgoing", go.transform);
+                line.inComingLine = TradeLineRenderer("Incoming", go.transform);
+                foreach (string resource in new[] { "food", "metal", "gems", "gold", "obsidian", "wealth" })
+                {
+                    Kit.Wire(line, resource + "SpriteGO", TradeIcon(resource, go.transform));
+                    Kit.Wire(line, "out" + resource + "SpriteGO", TradeIcon("out" + resource, go.transform));
+                }
+                Kit.AutoWire(go);
+                return go;
+            });
+        }
+
+        private static LineRenderer TradeLineRenderer(string name, Transform parent)
+        {
+            LineRenderer renderer = Kit.Add<LineRenderer>(name, parent);
+            renderer.sharedMaterial = new Material(Shader.Find("Standard")) { name = "TradeLine" };
+            return renderer;
+        }
+
+        // An icon of a resource over the line, turned to the camera.
+        private static GameObject TradeIcon(string name, Transform parent)
+        {
+            GameObject icon = Kit.Add<SpriteRenderer>(name, parent).gameObject;
+            icon.AddComponent<TradeSprite>();
+            return icon;
         }
 
         /// <summary>Half a line from a city towards another, with the feeling's icon and an icon at its end.</summary>

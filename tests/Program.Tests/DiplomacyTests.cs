@@ -78,6 +78,15 @@ namespace Program.Tests
             Assert.Equal(deal.boughtAmount, buyer.cProps.storage.totalGems);
             Assert.True(seller.cProps.storage.GetWealth > sellerWealth);
 
+            // An important message's click on the buyer selects it, which draws its trade route.
+            int errors = EngineHost.ErrorCount;
+            BulletinBoard.instance.AddMessage(new BulletinMessage(BulletinMessage.MessageCategory.Follower, "Title", "Few", null, 1f,
+                buyer.SelectAndSnapTo, null, BulletinMessage.MsgType.ImportantFewFollowersLeft));
+            EngineHost.RunFrame();
+            Play.Click("UI/BulletinBoard/NewImportantMessage/Message");
+            Assert.Equal(errors, EngineHost.ErrorCount);
+            Assert.True(deal.tradeRelationsLine.gameObject.activeInHierarchy);
+
             // The cow walks out towards the seller, and home again once the deal is done.
             SimpleFollower cow = deal.tradeCow;
             Assert.NotNull(cow.GetComponentInChildren<CowDetails>());
