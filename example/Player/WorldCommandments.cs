@@ -30,6 +30,13 @@ namespace Player
             BuildWordTablet(wordTablet.transform, commandments);
             TabletGUI active = BuildTablets(tablet.transform, tabletToggle.transform, commandments);
             commandments.commandmentTabletToggle = tabletToggle;
+            // The pairs that CommandmentInterpreter has no case for (its word switches of Produce,
+            // Consume, Destroy and Distribute, with or without Don't, end in "Unimplemented word"):
+            // Proclaim is disabled for them.
+            Verb[] verbs = { Verb.Produce, Verb.Consume, Verb.Destroy, Verb.Distribute };
+            Word[] words = { Word.Food, Word.Wealth, Word.Mountain, Word.Water };
+            commandments.DisabledCommandments = verbs.SelectMany(verb => new[] { verb, verb | Verb.DontFlag })
+                .SelectMany(verb => words.Select(word => new CommandmentManager.CommandmentAction { action = verb, target = word })).ToList();
             commandments.AddCommandmentButton.onClick.AddListener(commandments.TryCreateCommandment);
             CommandmentHistoryTreeUI history = ui.Find("CommandmentHistory").GetComponent<CommandmentHistoryTreeUI>();
             Kit.Wire(commandments, "cmdHistoryTree", history);

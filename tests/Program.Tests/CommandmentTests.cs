@@ -46,7 +46,13 @@ namespace Program.Tests
             Play.Run("key C");
             Assert.Contains("UI/CommandmentTablet/Active/Items/TabletItem(Clone)/Text: \"middle-aged produce metals\"", Play.Run("show UI/CommandmentTablet"));
 
+            // A pair that the interpreter has no case for cannot be proclaimed; with another word
+            // Proclaim is tried (and wants influence).
             Compose("Young", "Consume", "Food");
+            Assert.Equal("young consume food", Text("UI/WordTablet/Commandment"));
+            Assert.Contains("UI/AddCommandmentButton: [button, disabled]", Play.Run("show UI/AddCommandmentButton"));
+            Play.Click("UI/WordTablet/Target");
+            Play.Click("UI/WordTablet/Words/Berries");
             Play.Click("UI/AddCommandmentButton");
             Assert.Single(manager.commandments);
             Assert.Equal("Not enough influence: a commandment costs 3.", Text("UI/GodCurrencyNotification/Banner/Text"));
