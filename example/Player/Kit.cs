@@ -55,6 +55,15 @@ namespace Player
             return UiObj(name, parent).AddComponent<Image>();
         }
 
+        /// <summary>A bar or dial: an image that the code fills in part (Image.fillAmount), empty until it does.</summary>
+        public static Image Fill(string name, Transform parent)
+        {
+            Image image = Image(name, parent);
+            image.type = UnityEngine.UI.Image.Type.Filled;
+            image.fillAmount = 0f;
+            return image;
+        }
+
         public static Button Button(string name, Transform parent, string caption, UnityAction onClick = null)
         {
             GameObject go = UiObj(name, parent);
@@ -160,6 +169,17 @@ namespace Player
             typeof(LineRenderer), typeof(SpriteRenderer), typeof(TextMesh), typeof(Light), typeof(RectTransform), typeof(Transform)
         };
 
+        // The images of the game's classes that the code fills in part (their fillAmount), by class and
+        // field: a scene holds them as filled images.
+        private static readonly HashSet<string> fillFields = new HashSet<string>
+        {
+            "ProgressBar.fill", "ProgressBarAnimation.fill", "CalendarProgressionSystem.calendarYearMeter",
+            "CalendarProgressionSystem.calendarYearMeterDiscoPanel", "DiplomacyPopup._warInclinationMeter",
+            "DiplomacyPopup._allianceInclinationMeter", "BuildProjectMeters.metalMeter", "BuildProjectMeters.gemsMeter",
+            "BuildProjectMeters.goldMeter", "BuildProjectMeters.obsidianMeter", "SelectExpertisePage.expertiseProgressMeter",
+            "SelectChildPage.fill", "SelectMonumentPage._timingMeter", "SelectAnimalPage.hungerFill"
+        };
+
         // The game's small UI parts that a scene holds under the object that uses them.
         private static readonly HashSet<Type> widgetTypes = new HashSet<Type>
         {
@@ -260,6 +280,10 @@ namespace Player
             if (type == typeof(Graphic) || type == typeof(MaskableGraphic))
             {
                 return UiObj(field.Name, target.transform).AddComponent<Image>();
+            }
+            if (type == typeof(Image) && fillFields.Contains(field.DeclaringType.Name + "." + field.Name))
+            {
+                return Fill(field.Name, target.transform);
             }
             if (partTypes.Contains(type))
             {

@@ -264,7 +264,7 @@ namespace Player
         {
             GameObject go = Kit.UiObj(name, parent);
             ProgressBar bar = go.AddComponent<ProgressBar>();
-            Kit.Wire(bar, "fill", Kit.Image("Fill", go.transform));
+            Kit.Wire(bar, "fill", Kit.Fill("Fill", go.transform));
             return bar;
         }
 

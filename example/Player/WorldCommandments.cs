@@ -268,7 +268,7 @@ namespace Player
                 {
                     TabletItem item = go.AddComponent<TabletItem>();
                     Kit.Wire(item, "text", Kit.Label("Text", go.transform));
-                    Kit.Wire(item, "energyBar", Kit.Image("Life", go.transform));
+                    Kit.Wire(item, "energyBar", Kit.Fill("Life", go.transform));
                     Kit.Wire(item, "highlight", Kit.Image("Highlight", go.transform).gameObject);
                     Kit.Wire(item, "condemnButton", Kit.Button("Condemn", go.transform, "Condemn"));
                     Kit.Wire(item, "historyButton", Kit.Button("History", go.transform, "History"));

@@ -66,7 +66,7 @@ namespace Player
             gui.commandmentTargetImage = Kit.Image("Target", panel.transform);
             gui.timerWaitingText = Kit.Label("Waiting", panel.transform);
             gui.timerText = Kit.Label("Timer", panel.transform);
-            gui.timerImage = Kit.Image("TimerImage", panel.transform);
+            gui.timerImage = Kit.Fill("TimerImage", panel.transform);
             gui.cityVotesGUIsParent = (RectTransform)Kit.UiObj("Cities", panel.transform).transform;
             gui.cityVotesGUIPrefab = cityVotesPrefab ?? (cityVotesPrefab = CityVotesPrefab());
             GameObject viewerVotes = Kit.UiObj("Votes", panel.transform);
@@ -130,9 +130,9 @@ namespace Player
                 row.participationText = Kit.Label("Participation", row.votingParent.transform);
                 row.resultParent = Kit.UiObj("Result", go.transform);
                 row.previousFaithIcon = Kit.Image("PreviousFaith", row.resultParent.transform);
-                row.previousFaithMeter = Kit.Image("PreviousFaithMeter", row.resultParent.transform);
+                row.previousFaithMeter = Kit.Fill("PreviousFaithMeter", row.resultParent.transform);
                 row.currentFaithIcon = Kit.Image("Faith", row.resultParent.transform);
-                row.currentFaithMeter = Kit.Image("FaithMeter", row.resultParent.transform);
+                row.currentFaithMeter = Kit.Fill("FaithMeter", row.resultParent.transform);
                 Kit.AutoWire(go);
                 return row;
             });

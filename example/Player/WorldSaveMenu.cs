@@ -29,7 +29,7 @@ namespace Player
             GameObject saving = Kit.UiObj("Saving", ui.transform);
             Kit.Label("Text", saving.transform, "Saving");
             ProgressBarAnimation bar = Kit.UiObj("Progress", saving.transform).AddComponent<ProgressBarAnimation>();
-            Kit.Wire(bar, "fill", Kit.Image("Fill", bar.transform));
+            Kit.Wire(bar, "fill", Kit.Fill("Fill", bar.transform));
             saving.SetActive(false);
             Kit.Wire(context, "savingDialog", saving);
             Kit.Wire(context, "progressBar", bar);

@@ -48,13 +48,6 @@ namespace Player
             return icon;
         }
 
-        private static Image Fill(string name, Transform parent)
-        {
-            Image image = Kit.Image(name, parent);
-            image.type = Image.Type.Filled;
-            return image;
-        }
-
         private static Image[] Images(string name, Transform parent, int count)
         {
             Transform row = Kit.UiObj(name, parent).transform;
@@ -129,9 +122,9 @@ namespace Player
             Transform t = window.transform;
             Kit.Wire(popup, "nameField", NameField(t));
             Kit.Wire(popup, "CityIcon", CityIconIn(t));
-            Kit.Wire(popup, "workTimeFill", Fill("WorkTime", t));
-            Kit.Wire(popup, "ageFill", Fill("Age", t));
-            Kit.Wire(popup, "HungerBar", Fill("Hunger", t));
+            Kit.Wire(popup, "workTimeFill", Kit.Fill("WorkTime", t));
+            Kit.Wire(popup, "ageFill", Kit.Fill("Age", t));
+            Kit.Wire(popup, "HungerBar", Kit.Fill("Hunger", t));
             Kit.Wire(popup, "FoodStorageSymbols", Images("Food", t, 5));
             Kit.Wire(popup, "FoodEatenSymbols", Images("Eaten", t, 5));
             // The marker, then the two ends of the hunger bar.
@@ -140,7 +133,7 @@ namespace Player
             Image[] children = Images("Child", t, 4);
             foreach (Image child in children)
             {
-                Fill("Fill", child.transform);
+                Kit.Fill("Fill", child.transform);
                 Kit.Image("Circle", child.transform);
             }
             Kit.Wire(popup, "FertilitySymbols", children);
@@ -204,7 +197,7 @@ namespace Player
         {
             return new SelectHutConstructionPage.SubPage
             {
-                parent = part.gameObject, upperText = Kit.Label("Text", part), timeFill = Fill("Time", part), foodFill = Fill("Food", part),
+                parent = part.gameObject, upperText = Kit.Label("Text", part), timeFill = Kit.Fill("Time", part), foodFill = Kit.Fill("Food", part),
                 exp1TierText = Kit.Label("Expertise1Tier", part), exp2TierText = Kit.Label("Expertise2Tier", part),
                 exp1TypeImage = Kit.Image("Expertise1", part), exp2TypeImage = Kit.Image("Expertise2", part),
                 exp1CheckImage = Kit.Image("Expertise1Met", part), exp2CheckImage = Kit.Image("Expertise2Met", part),

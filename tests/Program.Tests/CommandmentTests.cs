@@ -89,7 +89,7 @@ namespace Program.Tests
             Commandment commandment = CommandmentManager.instance.commandments.Single();
             Play.Run("key C");
             Image life = GameObject.Find("UI/CommandmentTablet/Active/Items/TabletItem(Clone)/Life").GetComponent<Image>();
-            Assert.Equal(1f, life.fillAmount);
+            Assert.Contains("TabletItem(Clone)/Life: [fill 1.00]", Play.Run("show UI/CommandmentTablet/Active"));
             Play.Run("key Alpha3");
             Play.Until(() => GameObject.Find("UI/NewAssociationPopup/Content") != null, 3000);
             string header = Text("UI/NewAssociationPopup/Content/Header");
@@ -106,6 +106,8 @@ namespace Program.Tests
             // Each age the open tablet shows the life left after an interpretation.
             Play.Until(() => commandment.lifeForce < commandment.maxLifeForce, 3000);
             Play.Until(() => life.fillAmount == (float)commandment.lifeForce / commandment.maxLifeForce, 100);
+            Assert.Contains(string.Format(System.Globalization.CultureInfo.InvariantCulture, "TabletItem(Clone)/Life: [fill {0:0.00}]", life.fillAmount),
+                Play.Run("show UI/CommandmentTablet/Active"));
 
             Play.Until(() => CommandmentManager.instance.deadCommandments.Contains(commandment), 6000);
             Play.Click("UI/CommandmentTablet/ForgottenTab");

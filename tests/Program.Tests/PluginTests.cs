@@ -66,6 +66,11 @@ namespace Program.Tests
             Assert.Equal("Voting has ended! Changing cities is now enabled.", Chat.SentMessages.Last());
             Play.Click("UI/TwitchVotes/Panel/Continue");
             Assert.Equal("Continue Game", Shown("UI/TwitchVotes/Panel/Continue/Text"));
+            // The city's row shows its faith before and after the vote.
+            string row = Play.Run("show UI/TwitchVotes/Panel/Cities/" + city.CityName + "/Result");
+            Assert.Contains("Result/PreviousFaithMeter: [fill ", row);
+            Assert.Contains(string.Format(System.Globalization.CultureInfo.InvariantCulture, "Result/FaithMeter: [fill {0:0.00}]",
+                city.CurrentFaith / Values.globalFaith.maximumFaithUnits), row);
         }
 
         private static string Shown(string path)
