@@ -46,7 +46,13 @@ namespace Program.Tests
             Play.Run("key C");
             Assert.Contains("UI/CommandmentTablet/Active/Items/TabletItem(Clone)/Text: \"middle-aged produce metals\"", Play.Run("show UI/CommandmentTablet"));
 
+            // A pair that the interpreter has no case for cannot be proclaimed; with another word
+            // Proclaim is tried (and wants influence).
             Compose("Young", "Consume", "Food");
+            Assert.Equal("young consume food", Text("UI/WordTablet/Commandment"));
+            Assert.Contains("UI/AddCommandmentButton: [button, disabled]", Play.Run("show UI/AddCommandmentButton"));
+            Play.Click("UI/WordTablet/Target");
+            Play.Click("UI/WordTablet/Words/Berries");
             Play.Click("UI/AddCommandmentButton");
             Assert.Single(manager.commandments);
             Assert.Equal("Not enough influence: a commandment costs 3.", Text("UI/GodCurrencyNotification/Banner/Text"));
@@ -83,7 +89,7 @@ namespace Program.Tests
             Commandment commandment = CommandmentManager.instance.commandments.Single();
             Play.Run("key C");
             Image life = GameObject.Find("UI/CommandmentTablet/Active/Items/TabletItem(Clone)/Life").GetComponent<Image>();
-            Assert.Equal(1f, life.fillAmount);
+            Assert.Contains("TabletItem(Clone)/Life: [fill 1.00]", Play.Run("show UI/CommandmentTablet/Active"));
             Play.Run("key Alpha3");
             Play.Until(() => GameObject.Find("UI/NewAssociationPopup/Content") != null, 3000);
             string header = Text("UI/NewAssociationPopup/Content/Header");
@@ -100,6 +106,8 @@ namespace Program.Tests
             // Each age the open tablet shows the life left after an interpretation.
             Play.Until(() => commandment.lifeForce < commandment.maxLifeForce, 3000);
             Play.Until(() => life.fillAmount == (float)commandment.lifeForce / commandment.maxLifeForce, 100);
+            Assert.Contains(string.Format(System.Globalization.CultureInfo.InvariantCulture, "TabletItem(Clone)/Life: [fill {0:0.00}]", life.fillAmount),
+                Play.Run("show UI/CommandmentTablet/Active"));
 
             Play.Until(() => CommandmentManager.instance.deadCommandments.Contains(commandment), 6000);
             Play.Click("UI/CommandmentTablet/ForgottenTab");
