@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace Player
@@ -38,11 +37,15 @@ namespace Player
                     return true;
                 case "click":
                     GameObject target = Find(argument, output);
-                    if (target != null && target.GetComponent<RectTransform>() == null
-                        && !target.GetComponentsInParent<MonoBehaviour>().Any(b => b is IPointerClickHandler || b is IPointerDownHandler))
+                    if (target != null && EngineHost.Click(target))
                     {
-                        // An object of the world that is no control: the pointer goes over it, and the mouse button of the game's
-                        // CameraDrag binding (Startup.SetupInput: Mouse0) is pressed for a frame and released the next.
+                        output.WriteLine("clicked " + argument);
+                        EngineHost.RunFrame();
+                    }
+                    else if (target != null && target.GetComponent<RectTransform>() == null)
+                    {
+                        // An object of the world that takes no click itself: the pointer goes over it, and the mouse button of the
+                        // game's CameraDrag binding (Startup.SetupInput: Mouse0) is pressed for a frame and released the next.
                         EngineHost.PointAt(target);
                         EngineHost.PressMouseButton(0);
                         EngineHost.RunFrames(3);
@@ -50,7 +53,7 @@ namespace Player
                     }
                     else if (target != null)
                     {
-                        output.WriteLine(EngineHost.Click(target) ? "clicked " + argument : "nothing to click at " + argument);
+                        output.WriteLine("nothing to click at " + argument);
                         EngineHost.RunFrame();
                     }
                     return true;

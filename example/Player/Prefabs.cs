@@ -16,14 +16,13 @@ namespace Player
         public const int CityLayer = 8, MainBuildingLayer = 9, HutLayer = 10, FollowerLayer = 11, SelectionLayer = 12;
 
         // A click in the world picks it: it is on its layer, with a collider.
-        private static GameObject Pickable(GameObject go, int layer)
+        private static void Pickable(GameObject go, int layer)
         {
             go.layer = layer;
             if (go.GetComponent<Collider>() == null)
             {
                 go.AddComponent<BoxCollider>();
             }
-            return go;
         }
 
         // Selectable as its kind of thing: the select popup opens its page.

@@ -45,6 +45,9 @@ namespace UnityEngine
         // The layers a cast without a mask meets: all but "Ignore Raycast".
         private const int DefaultRaycastLayers = ~(1 << 2);
 
+        // What most casts find, shared and never added to.
+        private static readonly List<RaycastHit> none = new List<RaycastHit>();
+
         public static bool Raycast(Ray ray, float maxDistance, int layerMask)
         {
             return Hits(ray, maxDistance, layerMask).Count > 0;
@@ -90,20 +93,20 @@ namespace UnityEngine
         // What the ray meets: nothing, unless it is the main camera's ray under the pointer and the pointer is over an object of the world.
         private static List<RaycastHit> Hits(Ray ray, float maxDistance, int layerMask)
         {
-            List<RaycastHit> hits = new List<RaycastHit>();
             GameObject over = EngineHost.WorldPointer;
-            Camera camera = Camera.main;
-            if (over == null || camera == null)
+            Camera camera = over != null ? Camera.main : null;
+            if (camera == null)
             {
-                return hits;
+                return none;
             }
             Ray underPointer = camera.ScreenPointToRay(Input.mousePosition);
             Vector3 point = over.transform.position;
             float distance = Vector3.Distance(ray.origin, point);
             if (Vector3.Distance(ray.origin, underPointer.origin) > 0.01f || Vector3.Dot(ray.direction, underPointer.direction) < 0.9999f || distance > maxDistance)
             {
-                return hits;
+                return none;
             }
+            List<RaycastHit> hits = new List<RaycastHit>();
             for (Transform t = over.transform; t != null; t = t.parent)
             {
                 Collider collider = t.GetComponent<Collider>();
