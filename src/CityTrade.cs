@@ -674,9 +674,11 @@ public class CityTrade : GameTimeSystem, IAgeUpdate
 			RemoveTradeDealFromGame(this.activeTradeDeals[0]);
 		}
 
-		for(int i=0;i<potentialTradePartners.Count;i++)
+		// Every city of the map, not only this city's own partners: each city rebuilds its list on
+		// its own searches, so one may still hold this city after this city's list dropped it.
+		for(int i=0;i<myCity.map.cities.Count;i++)
 		{
-			List<City> potentialTradePartnersOters = potentialTradePartners[i].cProps.trade.potentialTradePartners;
+			List<City> potentialTradePartnersOters = myCity.map.cities[i].cProps.trade.potentialTradePartners;
 			for(int j=0;j< potentialTradePartnersOters.Count; j++)
 			{
 				if(potentialTradePartnersOters[j] == myCity)

@@ -1369,8 +1369,8 @@ public class Map : GameTimeSystem, ITimeUnitUpdate, IAgeUpdate, ICycleUpdate
 
     /// <summary>
     /// After a load, reconnects what the save does not hold: the cities (and through them the
-    /// followers), ores, mines, farms, berry bushes, animals and the systems that depend on the
-    /// map, then raises OnWorldDeserializesationFinished.
+    /// followers, with their hut tiles taken as saved), ores, mines, farms, berry bushes, animals
+    /// and the systems that depend on the map, then raises OnWorldDeserializesationFinished.
     /// </summary>
     [ProtoAfterDeserialization]
     private void OnDeserialized()
@@ -1382,6 +1382,7 @@ public class Map : GameTimeSystem, ITimeUnitUpdate, IAgeUpdate, ICycleUpdate
         foreach (var city in cities)
         {
             cityCreator.OnDeserialized(city, this);
+            city.followerDomain.RestoreSavedTakenTiles();
         }
         if (FeedbackControls.instance)
             FeedbackControls.instance.OnDeserialized();

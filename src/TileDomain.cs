@@ -19,6 +19,13 @@ public class TileDomain
     [ProtoMember(3, AsReference = true)]
     private Tile constructionTile;
 
+    /// <summary>
+    /// The taken tiles as they were saved, until the whole save is read: an invisible death hut
+    /// gives its tile back once more on load (DeathHut.OnDeserialized), though the heir who lives
+    /// there took it after the hut first gave it back.
+    /// </summary>
+    private List<Tile> savedTakenTiles;
+
     public TileDomain()
     {
     }
@@ -26,6 +33,22 @@ public class TileDomain
     public TileDomain(IEnumerable<Tile> hutTiles)
     {
         this.hutTiles.AddRange(hutTiles);
+    }
+
+    [ProtoAfterDeserialization]
+    private void OnDeserialized()
+    {
+        savedTakenTiles = new List<Tile>(takenTiles);
+    }
+
+    /// <summary> Once a save is read, the tiles are taken as they were when it was saved. </summary>
+    public void RestoreSavedTakenTiles()
+    {
+        if (savedTakenTiles == null)
+            return;
+        takenTiles.Clear();
+        takenTiles.AddRange(savedTakenTiles);
+        savedTakenTiles = null;
     }
 
     public bool AreThereAnyFreeHutTiles

@@ -93,6 +93,12 @@ namespace Program.Tests
             float start = Vector3.Distance(cow.transform.position, seller.transform.position);
             Play.Until(() => Vector3.Distance(cow.transform.position, seller.transform.position) < start / 2);
             Play.Until(() => cow == null && buyer.cProps.trade.activeTradeDeals.Count == 0, 5000);
+
+            // Razed, the seller is no partner of the buyer's any more (else, once removed, it would be saved with the buyer),
+            // though the seller's own last search found no partner.
+            ((List<City>)EngineHost.Read(seller.cProps.trade, "potentialTradePartners")).Clear();
+            seller.RazeCity();
+            Assert.DoesNotContain(seller, (List<City>)EngineHost.Read(buyer.cProps.trade, "potentialTradePartners"));
         }
 
         [Fact]

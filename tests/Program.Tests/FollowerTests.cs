@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Program.Tests
 {
-    /// <summary>A deciding follower's task queue turned into orders (FollowerDecide, OrderBuilder.AddOrders), each test on a fresh game.</summary>
+    /// <summary>A deciding follower's task queue turned into orders (FollowerDecide, OrderBuilder.AddOrders), and a follower's death, each test on a fresh game.</summary>
     public class FollowerTests
     {
         [Fact]
@@ -94,6 +94,36 @@ namespace Program.Tests
             Assert.True(found.claim.isClaimed); // the new city's ground
             Assert.DoesNotContain(Orders(follower.agent), o => o.actionType == Task.DoNothing);
             Assert.Equal(upcoming + 1, map.upcomingCities);
+        }
+
+        [Fact]
+        public void AFollowerMurderedAndReachedByARaiderInTheSameTimeUnitDiesOnce()
+        {
+            Map map = Play.NewGame();
+            City city = map.cities[0];
+            Follower parent = city.followers[0];
+            ChildData grown = city.SpawnChild(parent), young = city.SpawnChild(parent);
+            parent.children.Add(grown);
+            parent.children.Add(young);
+            grown.myAge = city.GetChildMoveOutAge;
+            Tile home = parent.homeTile;
+            int followers = city.followers.Count, deathHuts = city.deathHuts.Count;
+            // A war's raider at its kill, as War.GenerateKillFollowerOrder orders it.
+            SimpleFollower raider = PrefabHelper.Spawn<SimpleFollower>(map.simpleFollowerPrefab, home.point, Quaternion.identity, city.transform);
+            raider.Init(SimpleFollower.Model.Warrior, city, home, home.island);
+            var raid = Action.Create<Sylatro.Actions.SimpleKillFollower>().Set(false, city, parent, CauseOfDeath.KilledByWar);
+            Assert.Equal(Action.Status.Running, raid.Init(Action.Status.Success, null, raider.agent));
+
+            parent.Kill(CauseOfDeath.KilledByFollower, city.followers[1]);
+            Assert.Equal(Action.Status.Success, raid.Update());
+            Play.Until(() => city.deadFollowers.Count == 0);
+
+            Assert.Equal(deathHuts + 1, city.deathHuts.Count);
+            Assert.Equal(followers, city.followers.Count);
+            Follower heir = city.followers.Single(f => f.homeTile == home);
+            Assert.Same(young, heir.children.Single());
+            Assert.True(heir.homeHut);
+            Assert.Equal(CauseOfDeath.KilledByFollower, parent.causeOfDeath);
         }
 
         /// <summary>The tasks given, in falling priority, the rest vetoed, as FollowerDecide leaves a queue.</summary>

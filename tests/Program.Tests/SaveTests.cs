@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using HistoryEvents;
 using ProtoBuf;
 using Smooth.Algebraics;
@@ -54,6 +55,15 @@ namespace Program.Tests
             child.myAge = city.GetChildMoveOutAge;
             GameTime.GetInstance().QueueTime(25f);
             Play.Until(() => city.grownChildrenQueue.Count > 0);
+            // Another parent dies; its grown child inherits the hut, on the tile of the parent's invisible death hut.
+            Follower dying = city.followers[1];
+            ChildData heir = city.SpawnChild(dying);
+            dying.children.Add(heir);
+            heir.myAge = city.GetChildMoveOutAge;
+            dying.Kill(CauseOfDeath.NoFood);
+            Play.Until(() => city.deadFollowers.Count == 0);
+            string heirName = city.followers.Single(f => f.homeTile == dying.homeTile).CurrentName;
+            int free = FreeHutTiles(city).Count();
             SaveDataContext context = SaveDataContext.Get();
             context.name = Option.Some("Ur");
             string[] world = World(map);
@@ -74,6 +84,14 @@ namespace Program.Tests
             Assert.Equal(history, HistoryManager.GetInstance().historyEvents.Select(e => e.type));
             city = map.cities[0];
             Assert.Same(city.followers.Single(f => f.CurrentName == parent.CurrentName).children.Single(), city.grownChildrenQueue.Single());
+            Assert.Equal(free, FreeHutTiles(city).Count());
+            Assert.DoesNotContain(city.followers.Single(f => f.CurrentName == heirName).homeTile, FreeHutTiles(city));
+        }
+
+        static System.Collections.Generic.IEnumerable<Tile> FreeHutTiles(City city)
+        {
+            MethodInfo isFree = typeof(TileDomain).GetMethod("IsFree", BindingFlags.NonPublic | BindingFlags.Instance);
+            return city.followerDomain.GetHutCenterTiles().Where(t => (bool)isFree.Invoke(city.followerDomain, new object[] { t })).ToList();
         }
 
         [Fact]

@@ -48,9 +48,10 @@ namespace Sylatro.Actions
                 return Status.Running;
             else
             {
-                // Kill runs only once the time units run out; the target is not checked again, so
-                // it must still exist then.
-                target.Kill(causeOfDeath, null);
+                // Kill runs only once the time units run out, and only on a target that still
+                // lives: one that died meanwhile of another cause counts as done, not killed twice.
+                if (target.IsAlive)
+                    target.Kill(causeOfDeath, null);
                 return Status.Success;
             }
         }
