@@ -126,6 +126,29 @@ namespace Program.Tests
             Assert.Equal(CauseOfDeath.KilledByFollower, parent.causeOfDeath);
         }
 
+        [Fact]
+        public void AHutBuilderThatDiesOnTheWayLeavesTheHutToAnother()
+        {
+            Map map = Play.NewGame();
+            City city = map.cities[0];
+            Follower builder = city.followers[0];
+            builder.agent.CancelAllOrders();
+            builder.SetStamina(builder.MaxStamina);
+            city.canBuildHut = true; // as a hut unlock sets it
+            int cap = city.FollowerCap;
+
+            Assert.Equal(1, AddOrders(Queue(t => t.buildHut), builder));
+            Assert.False(city.canBuildHut); // one builder per hut
+            builder.Kill(CauseOfDeath.KilledByLion); // on the way to the site
+            city.RemoveDeadFollowers(); // as the city's next time unit does
+            Assert.Equal(0, EngineHost.ErrorCount);
+            Assert.True(city.canBuildHut);
+
+            Play.Run("key Alpha3");
+            Play.Until(() => city.FollowerCap > cap, 6000);
+            Assert.Equal(0, EngineHost.ErrorCount);
+        }
+
         /// <summary>The tasks given, in falling priority, the rest vetoed, as FollowerDecide leaves a queue.</summary>
         static TaskQueue Queue(params System.Func<TaskQueue, PotentialTask>[] tasks)
         {

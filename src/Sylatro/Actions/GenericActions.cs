@@ -935,7 +935,8 @@ namespace Sylatro.Actions
 
     protected override void OnSkipped()
     {
-      follower.homeCity.canBuildHut = true;
+      // A skipped build may never have begun, so its follower is unset; the site knows its city.
+      constructionSite.Owner.ForEach(city => city.canBuildHut = true);
     }
 
     public override ITarget GetTarget() { return null; }
