@@ -131,12 +131,14 @@ public class CityRelations : GameTimeSystem, IAgeUpdate
     }
     
     /// <summary>
-    /// Ignores thisCity and cities already present, so repeated calls cannot add duplicates. The
-    /// Relations panel is opened in every case, including those early skips.
+    /// Ignores thisCity and cities already present, so repeated calls cannot add duplicates. A
+    /// razed city is given no relation (it learns the others again in City.UnrazeCity), as
+    /// AddAllExistingCitiesToRelationsList skips razed cities. The Relations panel is opened for
+    /// cities already present as well.
     /// </summary>
     public void AddNewCityRelationToRelationsList(City city)
     {
-        if (city == thisCity) return;
+        if (city == thisCity || thisCity.isRazed) return;
         
         if (!opinionsOfOthers.ContainsKey(city))
         {

@@ -102,6 +102,45 @@ namespace Program.Tests
         }
 
         [Fact]
+        public void ARazedCityHoldsNoRelationsAndOnceRebuiltIsLinkedBothWays()
+        {
+            Map map = Play.NewGame();
+            City first = map.cities[0];
+            City razed = FoundCity(map);
+            GameTime time = GameTime.GetInstance();
+            GameTimeSpeeds.Instance.SetSpeed(3);
+            System.Action passAges = () => { int ages = time.totalAges; Play.Until(() => time.totalAges > ages + 2, 5000); };
+            passAges();
+            foreach (Follower follower in razed.followers.ToList())
+            {
+                follower.Kill(CauseOfDeath.OldAge);
+            }
+            Play.Until(() => razed.isRazed); // the map's time unit razes it
+            City later = FoundCity(map);
+            Assert.Null(razed.cityRelations.GetOpinionByCity(later));
+            Assert.Null(later.cityRelations.GetOpinionByCity(razed));
+
+            // Ages pass with the razed city wanting gems and able to pay.
+            int errors = EngineHost.ErrorCount;
+            razed.cProps.storage.wealth = Values.trade.minimumSpendAmount * 10;
+            razed.cProps.trade.IncreaseTradeDesire(Resource.Gems, true);
+            passAges();
+            Assert.Equal(errors, EngineHost.ErrorCount);
+
+            // A follower born into it rebuilds it at the map's next time unit.
+            razed.BirthFollower(null, null);
+            Play.Until(() => !razed.isRazed);
+            foreach (City other in new[] { first, later })
+            {
+                Assert.NotNull(razed.cityRelations.GetOpinionByCity(other));
+                Assert.NotNull(other.cityRelations.GetOpinionByCity(razed));
+            }
+            razed.cProps.trade.IncreaseTradeDesire(Resource.Gems, true);
+            passAges();
+            Assert.Equal(errors, EngineHost.ErrorCount);
+        }
+
+        [Fact]
         public void ACityGoneWithAnOpenChallengeLeavesNoExceptionInLaterPeriods()
         {
             Map map = Play.NewGame();
