@@ -150,7 +150,7 @@ public class AStar {
 		int last = result.Count;
 		int index = 0;
 		for(AStar.Node n = goal; n != null; n = n.parent) {
-			cost += n.gCost;
+			cost = Mathf.Max(cost, n.gCost);
 			result[last - ++index] = n.point;
 		}
 		return cost;
