@@ -18,6 +18,11 @@ public class AdditiveLoadingTester : MonoBehaviour
     {
         mainSceneCamera = Camera.main;
         readSceneNames = new ReadSceneNames();
+        readSceneNames.scenes = new string[SceneManager.sceneCountInBuildSettings];
+        for (int i = 0; i < readSceneNames.scenes.Length; i++)
+        {
+            readSceneNames.scenes[i] = System.IO.Path.GetFileNameWithoutExtension(SceneUtility.GetScenePathByBuildIndex(i));
+        }
 
         // The three per-scene lists are kept parallel, and each index matches a scene name.
         for (int i = 0; i < readSceneNames.scenes.Length; i++)

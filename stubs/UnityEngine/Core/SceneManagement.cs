@@ -81,6 +81,8 @@ namespace UnityEngine.SceneManagement
 
         public static int sceneCount { get { return loaded.Count; } }
 
+        public static int sceneCountInBuildSettings { get { return registered.Count; } }
+
         public static Scene GetSceneAt(int index) { return new Scene(loaded[index].handle); }
 
         public static Scene GetActiveScene() { return new Scene(Runtime.activeSceneHandle); }
@@ -220,6 +222,16 @@ namespace UnityEngine.SceneManagement
             queue.Clear();
             loaded.Clear();
             sceneLoaded = null;
+        }
+    }
+
+    public static class SceneUtility
+    {
+        // The stand-in's scenes have no asset file: the path is the registered scene's name, or empty.
+        public static string GetScenePathByBuildIndex(int buildIndex)
+        {
+            SceneManager.Registered scene;
+            return SceneManager.registered.TryGetValue(buildIndex, out scene) ? scene.name : "";
         }
     }
 }
