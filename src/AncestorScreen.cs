@@ -389,6 +389,9 @@ public partial class AncestorScreen : MonoBehaviour
             return;
         }
 
+        if (targetScreen == _currentScreenMode)
+            return;
+
         _transitionRoutine = StartCoroutine(Transition(_currentScreenMode, targetScreen, instant, goToFirstCity));
     }
 

@@ -67,6 +67,8 @@ namespace Program.Tests
             Assert.True(GameTime.GetInstance().totalTime > time);
             Play.Click("UI/AncestorScreen/ChroniclerButton");
             Back(AncestorScreen.ScreenMode.Chronicler);
+            Play.Click("UI/AncestorScreen/ChroniclerButton"); // pressed again where it already is: no transition, and the way out stays open
+            Assert.False(AncestorScreen.Instance.Transitioning);
             Play.Until(() => GameObject.Find(Chronicler + "/TransitionButtons/ExitButton") != null);
             Play.Click(Chronicler + "/TransitionButtons/ExitButton");
             Back(AncestorScreen.ScreenMode.Overworld);
