@@ -879,8 +879,7 @@ public class Animal : GameTimeSystem, ITimeUnitUpdate, IAgeUpdate, IWalkable, IA
         }
       }
 
-      // Each pass cancels the orders added by the one before, so only the order for the last entry
-      // in fleePreference is kept.
+      // Only the order for the first entry in fleePreference is added; the loop stops after it.
       for (int i = 0; i < tilesListCount; i++) {
         Tile tile = fleePreference[i];
 
@@ -896,6 +895,7 @@ public class Animal : GameTimeSystem, ITimeUnitUpdate, IAgeUpdate, IWalkable, IA
         AddDecideActionToOrder(order);
 
         agent.AddOrder(order);
+        break;
       }
     }
   }
