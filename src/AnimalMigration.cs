@@ -188,9 +188,9 @@ public static class AnimalMigration
     {
         var animalValues = Values.GetAnimalValuesByType(type);
 
-        // This counts every tile in the circle, whatever its type, against
+        // This counts only the tiles in the circle of a preferred type against
         // habitatPreferredTilesRequired.
-        if (checkPreferredTileAmounts && tiles.Count() < animalValues.habitatPreferredTilesRequired)
+        if (checkPreferredTileAmounts && tiles.Count(t => animalValues.habitatPreferredTypes.Any(type => type == t.type)) < animalValues.habitatPreferredTilesRequired)
         {
             return false;
         }
