@@ -88,12 +88,11 @@ public class AnimateUI : MonoBehaviour {
 			var lastKeyFrameTime = _scale.keys [_scale.keys.Length - 1].time;
 			time += Time.unscaledDeltaTime;
 
-			var currentTime = time % lastKeyFrameTime;
+			var currentTime = (!Loop && time >= lastKeyFrameTime) ? lastKeyFrameTime : time % lastKeyFrameTime;
 			var scale = _scale.Evaluate (currentTime);
 			_animatedRect.localScale = new Vector3 (scale, scale, 1f);
 
-			// Without looping, the frame reaching the end shows the wrapped start value rather
-			// than the last key.
+			// Without looping, the frame reaching the end shows the last key and then stops.
 			if (!Loop && time >= lastKeyFrameTime)
 				yield break;
 
