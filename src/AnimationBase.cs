@@ -195,7 +195,7 @@ public abstract class AnimationBase : MonoBehaviour {
 
     public void InstantLookToPoint(Vector3 goalPoint)
     {
-        var delta = (lookGoal - target.position).ToFlat(0);
+        var delta = (goalPoint - target.position).ToFlat(0);
         target.rotation = Quaternion.LookRotation(delta);
     }
 
