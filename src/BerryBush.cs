@@ -92,6 +92,8 @@ public class BerryBush : GameTimeSystem, ITarget, IAgeUpdate, IDangerous, IClaim
 	{
 		// Drain tiles and model state are not saved, so they are rebuilt here from the loaded
 		// fields.
+		// Only a withered bush uses model index 2 or 3.
+		IsWithered = currentModelIndex >= 2;
 		SwitchModel(currentModelIndex);
 		SetDrainTiles();
 		transform.SetParent(Map.current.berryBushFolder);
