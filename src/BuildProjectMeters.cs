@@ -42,9 +42,9 @@ public class BuildProjectMeters : MonoBehaviour {
 			var lerpingFromLow = progressPercent < 0.5f;
 			var lerpA = lerpingFromLow ? lowColor : midColor;
 			var lerpB = lerpingFromLow ? midColor : highColor;
-			// Integer halving: a cost of 5 gives halfCost 2, so the second-half value can pass 1.
-			// A cost of 1 gives halfCost 0, and the float division then gives infinity or NaN.
-			var halfCost = totalCost/2;
+			// Float halving: an odd cost such as 5 gives halfCost 2.5, so the second-half value stays within 1.
+			// A cost of 1 gives halfCost 0.5, so the division stays finite.
+			var halfCost = totalCost/2f;
 			var interpolationValue = lerpingFromLow ? (float)paid/(float)halfCost : (float)(paid-halfCost)/(float)halfCost;
 			fillMeter.color = Color.Lerp(lerpA, lerpB, colorLerpCurve.Evaluate(interpolationValue));
 		}
