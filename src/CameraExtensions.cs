@@ -11,9 +11,10 @@ public static class CameraExtensions
                                    float minAngle,
                                    float maxAngle)
     {
+        var currentPitch = Mathf.DeltaAngle(0f, source.transform.localEulerAngles.x);
         var clampedPitch = Mathf.Clamp(pitch,
-                                       minAngle - source.transform.localEulerAngles.x,
-                                       maxAngle - source.transform.localEulerAngles.x);
+                                       minAngle - currentPitch,
+                                       maxAngle - currentPitch);
 
         source.transform.Rotate(Vector3.right, clampedPitch, Space.Self);
     }

@@ -111,6 +111,13 @@ namespace UnityEngine
             return current + Math.Sign(target - current) * maxDelta;
         }
 
+        // The shortest signed difference from current to target, in degrees within [-180, 180].
+        public static float DeltaAngle(float current, float target)
+        {
+            float delta = Repeat(target - current, 360f);
+            return delta > 180f ? delta - 360f : delta;
+        }
+
         // Loops t so that it is never larger than length and never smaller than 0.
         public static float Repeat(float t, float length)
         {
