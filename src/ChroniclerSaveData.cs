@@ -162,7 +162,7 @@ public static class ChroniclerSaveData
         bool mipmap)
     {
         var camera = new GameObject().AddComponent<Camera>();
-        var renderTexture = new RenderTexture(pixelWidth, pixelHeight, 0);
+        var renderTexture = new RenderTexture(pixelWidth, pixelHeight, 24);
 
         camera.transform.position = position;
         camera.transform.rotation = rotation;
