@@ -1018,7 +1018,7 @@ public class City : MonoBehaviour, ICityID, ITarget, IWordApplicable, IClaimable
             // therefore restarts counting from zero after any time unit that breaks the condition.
             faithfulForNrCycles = -1;
         }
-        else if (cProps.faith.IsFaithBelowHate == false)
+        if (cProps.faith.IsFaithBelowHate == false)
         {
             unfaithfulForNrCycles = -1;
         }
@@ -2311,7 +2311,7 @@ public class City : MonoBehaviour, ICityID, ITarget, IWordApplicable, IClaimable
 
     public float GetDistanceToCity(City p_otherCity)
     {
-        return Vector2.Distance(transform.position, p_otherCity.transform.position);
+        return (transform.position - p_otherCity.transform.position).ToFlat().magnitude;
     }
 
     #region Highlight
