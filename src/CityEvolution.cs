@@ -166,8 +166,13 @@ public static class CityEvolution
                 var district = districts.GetChild(i);
 
                 var ray = new Ray(district.GetCenter() + Vector3.up * 100, Vector3.down);
-                // Assumes the ray hits the island; value is read without checking isSome.
-                var tile = ray.RaycastIsland().value;
+                // Buildings whose ray misses the island are left where they are.
+                var hit = ray.RaycastIsland();
+                if (!hit.isSome)
+                {
+                    continue;
+                }
+                var tile = hit.value;
 
 
                 // Sits the building 0.4 above the lowest tile in the radius-1 circle so it does
