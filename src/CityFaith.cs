@@ -218,8 +218,8 @@ public class CityFaith : GameTimeSystem, IAgeUpdate
 	}
 	
 	/// <summary>
-	/// Vote-judged entries leave cmdFoundation unset, so the foundation lookup overload cannot
-	/// match them before a save and reload.
+	/// Vote-judged entries store the commandment's OriginalFoundation, so the foundation lookup
+	/// overload matches them.
 	/// </summary>
 	public void JudgeAndAddCommandmentFromVotes(Commandment commandment, float voteRatio)
 	{
@@ -231,6 +231,7 @@ public class CityFaith : GameTimeSystem, IAgeUpdate
 		var cmdFaith = new CommandmentFaith
 		{
 			commandment = commandment,
+			cmdFoundation = commandment.OriginalFoundation,
 			likedState = GetLikeStateFromVoteRatio(voteRatio)
 		};
 		
