@@ -58,6 +58,11 @@ public class CityFeedbackButton : MonoBehaviour
 		{
 			symbol.sprite = newSprite;
 		}
+		if (newTooltip != null)
+		{
+			tooltipKey = newTooltip;
+			tooltip._text = LocalizationUtility.GetTextValue(tooltipKey);
+		}
 		// A negative status leaves the meter unchanged.
 		if (newStatus >= 0)
 		{
