@@ -35,6 +35,7 @@ public class CityOpinionButton : MonoBehaviour
 
     private bool areAllies;
     private CityFeelings feeling = CityFeelings.Indifference;
+    private bool wasOutOfReach;
 
     /// <summary>
     /// Must be called before the first Update; Update reads the opinion without a null check.
@@ -55,16 +56,18 @@ public class CityOpinionButton : MonoBehaviour
         // Out of reach is checked before the change test, so it overrides the cached feeling.
         if (IsOutOfReach()) {
             SetAsOutOfReach();
+            wasOutOfReach = true;
             return;
         }
         CityFeelings cityFeelings = cityOpinionShown.GetCurrentFeeling();
         bool areAlliedNow = cityOpinionShown.areAllied;
-        // Redraws only when the feeling or the alliance changes; the cache starts as Indifference
-        // and not allied.
-        if (feeling != cityFeelings || areAlliedNow != areAllies) {
+        // Redraws only when the feeling or the alliance changes, or the cities come back in reach;
+        // the cache starts as Indifference and not allied.
+        if (wasOutOfReach || feeling != cityFeelings || areAlliedNow != areAllies) {
             SetDispositionSprite();
             feeling = cityFeelings;
             areAllies = areAlliedNow;
+            wasOutOfReach = false;
         }
     }
 
