@@ -34,10 +34,7 @@ public class CityRelations : GameTimeSystem, IAgeUpdate
     {
         thisCity = GetComponent<City>();
 
-        // Declared before assignment so the handler can dispose its own subscription once both
-        // cities have every trait revealed.
-        EventManager.Disposer disposer = null;
-        disposer = EventManager.Subscribe<GameEvents.CityTraitRevealedEvent>(e =>
+        EventManager.Subscribe<GameEvents.CityTraitRevealedEvent>(e =>
         {
             foreach (var entry in opinionsOfOthers)
             {
@@ -82,10 +79,6 @@ public class CityRelations : GameTimeSystem, IAgeUpdate
                             opinion.OnRecentHistoryChange(doctrineBonus > 0,
                                 OpinionAffectedBy.DoctrineTraitDifference);
                         }
-                            
-                        // Disposes the whole subscription, so no later trait reveal reaches this
-                        // city's opinions. The rest of the loop still runs for the current event.
-                        disposer.Invoke(); // This was only executed once.
                     }
 
                     // Without this, a reveal with no bonus would leave no visible record of the
