@@ -647,10 +647,6 @@ public class CityTrade : GameTimeSystem, IAgeUpdate
 		{
 			sendingTraders--;
 		}
-		else if (td.tradeCityB.cProps.trade.sendingTraders > 0)
-		{
-			td.tradeCityB.cProps.trade.sendingTraders--;
-		}
 
 		td.tradeCityA.cProps.trade.activeTradeDeals.Remove(td);
 		td.tradeCityB.cProps.trade.activeTradeDeals.Remove(td);
