@@ -30,6 +30,13 @@ public class ClickTrigger : MonoBehaviour, IPointerClickHandler
         }
     }
 
+    private void OnDisable()
+    {
+        // Disabling stops the coroutine, so drop any unfinished sequence.
+        timer.Reset();
+        clicks = 0;
+    }
+
     private IEnumerator HandleClicks()
     {
         // Ends at the timeout or on the second click. A double click fires at once, while a single
