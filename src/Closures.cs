@@ -58,7 +58,7 @@ public static class Closures
         var animationDuration = endTime - duration;
         var timer = Timer(animationDuration);
 
-        // Evaluation starts at curve time 0, not at the first key's time.
-        return () => curve.Evaluate(timer());
+        // Evaluation starts at the first key's time.
+        return () => Mathf.Lerp(from, to, curve.Evaluate(duration + timer()));
     }
 }
