@@ -46,7 +46,7 @@ public class CoastGrid : MonoBehaviour
                 // Each box has half extents of tileSize / 2, so it covers the whole cell. It is
                 // cast downward from castY over castY * castMultiplier, so any island geometry in
                 // that column blocks the cell.
-                var point = transform.TransformPoint((x * tileSize) - halfWidth, castY, (z * tileSize) - halfHeight);
+                var point = transform.TransformPoint(((x + 0.5f) * tileSize) - halfWidth, castY, ((z + 0.5f) * tileSize) - halfHeight);
                 var size = new Vector3(tileSize / 2, 1f, tileSize / 2);
                 var distance = castY * castMultiplier;
                 if (Physics.BoxCast(point, size, Vector3.down, Quaternion.identity, distance, islandLayer))
@@ -101,12 +101,12 @@ public class CoastGrid : MonoBehaviour
                 var u = GetCost(costs, x, y + 1, out costAround) && costAround == (int)SeaCost.Blocked;
                 var d = GetCost(costs, x, y - 1, out costAround) && costAround == (int)SeaCost.Blocked;
 
-                var blockedAll = l && r && u && d;
+                var blockedAll = l || r || u || d;
                 var point = new Point { x = x, y = y };
 
-                // A free cell is seeded at 0 unless all four orthogonal neighbours inside the grid
-                // are blocked. Neighbours outside the grid never count as blocked.
-                if (!blockedAll)
+                // A free cell is seeded at 0 if any of its four orthogonal neighbours inside the grid
+                // is blocked. Neighbours outside the grid never count as blocked.
+                if (blockedAll)
                 {
                     map[x, y] = 0;
                     queue.Enqueue(point);
@@ -143,7 +143,7 @@ public class CoastGrid : MonoBehaviour
                     }
 
                     var neighbour = new Point { x = nX, y = nY };
-                    var neighbourDistance = map[nX, nY] + 1;
+                    var neighbourDistance = map[x, y] + 1;
                     if (neighbourDistance < map[nX, nY])
                     {
                         map[nX, nY] = neighbourDistance;
