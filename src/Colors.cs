@@ -221,7 +221,11 @@ public class Colors : MonoBehaviour {
         // Only one routine runs at a time. Tiles marked dirty while it runs are picked up by its
         // own loop, because it keeps going until the queue is empty.
         if (routine == null && updateQueue.Count > 0) {
-            routine = StartCoroutine(UpdateTilesRoutine(UpdateTileColors_TilesPerFrame));
+            Coroutine started = StartCoroutine(UpdateTilesRoutine(UpdateTileColors_TilesPerFrame));
+            // A routine that emptied the queue has already finished and cleared the handle.
+            if (updateQueue.Count > 0) {
+                routine = started;
+            }
         }
     }
 
@@ -552,6 +556,9 @@ public class Colors : MonoBehaviour {
     void OnSerialize() {
         // Six fixed proto members hold the layers, so at most six layers are saved. Any extra
         // layers are dropped on save.
+        if (volcanicEdgeNeighbours == null) {
+            return;
+        }
         if (numVolcanicEdgeFades > 0 && volcanicEdgeNeighbours.Length > 0) {
             volcanicLayer1 = volcanicEdgeNeighbours[0];
         }

@@ -24,6 +24,20 @@ namespace Program.Tests
 
             Assert.True(GameTime.GetInstance().totalAges >= ages + 5);
             Assert.True(map.farms.Count > farms || city.followers.Any(f => f.agent.GetLastMainActionType() != Sylatro.Task.Unassigned));
+
+            // A changed tile is coloured again each time the island updates its colours, also after a batch small enough to finish at once.
+            Tile tile = city.centerTile;
+            Mesh mesh = city.island.meshes[tile.meshIndex];
+            city.island.colors.UpdateAllTilesNow();
+            for (int i = 0; i < 2; i++)
+            {
+                Color32[] colors = mesh.colors32;
+                colors[tile.vertexIndex] = new Color32(1, 2, 3, 4);
+                mesh.colors32 = colors;
+                city.island.SetDirty(tile);
+                city.island.colors.UpdateTiles(); // as the island's frame does
+                Assert.NotEqual(4, mesh.colors32[tile.vertexIndex].a);
+            }
         }
     }
 }
