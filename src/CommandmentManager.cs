@@ -625,7 +625,7 @@ public class CommandmentManager : GameTimeSystem, ITimeUpdate, ITimeUnitUpdate, 
 		// Check if we should remove something from the dead commandment list
 		if(deadCommandments.Count > Values.commandment.deadCommandmentCount)
 		{
-			for(var i = deadCommandments.Count - 1; i >= 0; --i)
+			for(var i = 0; i < deadCommandments.Count; ++i)
 			{
 				var dead = deadCommandments[i];
 				if(dead.MarkedForRemoval)
