@@ -173,17 +173,17 @@ public class DoctrineManager : MonoBehaviour
       switch (need)
       {
         case Need.Sustenance:
-          this.sustinanceFocus = (int)value; break;
+          this.sustinanceFocus = value; break;
         case Need.Offspring:
-          this.offspringFocus = (int)value; break;
+          this.offspringFocus = value; break;
         case Need.Fellowship:
-          this.fellowshipFocus = (int)value; break;
+          this.fellowshipFocus = value; break;
         case Need.Surplus:
-          this.abundanceFocus = (int)value; break;
+          this.abundanceFocus = value; break;
         case Need.Esteem:
-          this.esteemFocus = (int)value; break;
+          this.esteemFocus = value; break;
         case Need.Safety:
-          this.safetyFocus = (int)value; break;
+          this.safetyFocus = value; break;
         default:
           Debug.LogWarningFormat("Could not set need {0}. Not supported.", need);
           break;
@@ -228,6 +228,8 @@ public class DoctrineManager : MonoBehaviour
         abundanceFocus = GetOppositeFloat(this.abundanceFocus),
         esteemFocus = GetOppositeFloat(this.esteemFocus),
         safetyFocus = GetOppositeFloat(this.safetyFocus),
+        alwaysLiked = this.alwaysDisliked,
+        alwaysDisliked = this.alwaysLiked,
       };
     }
 
