@@ -72,8 +72,9 @@ public class DrawTradeRelationsLine : MonoBehaviour {
                     if (theirCity == existingRelationsLine.city || theirCity == existingRelationsLine.otherCity)
                     {
                         numExistingLines++;
-                        existingRelationsLine.cityAResources.Add(weSellResource);
-                        existingRelationsLine.cityBResources.Add(theySellResource);
+                        bool sameSide = myCity == existingRelationsLine.city;
+                        existingRelationsLine.cityAResources.Add(sameSide ? weSellResource : theySellResource);
+                        existingRelationsLine.cityBResources.Add(sameSide ? theySellResource : weSellResource);
                         thisLine = existingRelationsLine;
                         existingRelationsLine.gameObject.SetActive(true);
 
