@@ -141,7 +141,8 @@ public class ExpertiseBuilding : SelectableObject
         {
             // The first finished tier replaces the construction site with the model, so the site
             // is removed once.
-            Destroy(project.constructionSite.gameObject);
+            if (project.constructionSite != null)
+                Destroy(project.constructionSite.gameObject);
             project.constructionSite = null;
 
             // Play sound effect.
