@@ -211,6 +211,7 @@ public class Farm : ITarget, IWorkable, IWordApplicable, IClaimable
     {
         // Truncated; 7 crops at 0.5 lose 3, leaving 4.
         crops -= (int)(crops * percent);
+        availableWorkTime = Mathf.Min(availableWorkTime, crops);
     }
 
     public void UpdateDecoration()

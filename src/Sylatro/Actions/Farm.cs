@@ -53,6 +53,7 @@ namespace Sylatro.Actions
                 // so other followers can claim it.
                 if (this.TimeUnits > 0 && this.target != null) {
                     this.target.ReturnWorkTime(this.TimeUnits);
+                    this.workTimeReturned = true;
                 }
                 return Status.Failure;
             }
