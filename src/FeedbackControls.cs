@@ -279,7 +279,7 @@ public class FeedbackControls : MonoBehaviour {
         }
 
         // Error Prevention
-        if (this.selectedCities.Count > 0) {
+        if (this.selectedCities.Count > 0 && !(this.firstSelectedCity && this.firstSelectedCity.isRazed)) {
             return;
         } else if (this.firstSelectedCity && this.firstSelectedCity.isRazed) {
             this.selectedCities.Remove(firstSelectedCity);
