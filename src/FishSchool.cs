@@ -198,7 +198,7 @@ public class FishSchool : MonoBehaviour, ITarget, IClaimable {
         // One package per call, removed from both stock and reservation.
         int catchCount = AttemptGetFoodPackages(1);
         currentFoodPackages -= catchCount;
-        reservedWorkTime -= catchCount;
+        reservedWorkTime = Mathf.Max(reservedWorkTime - catchCount, 0);
 
         return catchCount * amountPerPackage;
     }
@@ -214,7 +214,7 @@ public class FishSchool : MonoBehaviour, ITarget, IClaimable {
         int packages = AttemptGetFoodPackages(amount);
         blockForAges = IslandFishManager.values.foodReplenishBlockAfterDestruction;
         currentFoodPackages -= packages;
-        reservedWorkTime -= packages;
+        reservedWorkTime = Mathf.Max(reservedWorkTime - packages, 0);
     }
 
     public void FeedFish()
