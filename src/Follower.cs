@@ -1583,9 +1583,9 @@ public class Follower : MonoBehaviour, IFollower, IWordApplicable, ICityID, IWal
             }
 
             var changeAmount = followerVs.hungerPerTurn.RandomValue();
-            // Negative hunger means overfed. In that state the raw random amount is added.
-            // Otherwise the amount is scaled by hungerPerTurnOverfed.
-            hunger += hunger < 0 ? changeAmount : followerVs.hungerPerTurnOverfed * changeAmount;
+            // Negative hunger means overfed. In that state the amount is scaled by
+            // hungerPerTurnOverfed. Otherwise the raw random amount is added.
+            hunger += hunger < 0 ? followerVs.hungerPerTurnOverfed * changeAmount : changeAmount;
 
             // Hunger at or above the target level triggers a meal. SetTargetHungerLevel can move
             // that threshold.
@@ -1602,7 +1602,7 @@ public class Follower : MonoBehaviour, IFollower, IWordApplicable, ICityID, IWal
                 CheckDeath();
                 // Hunger is capped at hungerMax so it cannot keep growing past the starvation
                 // point.
-                hunger = hungerMax;
+                hunger = Mathf.Min(hunger, hungerMax);
             }
         }
         ChildrenStatUpdate();

@@ -215,6 +215,19 @@ namespace Program.Tests
             DeathQueueSaveData.instance.InitializeData(ref dead, ref tail, ref counts);
             Assert.Equal(1, counts.byCause[CauseOfDeath.NoFood]);
             Assert.Equal(1, counts.byCause.Values.Sum());
+
+            // One who starves with a little food in the city's storage eats it and lives on.
+            Follower hungry = city.followers[0];
+            Play.Until(() => time.timeUnits == 0, 400);
+            Play.Until(() => time.timeUnits == time.timeUnitsPerAge - 1, 400);
+            hungry.agent.CancelAllOrders();
+            hungry.food = 0f;
+            hungry.hunger = hungry.hungerMax;
+            city.cProps.storage.storageFood = 10f; // less than a meal
+            int ages = time.totalAges;
+            Play.Until(() => time.totalAges > ages, 400);
+            Assert.True(hungry.IsAlive);
+            Assert.True(hungry.hunger < hungry.hungerMax);
         }
 
         [Fact]
