@@ -358,7 +358,7 @@ public class FollowerFeedback : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Gold and Obsidian fall to Undefined, which has no pool.
+	/// Only Resource.Undefined falls to Undefined, which has no pool.
 	/// </summary>
 	static IndicatorType GetIndicatorTypeForResource (Resource resource)
 	{
@@ -366,6 +366,8 @@ public class FollowerFeedback : MonoBehaviour
 		case Resource.Age:
 		case Resource.Metal:
 		case Resource.Gems:
+		case Resource.Gold:
+		case Resource.Obsidian:
 		case Resource.Hunger:
 		case Resource.Fertility:
 			return IndicatorType.Bar;
