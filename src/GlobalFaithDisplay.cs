@@ -22,7 +22,7 @@ public class GlobalFaithDisplay : MonoBehaviour {
     public float spacing;
     public float margin;
     private float calculatedSpacing;
-    private float currentGlobalFaith;
+    private float currentGlobalFaith = float.NaN;
     List<GameObject> cityGraphics = Memory.New<List<GameObject>>();
 
 
