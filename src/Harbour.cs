@@ -28,7 +28,7 @@ public class Harbour
 		}
 
 		path = Memory.New<List<Vector2>>();
-		World.GetInstance().FindSeaPath(target.city.island, Vector2.zero, target.city.island, Vector2.zero, path);
+		World.GetInstance().FindSeaPath(this.city.island, Vector2.zero, target.city.island, Vector2.zero, path);
 
 		seaPaths.Add(target, path);
 		return path;
@@ -149,7 +149,7 @@ public class Harbour
 		// At most four docks are placed, one per sea-edge tile taken in list order.
 		for (int i = 0; i < coastCloseToSeaTiles.Count; i++)
 		{
-			if (i >= 4) break;
+			if (seaDockingTiles.Count >= 4) break;
 
 			Tile tile3 = coastCloseToSeaTiles[i];
 
@@ -176,6 +176,7 @@ public class Harbour
 			{
 				coastCloseToSeaTiles.Remove(item2);
 			}
+			i = coastCloseToSeaTiles.IndexOf(tile3);
 		}
 
 		SetBoatTiles();
