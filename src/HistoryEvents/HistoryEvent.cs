@@ -641,7 +641,7 @@ namespace HistoryEvents{
 			InitializeMessage();
 			// The loser is the defending city when the attacker won, and the attacking city
 			// otherwise.
-			City looser = warInstance.attackerWin ? warInstance.attackCity : warInstance.defendCity;
+			City looser = warInstance.attackerWin ? warInstance.defendCity : warInstance.attackCity;
 			ReasonForWar reason = warInstance.warReason;
 			string reasonName = reason.ToString().ToUpper();
 			if( reason == ReasonForWar.Hate )
