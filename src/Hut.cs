@@ -311,7 +311,7 @@ public class Hut : MonoBehaviour, ITarget, IClaimable
         IslandGetters.GetCircle(island, circleTiles, centerTile.x, centerTile.y, followerValues.childDistanceFromHut);
         var childCount = Mathf.Min(followerValues.childrenMax, circleTiles.Count);
         list.Reserve(childCount);
-        var increment = circleTiles.Count / childCount;
+        var increment = childCount > 0 ? circleTiles.Count / childCount : 0;
         for (int i = 0; i < childCount; i++)
         {
             list.Add(circleTiles[i * increment]);
