@@ -236,9 +236,9 @@ public static class IEnumerableExtension {
         if (!e.MoveNext())
             yield break;
         do {
-            index += bufferSize;
+            index += bufferSize - 1;
             yield return e.ChainRepeat(bufferSize);
-        } while (index - bufferSize < count);
+        } while (index < count - 1);
     }
 
     /// <summary>
