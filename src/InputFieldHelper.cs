@@ -31,8 +31,8 @@ public class InputFieldHelper : MonoBehaviour
             // Empty or unparseable text counts as 0.
             int.TryParse(inputField.text, out v);
 
-            // Never below 0, e.g. "3" with -5 gives "0".
-            v = Mathf.Max(0, v + amount);
+            // Never below 0 when forceIntegerToPositive is set, e.g. "3" with -5 gives "0".
+            v = forceIntegerToPositive ? Mathf.Max(0, v + amount) : v + amount;
             inputField.text = v.ToString();
         }
     }
