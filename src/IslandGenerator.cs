@@ -109,7 +109,7 @@ public class IslandGenerator : IIslandGenerator
                         bool isUnusedIsle = unusedIsles.Contains(isleEdge);
 
                         // если этот тайтл используется другим, но больше этот остров не используется нужно сделать тайтл пустым
-                        if (!isNullTile && isUnusedIsle)
+                        if (isUnusedIsle)
                         {
                             tileMatrix[x, y] = null;
                         }
