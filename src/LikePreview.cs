@@ -71,9 +71,10 @@ public class LikePreview : MonoBehaviour
         int numHighlights = 0;
 
         bool dislikedCitiesExist = dislikeCities.Count > 0;
+        dislikeParent.SetActive(dislikedCitiesExist);
 
         // Each non-empty group is moved to the front in turn, so the final order is liked,
-        // neutral, disliked. Empty groups keep their old text and active state.
+        // neutral, disliked. Empty groups keep their old text and are hidden.
         if (dislikedCitiesExist)
         {
             dislikeParent.transform.SetAsFirstSibling();
@@ -90,6 +91,7 @@ public class LikePreview : MonoBehaviour
         }
 
         bool indifferentCitiesExist = indifferentCities.Count > 0;
+        indifferentParent.SetActive(indifferentCitiesExist);
 
         if (indifferentCitiesExist)
         {
@@ -99,6 +101,7 @@ public class LikePreview : MonoBehaviour
         }
 
         bool likedCitiesExist = likeCities.Count > 0;
+        likeParent.SetActive(likedCitiesExist);
 
         if (likedCitiesExist)
         {
