@@ -103,6 +103,7 @@ public class MiniMap : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
             StopAllCoroutines();
             _videoPaused = true;
             videoPlayer.Pause();
+            soundPlayer.Pause();
         }
     }
 
@@ -158,6 +159,7 @@ public class MiniMap : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
     IEnumerator ResumeVideo()
     {
         videoPlayer.Play();
+        soundPlayer.UnPause();
         int currentFrame = (int)videoPlayer.frame;
         int numFrames = (int)videoPlayer.frameCount;
         float frameRate = videoPlayer.frameRate;
