@@ -124,7 +124,7 @@ public class MusicPlaylist : MonoBehaviour
 
         songsPlayed.Add(newSource.clip);
 
-        if (songsPlayed.Count > 6)
+        while (songsPlayed.Count > 6 || (songsPlayed.Count > 0 && musicClips.All(songsPlayed.Contains)))
         {
             songsPlayed.RemoveAt(0);
         }
@@ -148,7 +148,7 @@ public class MusicPlaylist : MonoBehaviour
 
         songsPlayed.Add(newSource.clip);
 
-        if (songsPlayed.Count > 4)
+        while (songsPlayed.Count > 4 || (songsPlayed.Count > 0 && musicClips.All(songsPlayed.Contains)))
         {
             songsPlayed.RemoveAt(0);
         }
