@@ -50,6 +50,11 @@ public class NeedsPreview : MonoBehaviour
             }
         }
 
+        for (int i = 0; i < allPreviews.Length; i++)
+        {
+            allPreviews[i].gameObject.SetActive(i < numAlignedNeeds);
+        }
+
         noNeedsParent.SetActive(numAlignedNeeds == 0);
 
         if (numAlignedNeeds == 0)
