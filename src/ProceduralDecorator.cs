@@ -385,6 +385,7 @@ public class ProceduralDecorator : MonoBehaviour
             if((int)(flags & _ignoreFlags) == 0 && _objectIndices.TryGetValue(type, out indexCount))
             {
                 int regionIndex = 0;
+                int currentRegion = -1;
                 float objectRatio = tileRatio;
                 // Objects of one type are walked in region order. Inside a region, each object's
                 // ratio is subtracted from the tile's value until one ratio exceeds what is left,
@@ -395,6 +396,12 @@ public class ProceduralDecorator : MonoBehaviour
                 {
                     var data = _objectData[j];
                     var region = (int)data.region;
+                    if(region != currentRegion)
+                    {
+                        currentRegion = region;
+                        objectRatio = tileRatio;
+                    }
+
                     // Skips the rest of a region once an object in it was chosen.
                     if(regionIndex > region)
                     {
@@ -407,7 +414,7 @@ public class ProceduralDecorator : MonoBehaviour
                         continue;
                     }
 
-                    regionIndex++;
+                    regionIndex = region + 1;
                     // Each region starts again from the same tile value, so choices in different
                     // regions are not independent.
                     objectRatio = tileRatio;
