@@ -32,7 +32,7 @@ public class ProgressBar : MonoBehaviour, IProgressDisplay
     public void Set(float f)
     {
         // Compared with the displayed amount, which is the mid-way value while an animation runs.
-        if (MathfExt.Approximately(f, actualFillAmount, 0.001f))
+        if (MathfExt.Approximately(f, actualFillAmount, 0.001f) && animationRoutine == null)
             return;
 
         if (animate)
@@ -55,12 +55,12 @@ public class ProgressBar : MonoBehaviour, IProgressDisplay
         {
             // The sprite is applied even when the fill amount is unchanged.
             SetSprite(sprite);
-            if (MathfExt.Approximately(f, actualFillAmount, 0.001f))
-                return;
-
-            if (animationRoutine != null)
-            { StopCoroutine(animationRoutine); }
-            animationRoutine = StartCoroutine(DoMoveToValue(f));
+            if (!MathfExt.Approximately(f, actualFillAmount, 0.001f) || animationRoutine != null)
+            {
+                if (animationRoutine != null)
+                { StopCoroutine(animationRoutine); }
+                animationRoutine = StartCoroutine(DoMoveToValue(f));
+            }
         }
         else
         {
