@@ -42,16 +42,12 @@ public class Remnant : MonoBehaviour
         {
             models[i].SetActive(i == 0);
         }
-        // With fewer than two models there is nothing to step through, so Update is disabled.
-        if (models.Length < 2)
-        {
-            enabled = false;
-        }
         // Waiting fills whatever lifetime is left after model changes and sinking, and never goes
         // below 0. With the defaults and 3 models: 200 − 60·3 − 2 gives 18.
         waitTime = Mathf.Clamp(values.TotalLifetime - values.ModelChangeInterval * models.Length - values.SinkTime, 0f, float.MaxValue);
-        update = Degrade;
-        setUpdate = true;
+        // With fewer than two models there is nothing to step through, so the remnant starts in Wait.
+        setUpdate = models.Length >= 2;
+        update = setUpdate ? (Action)Degrade : Wait;
         origin = transform.position;
     }
 
@@ -71,7 +67,7 @@ public class Remnant : MonoBehaviour
         }
         if (models.Length < 2)
         {
-            enabled = false;
+            this.setUpdate = false;
         }
         transform.position = this.origin;
         // setUpdate marks the degrading stage; false resumes in Wait. A ruin saved mid-sink
