@@ -75,9 +75,9 @@ public class SFBillboard : MonoBehaviour
         if (isShown || isFading)
         {
             var diff = camera.transform.position - transform.position;
-            float len = diff.sqrMagnitude;
+            float len = diff.magnitude;
             // Farther billboards get more negative orders and draw behind. The factor 100 keeps
-            // sub-unit distance differences, e.g. a squared distance of 2.5 gives -250.
+            // sub-unit distance differences, e.g. a distance of 2.5 gives -250.
             int val = Mathf.FloorToInt(len * 100f) * -1;
             int cnt = 0;
 
@@ -150,6 +150,8 @@ public class SFBillboard : MonoBehaviour
             time += ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime;
             SetAlpha(Mathf.Lerp(fromAlpha, toAlpha, time / duration));
         }
+
+        SetAlpha(toAlpha);
 
         if (onFadeDone != null)
         {
