@@ -216,6 +216,7 @@ public class SaveDataContext : MonoBehaviour
 				hotkeys.ForEach((Hotkeys hk) => hk.enabled = true);
 				foreach (var obj in disableOnSaving)
 					obj.SetActive(true);
+				CameraController.instance.enabled = true;
 			});
 			dialog.Show(LocalizationUtility.GetTextValue("DIALOG_ERROR_SAVEGAME"), () => {
 				BugReport.Send("Failed to save game");
