@@ -142,13 +142,12 @@ public class SeasonManager : GameTimeSystem, ITimeUpdate, IAgeUpdate
 	}
 
 	/// <summary>
-	/// Uses the field directly, so CurrentSeason must have been read at least once before the first
-	/// age update or this throws.
+	/// Reads through CurrentSeason, so the first season is created here if it does not exist yet.
 	/// </summary>
 	public void AgeUpdate()
 	{
 		// if the current season ended, switch to the upcoming season
-		if(currentSeason.endAge == gameTime.totalAges)
+		if(CurrentSeason.endAge == gameTime.totalAges)
 		{
 			ChangeSeason(CreateSeason(GetUpcomingSeasonType()));
 		}
@@ -258,7 +257,7 @@ public class SeasonManager : GameTimeSystem, ITimeUpdate, IAgeUpdate
 
 	public int AgesUntilUpcomingSeasonStarts()
 	{
-		return currentSeason.endAge - gameTime.totalAges;
+		return CurrentSeason.endAge - gameTime.totalAges;
 	}
 
 	/// <summary>
