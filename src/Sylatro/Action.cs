@@ -46,7 +46,7 @@ namespace Sylatro
 		/// </summary>
 		[ProtoMember(5)] // Serialized
 		[DefaultValue(1f)]
-		private int timeUnits;
+		private int timeUnits = 1;
 		public int TimeUnits { get { return timeUnits; } }
 
 		[ProtoMember(3)] // Serialized
