@@ -30,9 +30,10 @@ namespace Sylatro.Actions
 			// target.
 			if(target == null)
 				return Status.Failure;
-			// followerAnimation is not null-checked here or in Update, unlike in the other
-			// actions.
-			follower.followerAnimation.Work();
+			// followerAnimation may be missing, so it is null-checked here and in Update, as in
+			// the other actions.
+			if(follower.followerAnimation != null)
+				follower.followerAnimation.Work();
 			return Status.Running;
 		}
 		
@@ -42,7 +43,8 @@ namespace Sylatro.Actions
 				return Status.Running;
 			} else {
 				DestroyBush();
-				follower.followerAnimation.Stop();
+				if(follower.followerAnimation != null)
+					follower.followerAnimation.Stop();
                 return Status.Success;
 			}
 		}
