@@ -74,7 +74,7 @@ namespace Sylatro.Actions
 		{
 			FollowerAnimation anim = simpleFollower.followerAnimation;
 			if(UpdateTimeUnits()){
-				if(target != null && anim)
+				if(target != null && other != null && anim)
 					anim.LookToPoint( other.centerTile.point );
 				if(anim)
 					anim.Work();
@@ -89,9 +89,8 @@ namespace Sylatro.Actions
 					CityOpinion cityOpinion = this.city.cityRelations.GetOpinionByCity(this.otherCity);
 					CityOpinion theirOpinion = this.otherCity.cityRelations.GetOpinionByCity(this.city);
 					
-					if(cityOpinion != null){
-						// Both sides gain inclination on every completed visit. Only the first
-						// opinion is checked for null.
+					if(cityOpinion != null && theirOpinion != null){
+						// Both sides gain inclination on every completed visit.
 						cityOpinion.IncreaseAllianceInclination();
 						theirOpinion.IncreaseAllianceInclination();
 						// An alliance needs both inclinations at the threshold, this city feeling
@@ -113,8 +112,10 @@ namespace Sylatro.Actions
 					}
 				} else {
 					CityOpinion otherCityOpinion = this.otherCity.cityRelations.GetOpinionByCity(this.city);
-					otherCityOpinion.ModifyOpinion(opinionIncreasePercent);
-					otherCityOpinion.OnRecentHistoryChange(true, OpinionAffectedBy.DiplomaticRelations);
+					if(otherCityOpinion != null){
+						otherCityOpinion.ModifyOpinion(opinionIncreasePercent);
+						otherCityOpinion.OnRecentHistoryChange(true, OpinionAffectedBy.DiplomaticRelations);
+					}
 				}	
 			}
 
@@ -126,9 +127,11 @@ namespace Sylatro.Actions
 		protected override void End() {
 			// Every end of an alliance attempt resets this city's inclination to zero, including
 			// after a successful alliance. The other city's inclination is kept.
-			if(this.city != null && wantAlliance){
-                 this.city.
-                     cityRelations.GetOpinionByCity(this.otherCity).allianceInclination = 0f;
+			if(this.city != null && this.otherCity != null && wantAlliance){
+                 CityOpinion cityOpinion = this.city.
+                     cityRelations.GetOpinionByCity(this.otherCity);
+                 if(cityOpinion != null)
+                     cityOpinion.allianceInclination = 0f;
 			}
 		}
 
