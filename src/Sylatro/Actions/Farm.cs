@@ -9,6 +9,8 @@ namespace Sylatro.Actions
     {
         [ProtoMember(1)] public global::Farm target;
 
+        private bool workTimeReturned;
+
         public Farm() : base() {}
 
         public override FollowerActionType Type {
@@ -48,6 +50,7 @@ namespace Sylatro.Actions
         }
 
         override protected Status Begin() {
+            this.workTimeReturned = false;
             if (!IsValidTarget(this.target)) {
                 // Work time that the farm reserved is handed back when the action fails to start,
                 // so other followers can claim it.
@@ -70,7 +73,7 @@ namespace Sylatro.Actions
 
         override protected void End() {
             // Time units left over when the action ends early go back to the farm.
-            if (this.target != null && this.TimeUnits > 0) {
+            if (this.target != null && this.TimeUnits > 0 && !this.workTimeReturned) {
                 this.target.ReturnWorkTime(this.TimeUnits);
             }
         }
@@ -89,6 +92,7 @@ namespace Sylatro.Actions
                     // Immediately release timeunits
                     if (this.TimeUnits > 0) {
                         this.target.ReturnWorkTime(this.TimeUnits);
+                        this.workTimeReturned = true;
                     }
                     return Status.Failure;
                 }
