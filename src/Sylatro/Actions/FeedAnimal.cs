@@ -125,12 +125,11 @@ namespace Sylatro.Actions
                 return Status.Running;
             } else {
                 // Feeding completes only after both feed tools are no longer active, and it stays
-                // running until then. With no animation component it never reaches the success
-                // branch.
-                if (animation && !animation.tools[2].activeInHierarchy && !animation.tools[3].activeInHierarchy) {
-                    // The feeding call runs before the food check, so the animal can be fed even
-                    // when the follower then fails for lack of food.
-                    if (this.target.FeedAnimal(this.follower, foodCost) && foodCost < follower.food) {
+                // running until then. With no animation component there are no tools to wait on.
+                if (!animation || (!animation.tools[2].activeInHierarchy && !animation.tools[3].activeInHierarchy)) {
+                    // The food check runs before the feeding call, so the animal is only fed
+                    // when the follower has enough food.
+                    if (foodCost < follower.food && this.target.FeedAnimal(this.follower, foodCost)) {
                         if (animation) {
                             animation.Success();
                         }
