@@ -93,8 +93,10 @@ namespace Sylatro.Actions
             if (UpdateTimeUnits()) {
                 return Status.Running;
             } else {
-                // This assumes the animation is present.
-                animation.Stop();
+                // The animation is stopped only when present.
+                if (animation) {
+                    animation.Stop();
+                }
                 return Status.Success;
             }
         }
