@@ -10,6 +10,7 @@ namespace Sylatro.Actions
         [ProtoMember(1)] public FishSchool target;
         [ProtoMember(2)] public float metalCost;
         [ProtoMember(3)] public float gatheredFood;
+        private bool reservedTimeReturned;
 
         public FishAtSea() : base() {}
 
@@ -20,6 +21,7 @@ namespace Sylatro.Actions
         public override void OnClear()
         {
             this.target = null;
+            this.reservedTimeReturned = false;
         }
 
         public static Predicate<FishSchool> isValidTarget
@@ -83,6 +85,7 @@ namespace Sylatro.Actions
             // that the success animation depends only on this trip.
             target.RegisterUse();
             gatheredFood = 0f;
+            reservedTimeReturned = false;
 
             follower.SpendResource(Resource.Metal, metalCost, true, "HUNTING SPEAR", 1f, false);
 
@@ -102,7 +105,7 @@ namespace Sylatro.Actions
 
         override protected void End()
         {
-            if (this.TimeUnits > 0) {
+            if (this.TimeUnits > 0 && !this.reservedTimeReturned) {
                 // End can still run after the early full-storage return, which has already handed
                 // back the time.
                 this.target.ReturnReservedTime(this.TimeUnits);
@@ -134,6 +137,7 @@ namespace Sylatro.Actions
             // If full, stop
             if (follower.food == Values.storage.foodMax) {
                 this.target.ReturnReservedTime(this.TimeUnits);
+                this.reservedTimeReturned = true;
                 PlayFoodSuccessAnimation();
                 return Status.Success;
             }
