@@ -121,14 +121,13 @@ namespace Sylatro.Actions
 
         override protected void End()
         {
-            if (this.stopAtEnd)
+            if (this.stopAtEnd && follower.followerAnimation)
             {
-                // End assumes the animation component exists, unlike PlayAnimation, which checks
-                // it first.
+                // End checks the animation component first, like PlayAnimation.
                 follower.followerAnimation.Stop();
             }
 
-            if (this.target != null)
+            if (this.target != null && follower.followerAnimation)
             {
                 follower.followerAnimation.RemoveLookTarget();
             }
@@ -140,7 +139,7 @@ namespace Sylatro.Actions
             // move.
             if (this.UpdateTimeUnits())
             {
-                if (this.target != null)
+                if (this.target != null && follower.followerAnimation)
                 {
                     follower.followerAnimation.LookToPoint(this.target.centerTile.point);
                 }
