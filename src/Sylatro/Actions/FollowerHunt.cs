@@ -158,22 +158,22 @@ namespace Sylatro.Actions
 				list.AddBaseWord(Word.Hyena);
 				list.AddBaseWord(Word.Desert);
 				list.AddActionCount(AssociationList.ActionCounter.actionHyena);
-				EventManager.Invoke(GameEvents.AnimalEvent.OnAnimalEvent(GameEvents.AnimalEvent.AnimalEvntType.DangerousKilled));
+				if(success) EventManager.Invoke(GameEvents.AnimalEvent.OnAnimalEvent(GameEvents.AnimalEvent.AnimalEvntType.DangerousKilled));
 			}
 			else if(target.animalType == AnimalType.Lion)
 			{
 				list.AddBaseWord(Word.Lion);
 				list.AddBaseWord(Word.Savannah);
 				list.AddActionCount(AssociationList.ActionCounter.actionLion);
-				EventManager.Invoke(GameEvents.AnimalEvent.OnAnimalEvent(GameEvents.AnimalEvent.AnimalEvntType.DangerousKilled));
+				if(success) EventManager.Invoke(GameEvents.AnimalEvent.OnAnimalEvent(GameEvents.AnimalEvent.AnimalEvntType.DangerousKilled));
 			}
 			else if(target.animalType == AnimalType.Hippo)
 			{
 				list.AddBaseWord(Word.Hippo);
 				list.AddBaseWord(Word.Jungle);
 				list.AddActionCount(AssociationList.ActionCounter.actionHippo);
-				EventManager.Invoke(GameEvents.AnimalEvent.OnAnimalEvent(GameEvents.AnimalEvent.AnimalEvntType.DangerousKilled));
-				if (follower.age >= follower.retirementAge) {
+				if(success) EventManager.Invoke(GameEvents.AnimalEvent.OnAnimalEvent(GameEvents.AnimalEvent.AnimalEvntType.DangerousKilled));
+				if (success && follower.age >= follower.retirementAge) {
 					EventManager.Invoke(GameEvents.AnimalEvent.OnAnimalEvent(GameEvents.AnimalEvent.AnimalEvntType.OldKilledHippo));
 				}
 			}
