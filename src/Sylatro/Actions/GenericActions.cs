@@ -852,11 +852,22 @@ namespace Sylatro.Actions
       follower.homeCity.AddFarm(farm);
       follower.homeCity.cProps.expertise.OnConstructionComplete(1);
 
-      // The site is destroyed only on completion; this class has no End override to remove it if
-      // the build ends early.
+      // The site is destroyed on completion; End also removes it if the build ends early.
       UnityEngine.GameObject.Destroy(site.gameObject);
       site = null;
       return Status.Success;
+    }
+
+    protected override void End()
+    {
+      DestroySite();
+      base.End();
+    }
+
+    void DestroySite()
+    {
+      if(site) UnityEngine.Object.Destroy(site.gameObject);
+      site = null;
     }
 
     public override ITarget GetTarget() { return target; }
