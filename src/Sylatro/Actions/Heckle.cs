@@ -85,16 +85,16 @@ namespace Sylatro.Actions
 							// Hate raises concern by the full alliance-or-war threshold, which by
 							// itself brings that threshold closer.
 							opinion.Concern += Values.diplomacy.minimumConcernToAllianceOrWar;
-							anim.Fail();
+							if(anim) anim.Fail();
 							return Status.Success;
 						}
 					}
 
-					anim.Fail();
+					if(anim) anim.Fail();
 					return Status.Success;
 				}
 
-				anim.Fail();
+				if(anim) anim.Fail();
 				return Status.Success;
 			}
 		}
