@@ -31,6 +31,7 @@ namespace Sylatro.Actions
 		{
 			targetCity = null;
 			movingInFollower = null;
+			successfullMove = false;
 		}
 
 		public static void FilterCities(IList<City> cities, ICollection<CommandmentFoundation> foundations)
