@@ -4,6 +4,7 @@ using UnityEngine;
 
 namespace Sylatro.Actions
 {
+    [ProtoContract]
     public class PlantBerries : FollowerAction
     {
         public static event Action<Follower, BerryBush> OnBerryBushPlanted;
