@@ -81,7 +81,8 @@ namespace Sylatro.Actions
             if (this.UpdateTimeUnits())
                 return Status.Running;
 
-            animation.Stop();
+            if (animation)
+                animation.Stop();
             return Status.Success;
         }
 
