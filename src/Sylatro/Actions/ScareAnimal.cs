@@ -80,7 +80,8 @@ namespace Sylatro.Actions
                             if (shouldAttack == true)
                             {
                                 follower.homeCity.ModifyNeed(Need.Safety, -1f);
-                                animation.Looping();
+                                if (animation)
+                                    animation.Looping();
                                 target.PlayFightSequenceVsFollower(follower, true, true);
                             }
                         }
@@ -88,7 +89,8 @@ namespace Sylatro.Actions
                         //insure the animal is NOT a guardian
                         if (success == true && AnimalHabitatInRange(target, follower) && !target.habitat.IsScaredByFollowers)
                         {
-                            animation.Success();
+                            if (animation)
+                                animation.Success();
                             target.habitat.ScareAway();
                         }
                     }
@@ -102,7 +104,8 @@ namespace Sylatro.Actions
                     return Status.Running;
                 else
                 {
-                    animation.Stop();
+                    if (animation)
+                        animation.Stop();
                     return Status.Success;
                 }
             }
