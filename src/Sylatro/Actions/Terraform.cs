@@ -44,7 +44,10 @@ namespace Sylatro.Actions
         {
             if (project == null || project.IsFinished) return Status.Failure;
 
-            follower.followerAnimation.Stop();
+            if (follower.followerAnimation)
+            {
+                follower.followerAnimation.Stop();
+            }
 
             return Status.Running;
         }
