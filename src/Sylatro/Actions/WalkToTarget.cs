@@ -189,7 +189,7 @@ namespace Sylatro.Actions {
 				FindPath();
 				// If the walker already stands on the target, the walk succeeds even when no valid
 				// path was found.
-				if (target == walkable.centerTile) {
+				if (target.centerTile == walkable.centerTile) {
 					return Status.Success;
 				}
 				if (!PathIsValid()) {
