@@ -193,14 +193,14 @@ namespace Sylatro {
 		/// Gets the next order if possible and sets it as current
 		/// </summary>
 		public virtual bool NextOrder() {
-			// The finishing order's claim is returned once, before the loop may destroy several
-			// orders in a row.
-			if (currentOrder != null && currentOrder.claim != null) {
-				ReturnClaim(currentOrder.claim);
-			}
+			// Each order's claim is returned before it is destroyed, as the loop may destroy
+			// several orders in a row.
 			bool orderInitFailed = false;
 			do {
 				if (currentOrder != null) {
+					if (currentOrder.claim != null) {
+						ReturnClaim(currentOrder.claim);
+					}
 					currentOrder.Destroy();
 					currentOrder = null;
 				}
