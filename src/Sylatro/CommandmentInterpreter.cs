@@ -261,9 +261,11 @@ namespace Sylatro
                                                       {
                                                           actions.doNothing.AddPriority(-priority, FollowerOrder.Reason.Commandment);
                                                           // This adds to every task in allTasks, including
-                                                          // doNothing, so doNothing ends at -0.4 of the
+                                                          // doNothing for a finite priority, so doNothing ends at -0.4 of the
                                                           // priority. With priority 10 that is -10 + 6 = -4.
-                                                          foreach(var action in actions.allTasks) action.AddPriority(priority * LowerPrioMultiplier, foundation);
+                                                          foreach(var action in actions.allTasks)
+                                                              if(!float.IsInfinity(priority) || !ReferenceEquals(action, actions.doNothing))
+                                                                  action.AddPriority(priority * LowerPrioMultiplier, foundation);
                                                           actions.huntFriendly          .AddSmallPrioToFriendlyAnimals();
                                                           actions.huntDangerous         .AddSmallPrioToDangerousAnimals();
                                                           actions.destroyAnimals        .AddSmallPrioToFriendlyAnimals();
@@ -281,7 +283,9 @@ namespace Sylatro
                 case Word.MiddleAged                : if(follower.age < follower.adulthoodAge)
                                                       {
                                                           actions.doNothing.AddPriority(-priority, FollowerOrder.Reason.Commandment);
-                                                          foreach(var action in actions.allTasks) action.AddPriority(priority * LowerPrioMultiplier, foundation);
+                                                          foreach(var action in actions.allTasks)
+                                                              if(!float.IsInfinity(priority) || !ReferenceEquals(action, actions.doNothing))
+                                                                  action.AddPriority(priority * LowerPrioMultiplier, foundation);
                                                           actions.huntFriendly          .AddSmallPrioToFriendlyAnimals();
                                                           actions.huntDangerous         .AddSmallPrioToDangerousAnimals();
                                                           actions.destroyAnimals        .AddSmallPrioToFriendlyAnimals();
@@ -726,7 +730,9 @@ namespace Sylatro
                 case Word.Old                       : if(follower.age < follower.retirementAge)
                                                       {
                                                           actions.doNothing.AddPriority(-priority, FollowerOrder.Reason.Commandment);
-                                                          foreach(var action in actions.allTasks) action.AddPriority(priority * LowerPrioMultiplier, foundation);
+                                                          foreach(var action in actions.allTasks)
+                                                              if(!float.IsInfinity(priority) || !ReferenceEquals(action, actions.doNothing))
+                                                                  action.AddPriority(priority * LowerPrioMultiplier, foundation);
                                                           actions.huntFriendly          .AddSmallPrioToFriendlyAnimals();
                                                           actions.huntDangerous         .AddSmallPrioToDangerousAnimals();
                                                           actions.destroyAnimals        .AddSmallPrioToFriendlyAnimals();
@@ -741,7 +747,9 @@ namespace Sylatro
                 case Word.MiddleAged                : if(follower.age < follower.adulthoodAge)
                                                       {
                                                           actions.doNothing.AddPriority(-priority, FollowerOrder.Reason.Commandment);
-                                                          foreach(var action in actions.allTasks) action.AddPriority(priority * LowerPrioMultiplier, foundation);
+                                                          foreach(var action in actions.allTasks)
+                                                              if(!float.IsInfinity(priority) || !ReferenceEquals(action, actions.doNothing))
+                                                                  action.AddPriority(priority * LowerPrioMultiplier, foundation);
                                                           actions.huntFriendly          .AddSmallPrioToFriendlyAnimals();
                                                           actions.huntDangerous         .AddSmallPrioToDangerousAnimals();
                                                           actions.destroyAnimals        .AddSmallPrioToFriendlyAnimals();
