@@ -41,8 +41,7 @@ namespace Sylatro
         }
 
         /// <summary>
-        /// Clear leaves reasons untouched, so reason weights keep adding up across clears, unlike
-        /// reasonsForWar.
+        /// Clear resets reasons as well as reasonsForWar, so reason weights start fresh on each use.
         /// </summary>
         public void Clear()
         {
@@ -52,6 +51,7 @@ namespace Sylatro
             priorityByCommandment = 0;
             veto = false;
             reasonsForWar.Clear();
+            reasons.Clear();
         }
 
         public void AddReasonForWar(ReasonForWar reason, float priority)
