@@ -23,13 +23,30 @@ public class TextMessageBrowser : MonoBehaviour
         previousButton.onClick.AddListener(SetPreviousPage);
 
         // These states are set once for page 0. In looping mode they are never updated again.
-        previousButton.interactable = currentIndex > 0;
+        previousButton.interactable = (loopBrowsingTexts && texts.Length > 1) || currentIndex > 0;
         nextButton.interactable = currentIndex < texts.Length - 1;
 
         foreach (Toggle toggle in toggles)
             toggle.onValueChanged.AddListener(EnableWindow);
         foreach (Button button in buttons)
             button.onClick.AddListener(EnableWindowButton);
+    }
+
+    void OnEnable()
+    {
+        nextButton.onClick.RemoveListener(SetNextPage);
+        nextButton.onClick.AddListener(SetNextPage);
+        previousButton.onClick.RemoveListener(SetPreviousPage);
+        previousButton.onClick.AddListener(SetPreviousPage);
+
+        if (!hasBeenOpened)
+        {
+            RemoveTriggerListeners();
+            foreach (Toggle toggle in toggles)
+                toggle.onValueChanged.AddListener(EnableWindow);
+            foreach (Button button in buttons)
+                button.onClick.AddListener(EnableWindowButton);
+        }
     }
 
     void OnDisable()
