@@ -157,8 +157,8 @@ public class TileInfoTooltip : MonoBehaviour
             return text;
         }
 
-        if (tile.HasFlagAll(Tile.Flag.River)) { text = "River"; lastValidBiomeText = text; }//should only be OR'd with biome as they are still a biome as well
-        else if (tile.HasFlagAll(Tile.Flag.Lake)) { text = "Lake"; lastValidBiomeText = text; }
+        if (tile.HasFlagAll(Tile.Flag.River)) { text = "River"; lastValidBiomeText = text; return text; }//should only be OR'd with biome as they are still a biome as well
+        else if (tile.HasFlagAll(Tile.Flag.Lake)) { text = "Lake"; lastValidBiomeText = text; return text; }
         else
         {
             if (!tile.HasOre() && !tile.IsCity())//this is to fix tiles that are still water but have gotten isForest or other attributes from being a lake, and were left like that
