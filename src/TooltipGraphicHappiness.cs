@@ -121,7 +121,7 @@ public class TooltipGraphicHappiness : TooltipGraphic
 
         // Drops the trailing line break after the last reason. The text should end with a reason,
         // not a Separator, or part of the color tag is cut instead.
-        builder.Remove(builder.Length - 2, 2);
+        builder.Remove(builder.Length - System.Environment.NewLine.Length, System.Environment.NewLine.Length);
 
         builder.Append("</color>");
         label.text = builder.ToString();
