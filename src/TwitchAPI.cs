@@ -34,7 +34,7 @@ public class TwitchAPI : MonoBehaviour
     private Dictionary<string, Viewer> known_viewers;
     private Dictionary<string, CommandHandler> handlers;
 
-    public int ViewerCount { get { return known_viewers.Count; } }
+    public int ViewerCount { get { return known_viewers != null ? known_viewers.Count : 0; } }
     private AuthServer authServer;
     private Coroutine auth_routine;
     private TwitchVotes twitchVotes;
@@ -106,6 +106,8 @@ public class TwitchAPI : MonoBehaviour
         {
             Chat = new Chat();
         }
+        Chat.OnMessage -= Chat_OnMessage;
+        Chat.OnLeave -= Chat_OnLeave;
         Chat.OnMessage += Chat_OnMessage;
         Chat.OnLeave += Chat_OnLeave;
         Chat.Connect(API.Username, API.OAuthToken);
@@ -522,7 +524,8 @@ public class TwitchAPI : MonoBehaviour
 
     private void Chat_OnLeave(string username)
     {
-        known_viewers.Remove(username);
+        // Marked as !leave does, so OnViewerRemoved is raised by the next pruning pass, not mid-vote.
+        marked_viewers.Add(username);
     }
 
     private void InitHandlers()
