@@ -410,6 +410,7 @@ public class TwitchJoinCities : MonoBehaviour {
 
             if (f.TwitchViewer.HasValue) {
                 f.TwitchViewer.Value.hasNamedFollower = true;
+                f.CurrentName = f.TwitchViewer.Value.display_name;
             }
         });
     }
