@@ -4,8 +4,8 @@ using UnityEngine.UI;
 namespace UI
 {
     /// <summary>
-    /// Two-column form layout. Even-indexed children are labels (labelWidth wide) and odd-indexed
-    /// children are items (itemWidth wide). Every row is cellHeight tall.
+    /// Two-column form layout. Children in the first column are labels (labelWidth wide) and children
+    /// in the second column are items (itemWidth wide). Every row is cellHeight tall.
     /// </summary>
     public class FormLayoutGroup : LayoutGroup
     {
@@ -163,7 +163,7 @@ namespace UI
 
             // This size is used only to compute the alignment offset inside the padded rect.
             Vector2 requiredSpace = new Vector2(
-                actualCellCountX * (labelWidth + itemWidth) + (actualCellCountX - 1) * spacing.x,
+                (actualCellCountX > 1 ? labelWidth + itemWidth : labelWidth) + (actualCellCountX - 1) * spacing.x,
                 actualCellCountY * (cellHeight + spacing.y) - spacing.y
             );
             Vector2 startOffset = new Vector2(
@@ -186,6 +186,8 @@ namespace UI
                     positionY = i % cellsPerMainAxis;
                 }
 
+                bool isLabel = positionX == 0;
+
                 // Mirroring flips indices within the actual cell counts. With an odd child count,
                 // the empty slot moves to the mirrored side.
                 if (cornerX == 1)
@@ -197,10 +199,10 @@ namespace UI
                     positionY = actualCellCountY - 1 - positionY;
                 }
 
-                // Each column step is labelWidth + spacing.x, so the item column starts right
-                // after the label. For example, label 100 and spacing 5 put items 105 past the
+                // The second column starts one first-column width plus spacing.x past the start.
+                // For example, label 100 and spacing 5 put items 105 past the
                 // start.
-                SetChildAlongAxis(rectChildren[i], 0, startOffset.x + (labelWidth + spacing.x) * positionX, (i & 1) == 0 ? labelWidth : itemWidth);
+                SetChildAlongAxis(rectChildren[i], 0, startOffset.x + (positionX == 0 ? 0 : (isLabel ? itemWidth : labelWidth) + spacing.x), isLabel ? labelWidth : itemWidth);
                 SetChildAlongAxis(rectChildren[i], 1, startOffset.y + (cellHeight + spacing.y) * positionY, cellHeight);
             }
         }
