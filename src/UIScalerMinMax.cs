@@ -42,6 +42,8 @@ public class UIScalerMinMax : MonoBehaviour
             cachedUIScalers = new List<UIScalerMinMax>(FindObjectsOfType<UIScalerMinMax>());
         }
 
+        cachedUIScalers.RemoveAll(s => s == null);
+
         for (int i = 0; i < cachedUIScalers.Count; i++)
         {
             cachedUIScalers[i].UpdateScale(scaleValue);
@@ -52,6 +54,10 @@ public class UIScalerMinMax : MonoBehaviour
     {
         // Vector3.Lerp clamps scaleValue to 0..1, so values outside that range stop at minScale or
         // maxScale.
+        if (rectTransform == null)
+        {
+            rectTransform = GetComponent<RectTransform>();
+        }
         rectTransform.localScale = Vector3.Lerp(minScale, maxScale, scaleValue);
     }
 
