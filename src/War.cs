@@ -344,7 +344,7 @@ public class War : MonoBehaviour
         var count = instance.attackCity.WarriorCount;
         count += instance.attackCity.PotentialAlliedWarriorCount;
 
-        if (attackerFormation.Count < instance.attackCity.WarriorCount)
+        if (attackerFormation.Count < count)
         {
             ListPool<Tile>.Instance.Release(attackerFormation);
             ListPool<Tile>.Instance.Release(defenderFormation);
@@ -1272,6 +1272,6 @@ public class War : MonoBehaviour
 
     public static float GetWarStrengthBonusExpertise(City city)
     {
-        return city.cProps.expertise.GetLevel(ExpertiseType.Warfare) / 5;
+        return city.cProps.expertise.GetLevel(ExpertiseType.Warfare) / 5f;
     }
 }
