@@ -11,6 +11,8 @@ public class WorkerSound : MonoBehaviour {
     /// reset TimeSinceLastPlayed.
     /// </summary>
     float lastPlayedTimestamp = 0f;
+
+	float lastPraiseTimestamp = 0f;
 	
 	AudioSource[] audiosource;
 	Transform camera;
@@ -289,12 +291,13 @@ public class WorkerSound : MonoBehaviour {
 	{
 	    var clip = GlobalSFXStore.Store.humanPriestPraise;
 
-		// Skips the praise while the last PlaySound clip is younger than the praise clip's length,
-		// so repeated events do not stack it.
-		if (TimeSinceLastPlayed >= clip.length)
+		// Skips the praise while the last PlaySound clip or the last praise is younger than the
+		// praise clip's length, so repeated events do not stack it.
+		if (TimeSinceLastPlayed >= clip.length && Time.time - lastPraiseTimestamp >= clip.length)
 		{
 			var storeVolume = volume != 0f ? volume : 1.0f;
 			PlaySoundPrio(clip, storeVolume);
+			lastPraiseTimestamp = Time.time;
 		}
 	}
 
