@@ -207,10 +207,10 @@ public class WordBalloon : MonoBehaviour
         if (visible || FadeIsActive)
         {
             Vector3 delta = camera.transform.position - transform.position;
-            float sqrDist = delta.sqrMagnitude;
-            // Nearer balloons draw on top: sorting order is minus the squared distance times 100,
-            // e.g. a distance of 3 gives -900.
-            int sortingOrder = Mathf.FloorToInt(sqrDist * 100f) * -1;
+            float dist = delta.magnitude;
+            // Nearer balloons draw on top: sorting order is minus the distance times 100,
+            // e.g. a distance of 3 gives -300.
+            int sortingOrder = Mathf.FloorToInt(dist * 100f) * -1;
             for (int i = 0; i < renderers.Count; ++i)
             {
                 SpriteRenderer sr = renderers[i];
