@@ -159,11 +159,11 @@ public class ChroniclerScreen : MonoBehaviour
 		// The transition buttons are hidden during the introduction, finish and load dialogues, so
 		// the player cannot leave before those sequences call GoToOverworldScreen themselves.
 		this.transitionButtonsParent.SetActive(this._currentState == ChroniclerScreen.State.Standard || this._currentState == ChroniclerScreen.State.ReturnToTutorial || this._currentState == ChroniclerScreen.State.TimeSpiralIntro);
-		bool flag = this._currentState == ChroniclerScreen.State.Standard;
-		this.ShowTimeMap(flag);
+		bool isStandard = this._currentState == ChroniclerScreen.State.Standard;
+		this.ShowTimeMap(isStandard);
 		// History events stay blocked in every state except Standard. The time spiral dialogue
 		// unblocks them when its second message is shown.
-		this._blockHistoryEvents = !flag;
+		this._blockHistoryEvents = !isStandard;
 	}
 
 	private void ShowTimeMap(bool show = true)
@@ -272,15 +272,15 @@ public class ChroniclerScreen : MonoBehaviour
 			}, string.Empty, string.Empty, null, null));
 		}
 		ChroniclerSpeechBubble chroniclerSpeechBubble = this.speechBubble;
-		string textValue = LocalizationUtility.GetTextValue("CHRONICLER_INTRODUCTION_HELP");
+		string helpText = LocalizationUtility.GetTextValue("CHRONICLER_INTRODUCTION_HELP");
 		Action onShow = delegate
 		{
 			this.chroniclerBehavior.Talk();
 		};
-		string textValue2 = LocalizationUtility.GetTextValue("DIALOG_NO");
+		string noText = LocalizationUtility.GetTextValue("DIALOG_NO");
 		// The Yes/No message has no hide callback, so only the option handlers go on with the
 		// dialogue. They append the closing messages to the queue that is still running.
-		chroniclerSpeechBubble.Queue(new ChroniclerMessage(textValue, true, onShow, null, LocalizationUtility.GetTextValue("DIALOG_YES"), textValue2, delegate
+		chroniclerSpeechBubble.Queue(new ChroniclerMessage(helpText, true, onShow, null, LocalizationUtility.GetTextValue("DIALOG_YES"), noText, delegate
 		{
 			Options.Tutorial = true;
 			this.QueueLastIntroductionMessage(true);
@@ -516,17 +516,17 @@ public class ChroniclerScreen : MonoBehaviour
 		// These are the variant counts per key family: salute 1..3, god-of 1..4, people-faith
 		// 1..2. Each key ends with _V plus a number, for example
 		// CHRONICLER_GREET_SALUTE_<FEELING>_V2.
-		int num = 3;
-		int num2 = 2;
-		int num3 = 4;
-		int max = UnityEngine.Random.Range(0, num) + 1;
-		int max2 = UnityEngine.Random.Range(0, num3) + 1;
-		int max3 = UnityEngine.Random.Range(0, num2) + 1;
+		int saluteVariants = 3;
+		int peopleFaithVariants = 2;
+		int godOfVariants = 4;
+		int saluteVariant = UnityEngine.Random.Range(0, saluteVariants) + 1;
+		int godOfVariant = UnityEngine.Random.Range(0, godOfVariants) + 1;
+		int peopleFaithVariant = UnityEngine.Random.Range(0, peopleFaithVariants) + 1;
 		GlobalFaithFeeling globalFaithFeeling = GlobalFaith.instance.GetGlobalFaithFeeling();
 		// There is no god pre-title for the Cursed or Indifference feelings, so the text becomes
 		// "salute,  godof." with two spaces.
-		bool flag = globalFaithFeeling != GlobalFaithFeeling.Cursed && globalFaithFeeling != GlobalFaithFeeling.Indifference;
-		string[] array = new string[]
+		bool hasGodPreTitle = globalFaithFeeling != GlobalFaithFeeling.Cursed && globalFaithFeeling != GlobalFaithFeeling.Indifference;
+		string[] godTitles = new string[]
 		{
 			"MAINTAINERS",
 			"UNITED",
@@ -534,23 +534,23 @@ public class ChroniclerScreen : MonoBehaviour
 			"PRESERVERS",
 			"FLEXIBLE"
 		};
-		string text = array.RandomElement<string>();
-		string text2 = globalFaithFeeling.ToString().ToUpper();
-		string textValue = LocalizationUtility.GetTextValue(ChroniclerScreen.SaluteKey + text2 + ChroniclerScreen.VariationKey + max.ToString());
-		string str = LocalizationUtility.GetTextValue(ChroniclerScreen.GodOfKey + text + ChroniclerScreen.VariationKey + max2.ToString());
-		string textValue2 = LocalizationUtility.GetTextValue(ChroniclerScreen.PeopleFaithKey + text2 + ChroniclerScreen.VariationKey + max3.ToString());
+		string godTitle = godTitles.RandomElement<string>();
+		string feelingKey = globalFaithFeeling.ToString().ToUpper();
+		string salute = LocalizationUtility.GetTextValue(ChroniclerScreen.SaluteKey + feelingKey + ChroniclerScreen.VariationKey + saluteVariant.ToString());
+		string godOf = LocalizationUtility.GetTextValue(ChroniclerScreen.GodOfKey + godTitle + ChroniclerScreen.VariationKey + godOfVariant.ToString());
+		string peopleFaith = LocalizationUtility.GetTextValue(ChroniclerScreen.PeopleFaithKey + feelingKey + ChroniclerScreen.VariationKey + peopleFaithVariant.ToString());
 		StringBuilder stringBuilder = StringBuilderPool.Instance.Borrow();
-		stringBuilder.Append(textValue);
+		stringBuilder.Append(salute);
 		stringBuilder.Append(", ");
-		if (flag)
+		if (hasGodPreTitle)
 		{
-			string textValue3 = LocalizationUtility.GetTextValue(ChroniclerScreen.GodPreTitleKey + text2);
-			stringBuilder.Append(textValue3);
+			string godPreTitle = LocalizationUtility.GetTextValue(ChroniclerScreen.GodPreTitleKey + feelingKey);
+			stringBuilder.Append(godPreTitle);
 		}
 		stringBuilder.Append(" ");
-		stringBuilder.Append(str);
+		stringBuilder.Append(godOf);
 		stringBuilder.Append(".\n\n");
-		stringBuilder.Append(textValue2);
+		stringBuilder.Append(peopleFaith);
 		stringBuilder.Append(".");
 		string result = stringBuilder.ToString();
 		// The builder goes back to the pool only after ToString, because the string is taken from
