@@ -175,10 +175,9 @@ public class ChroniclerScreen : MonoBehaviour
 			this.timeMapController.OnShow();
 			if (this.worldName != null)
 			{
-				Text text = this.worldName;
 				Option<SaveDataContext> option = SaveDataContext.Get().ToOption();
 				// The world name is empty when there is no save context or it has no name.
-				text.text = option.SelectMany<string>((SaveDataContext c) => c.name).ValueOr(string.Empty);
+				this.worldName.text = option.SelectMany<string>((SaveDataContext c) => c.name).ValueOr(string.Empty);
 			}
 		}
 	}
@@ -271,7 +270,6 @@ public class ChroniclerScreen : MonoBehaviour
 				this.chroniclerBehavior.SetSaluteCompelte(true);
 			}, string.Empty, string.Empty, null, null));
 		}
-		ChroniclerSpeechBubble chroniclerSpeechBubble = this.speechBubble;
 		string helpText = LocalizationUtility.GetTextValue("CHRONICLER_INTRODUCTION_HELP");
 		Action onShow = delegate
 		{
@@ -280,7 +278,7 @@ public class ChroniclerScreen : MonoBehaviour
 		string noText = LocalizationUtility.GetTextValue("DIALOG_NO");
 		// The Yes/No message has no hide callback, so only the option handlers go on with the
 		// dialogue. They append the closing messages to the queue that is still running.
-		chroniclerSpeechBubble.Queue(new ChroniclerMessage(helpText, true, onShow, null, LocalizationUtility.GetTextValue("DIALOG_YES"), noText, delegate
+		this.speechBubble.Queue(new ChroniclerMessage(helpText, true, onShow, null, LocalizationUtility.GetTextValue("DIALOG_YES"), noText, delegate
 		{
 			Options.Tutorial = true;
 			this.QueueLastIntroductionMessage(true);
