@@ -70,26 +70,26 @@ public class ChroniclerSpeechBubble : MonoBehaviour
 	public void Show(string text, bool removable = true, Action onShow = null, Action onHide = null, string optionTextLeft = "", string optionTextRight = "", Action onLeft = null, Action onRight = null)
 	{
 		this._generalText.text = text;
-		bool flag = !string.IsNullOrEmpty(optionTextLeft);
-		bool flag2 = !string.IsNullOrEmpty(optionTextRight);
-		if (onLeft != null && !flag)
+		bool hasLeftOption = !string.IsNullOrEmpty(optionTextLeft);
+		bool hasRightOption = !string.IsNullOrEmpty(optionTextRight);
+		if (onLeft != null && !hasLeftOption)
 		{
 			Debug.LogWarning("onLeft has an action but the text string is empty.");
 		}
-		if (onRight != null && !flag2)
+		if (onRight != null && !hasRightOption)
 		{
 			Debug.LogWarning("onRight has an action but the text string is empty.");
 		}
-		if (flag)
+		if (hasLeftOption)
 		{
 			this._optionTextLeft.text = optionTextLeft;
 		}
-		if (flag2)
+		if (hasRightOption)
 		{
 			this._optionTextRight.text = optionTextRight;
 		}
-		this._optionButtonLeft.gameObject.SetActive(flag);
-		this._optionButtonRight.gameObject.SetActive(flag2);
+		this._optionButtonLeft.gameObject.SetActive(hasLeftOption);
+		this._optionButtonRight.gameObject.SetActive(hasRightOption);
 		// Listeners are cleared on every show. Otherwise options from earlier messages would fire
 		// again.
 		this._optionButtonLeft.onClick.RemoveAllListeners();
@@ -116,16 +116,16 @@ public class ChroniclerSpeechBubble : MonoBehaviour
 				onRight();
 			});
 		}
-		bool flag3 = flag || flag2;
-		this._optionsParent.SetActive(flag3);
+		bool hasOptions = hasLeftOption || hasRightOption;
+		this._optionsParent.SetActive(hasOptions);
 		// A message with options can only be closed by picking one. A message that is not
 		// removable can't be closed by clicking.
-		bool flag4 = removable && !flag3;
+		bool clickToClose = removable && !hasOptions;
 		// The button is disabled first, then set, so it always ends up in the right enabled state.
 		this._speechBubbleButton.enabled = false;
-		this._speechBubbleButton.enabled = flag4;
-		this._speechBubbleButton.gameObject.SetActive(flag4);
-		this._continueParent.SetActive(flag4);
+		this._speechBubbleButton.enabled = clickToClose;
+		this._speechBubbleButton.gameObject.SetActive(clickToClose);
+		this._continueParent.SetActive(clickToClose);
 		this._canvasController.Show(this._fadeTime);
 		this._onHide = onHide;
 		if (onShow != null)
