@@ -69,9 +69,9 @@ public class Statistics : GameTimeSystem, ICycleUpdate, IPeriodUpdate
     {
         // One CauseOfDeath value is left out of the sizing. Need drops two values, Count and
         // Unassigned, which CalculateNeedPoints skips too.
-        int num = Enum.GetValues(typeof(CauseOfDeath)).Length - 1;
-        _deaths = Memory.NewArray<int>(num);
-        _deathsHalfCycle = Memory.NewArray<int>(num);
+        int deathCauseCount = Enum.GetValues(typeof(CauseOfDeath)).Length - 1;
+        _deaths = Memory.NewArray<int>(deathCauseCount);
+        _deathsHalfCycle = Memory.NewArray<int>(deathCauseCount);
         _needPoints = Memory.NewArray<int>(Enum.GetValues(typeof(Need)).Length - 2);
         _frustrationPoints = Memory.NewArray<int>(Enum.GetValues(typeof(Need)).Length - 2);
         _techMinorPoints = Memory.NewArray<int>(Enum.GetValues(typeof(AllTechMinors)).Length);
@@ -179,37 +179,37 @@ public class Statistics : GameTimeSystem, ICycleUpdate, IPeriodUpdate
 
     public void CalculateNeedPoints(DoctrineManager.DoctrineNeedsFocus focus)
     {
-        // num counts only the needs actually tracked, so it stays within _needPoints.
-        int num = 0;
+        // needIndex counts only the needs actually tracked, so it stays within _needPoints.
+        int needIndex = 0;
         foreach (object value in Enum.GetValues(typeof(Need)))
         {
             Need need = (Need)value;
             if (need != Need.Count && need != Need.Unassigned)
             {
                 float valueByNeed = focus.GetValueByNeed(need);
-                bool flag = valueByNeed > 0f;
-                bool flag2 = valueByNeed < 0f;
-                if (flag || flag2)
+                bool isPositive = valueByNeed > 0f;
+                bool isNegative = valueByNeed < 0f;
+                if (isPositive || isNegative)
                 {
                     // Only the sign matters: any positive focus adds 1 and any negative one takes
                     // 1. A zero focus leaves the points unchanged.
-                    _needPoints[num] += (flag ? 1 : -1);
+                    _needPoints[needIndex] += (isPositive ? 1 : -1);
                 }
-                num++;
+                needIndex++;
             }
         }
-        for (int num2 = 0; num2 < _needPoints.Length; num2++)
+        for (int i = 0; i < _needPoints.Length; i++)
         {
             // Records only change on a strict improvement, so on a tie the earlier holder is kept.
-            if (_needPoints[num2] > _data.mostCaredNeedPoints)
+            if (_needPoints[i] > _data.mostCaredNeedPoints)
             {
-                _data.mostCaredNeedPoints = _needPoints[num2];
-                _data.mostCaredNeedType = (Need)num2;
+                _data.mostCaredNeedPoints = _needPoints[i];
+                _data.mostCaredNeedType = (Need)i;
             }
-            if (_needPoints[num2] < _data.leastCaredNeedPoints)
+            if (_needPoints[i] < _data.leastCaredNeedPoints)
             {
-                _data.leastCaredNeedPoints = _needPoints[num2];
-                _data.leastCaredNeedType = (Need)num2;
+                _data.leastCaredNeedPoints = _needPoints[i];
+                _data.leastCaredNeedType = (Need)i;
             }
         }
     }
@@ -218,12 +218,12 @@ public class Statistics : GameTimeSystem, ICycleUpdate, IPeriodUpdate
     {
         // need must cast to an index below the array length, which is Need's value count minus 2.
         _frustrationPoints[(int)need]++;
-        for (int num = 0; num < _frustrationPoints.Length; num++)
+        for (int i = 0; i < _frustrationPoints.Length; i++)
         {
-            if (_frustrationPoints[num] > _data.highestFrustrationPoints)
+            if (_frustrationPoints[i] > _data.highestFrustrationPoints)
             {
-                _data.highestFrustrationPoints = _frustrationPoints[num];
-                _data.highestFrustration = (Need)num;
+                _data.highestFrustrationPoints = _frustrationPoints[i];
+                _data.highestFrustration = (Need)i;
             }
         }
     }
@@ -237,23 +237,23 @@ public class Statistics : GameTimeSystem, ICycleUpdate, IPeriodUpdate
         {
             _data.numWars1HalfCycle = Mathf.Max(_data.numWars1HalfCycle, _warsThisHalfCycle);
             CauseOfDeath cause = CauseOfDeath.Unassigned;
-            int num = 0;
+            int mostDeaths = 0;
             for (int i = 0; i < _deathsHalfCycle.Length; i++)
             {
                 // Strictly greater, so on a tie the lowest cause index wins. With no deaths, cause
-                // stays Unassigned and num stays 0.
-                if (_deathsHalfCycle[i] > num)
+                // stays Unassigned and mostDeaths stays 0.
+                if (_deathsHalfCycle[i] > mostDeaths)
                 {
-                    num = _deathsHalfCycle[i];
+                    mostDeaths = _deathsHalfCycle[i];
                     cause = (CauseOfDeath)i;
                 }
                 _deathsHalfCycle[i] = 0;
             }
             // A half-cycle whose top count does not beat the stored record leaves both count and
             // cause unchanged.
-            if (num > _data.numDeathsSameType1HalfCycle)
+            if (mostDeaths > _data.numDeathsSameType1HalfCycle)
             {
-                _data.numDeathsSameType1HalfCycle = num;
+                _data.numDeathsSameType1HalfCycle = mostDeaths;
                 _data.deathCause1HalfCycle = cause;
             }
             _periodCount = 0;
