@@ -108,217 +108,217 @@ public class AnimalSound : MonoBehaviour
 
 	public void AntelopeDieFall(float volume)
 	{
-		float volume2 = (volume != 0f) ? volume : 1f;
-		this.PlaySoundPrio(GlobalSFXStore.Store.animalAntelopeDieFall, volume2);
+		float storeVolume = (volume != 0f) ? volume : 1f;
+		this.PlaySoundPrio(GlobalSFXStore.Store.animalAntelopeDieFall, storeVolume);
 	}
 
 	public void AntelopeDieScream(float volume)
 	{
-		float volume2 = (volume != 0f) ? volume : 1f;
-		this.PlaySoundPrio(GlobalSFXStore.Store.animalAntelopeDieScream, volume2);
+		float storeVolume = (volume != 0f) ? volume : 1f;
+		this.PlaySoundPrio(GlobalSFXStore.Store.animalAntelopeDieScream, storeVolume);
 	}
 
 	public void AntelopeEat(float volume)
 	{
-		float volume2 = (volume != 0f) ? volume : 1f;
-		this.PlaySoundPrio(GlobalSFXStore.Store.animalAntelopeEat, volume2);
+		float storeVolume = (volume != 0f) ? volume : 1f;
+		this.PlaySoundPrio(GlobalSFXStore.Store.animalAntelopeEat, storeVolume);
 	}
 
 	public void AntelopeIdle(float volume)
 	{
-		float volume2 = (volume != 0f) ? volume : 1f;
-		int num = UnityEngine.Random.Range(0, GlobalSFXStore.Store.animalAntelopeIdle.Length);
-		this.PlaySoundPrio(GlobalSFXStore.Store.animalAntelopeIdle[num], volume2);
+		float storeVolume = (volume != 0f) ? volume : 1f;
+		int clipIndex = UnityEngine.Random.Range(0, GlobalSFXStore.Store.animalAntelopeIdle.Length);
+		this.PlaySoundPrio(GlobalSFXStore.Store.animalAntelopeIdle[clipIndex], storeVolume);
 	}
 
 	public void AntelopeMate(float volume)
 	{
 		// Mating calls default quieter and play only on a roll, so repeated events are not heard
 		// every time.
-		float volume2 = (volume != 0f) ? volume : 0.6f;
+		float storeVolume = (volume != 0f) ? volume : 0.6f;
 		if (this.RandomizeTrue(30))
 		{
-			this.PlaySoundPrio(GlobalSFXStore.Store.animalAntelopeMate, volume2);
+			this.PlaySoundPrio(GlobalSFXStore.Store.animalAntelopeMate, storeVolume);
 		}
 	}
 
 	public void AntelopeWalk(float volume)
 	{
-		float volume2 = (volume != 0f) ? volume : 1f;
-		int num = UnityEngine.Random.Range(0, GlobalSFXStore.Store.animalAntelopeWalk.Length);
-		this.PlaySound(GlobalSFXStore.Store.animalAntelopeWalk[num], volume2);
+		float storeVolume = (volume != 0f) ? volume : 1f;
+		int clipIndex = UnityEngine.Random.Range(0, GlobalSFXStore.Store.animalAntelopeWalk.Length);
+		this.PlaySound(GlobalSFXStore.Store.animalAntelopeWalk[clipIndex], storeVolume);
 	}
 
 	public void HippoDie(float volume)
 	{
-		float volume2 = (volume != 0f) ? volume : 1f;
-		this.PlaySoundPrio(GlobalSFXStore.Store.animalHippoDie, volume2);
+		float storeVolume = (volume != 0f) ? volume : 1f;
+		this.PlaySoundPrio(GlobalSFXStore.Store.animalHippoDie, storeVolume);
 	}
 
 	public void HippoEat(float volume)
 	{
-		float volume2 = (volume != 0f) ? volume : 1f;
-		this.PlaySoundPrio(GlobalSFXStore.Store.animalHippoEat, volume2);
+		float storeVolume = (volume != 0f) ? volume : 1f;
+		this.PlaySoundPrio(GlobalSFXStore.Store.animalHippoEat, storeVolume);
 	}
 
 	public void HippoFight(float volume)
 	{
-		float volume2 = (volume != 0f) ? volume : 1f;
-		this.PlaySoundPrio(GlobalSFXStore.Store.animalHippoFight, volume2);
+		float storeVolume = (volume != 0f) ? volume : 1f;
+		this.PlaySoundPrio(GlobalSFXStore.Store.animalHippoFight, storeVolume);
 	}
 
 	public void HippoMate(float volume)
 	{
-		float volume2 = (volume != 0f) ? volume : 0.6f;
+		float storeVolume = (volume != 0f) ? volume : 0.6f;
 		if (this.RandomizeTrue(30))
 		{
-			this.PlaySoundPrio(GlobalSFXStore.Store.animalHippoMate, volume2);
+			this.PlaySoundPrio(GlobalSFXStore.Store.animalHippoMate, storeVolume);
 		}
 	}
 
 	public void HippoMatingClimax(float volume)
 	{
-		float volume2 = (volume != 0f) ? volume : 1f;
-		this.PlaySoundPrio(GlobalSFXStore.Store.animalHippoMatingClimax, volume2);
+		float storeVolume = (volume != 0f) ? volume : 1f;
+		this.PlaySoundPrio(GlobalSFXStore.Store.animalHippoMatingClimax, storeVolume);
 	}
 
 	public void HippoWalk(float volume)
 	{
-		float volume2 = (volume != 0f) ? volume : 1f;
-		int num = UnityEngine.Random.Range(0, GlobalSFXStore.Store.animalHippoWalk.Length);
-		this.PlaySound(GlobalSFXStore.Store.animalHippoWalk[num], volume2);
+		float storeVolume = (volume != 0f) ? volume : 1f;
+		int clipIndex = UnityEngine.Random.Range(0, GlobalSFXStore.Store.animalHippoWalk.Length);
+		this.PlaySound(GlobalSFXStore.Store.animalHippoWalk[clipIndex], storeVolume);
 	}
 
 	public void HyenaDie(float volume)
 	{
-		float volume2 = (volume != 0f) ? volume : 1f;
-		this.PlaySoundPrio(GlobalSFXStore.Store.animalHyenaDie, volume2);
+		float storeVolume = (volume != 0f) ? volume : 1f;
+		this.PlaySoundPrio(GlobalSFXStore.Store.animalHyenaDie, storeVolume);
 	}
 
 	public void HyenaEat(float volume)
 	{
-		float volume2 = (volume != 0f) ? volume : 1f;
-		int num = UnityEngine.Random.Range(0, GlobalSFXStore.Store.animalHyenaEat.Length);
-		this.PlaySound(GlobalSFXStore.Store.animalHyenaEat[num], volume2);
+		float storeVolume = (volume != 0f) ? volume : 1f;
+		int clipIndex = UnityEngine.Random.Range(0, GlobalSFXStore.Store.animalHyenaEat.Length);
+		this.PlaySound(GlobalSFXStore.Store.animalHyenaEat[clipIndex], storeVolume);
 	}
 
 	public void HyenaFight(float volume)
 	{
-		float volume2 = (volume != 0f) ? volume : 1f;
-		this.PlaySoundPrio(GlobalSFXStore.Store.animalHyenaFight, volume2);
+		float storeVolume = (volume != 0f) ? volume : 1f;
+		this.PlaySoundPrio(GlobalSFXStore.Store.animalHyenaFight, storeVolume);
 	}
 
 	public void HyenaIdle(float volume)
 	{
-		float volume2 = (volume != 0f) ? volume : 1f;
-		int num = UnityEngine.Random.Range(0, GlobalSFXStore.Store.animalHyenaIdle.Length);
-		this.PlaySound(GlobalSFXStore.Store.animalHyenaIdle[num], volume2);
+		float storeVolume = (volume != 0f) ? volume : 1f;
+		int clipIndex = UnityEngine.Random.Range(0, GlobalSFXStore.Store.animalHyenaIdle.Length);
+		this.PlaySound(GlobalSFXStore.Store.animalHyenaIdle[clipIndex], storeVolume);
 	}
 
 	public void HyenaMate(float volume)
 	{
-		float volume2 = (volume != 0f) ? volume : 0.5f;
+		float storeVolume = (volume != 0f) ? volume : 0.5f;
 		// Hyenas roll 15, so 16 of 101 values pass, about 16%.
 		if (this.RandomizeTrue(15))
 		{
-			this.PlaySoundPrio(GlobalSFXStore.Store.animalHyenaMate, volume2);
+			this.PlaySoundPrio(GlobalSFXStore.Store.animalHyenaMate, storeVolume);
 		}
 	}
 
 	public void HyenaWalk(float volume)
 	{
-		float volume2 = (volume != 0f) ? volume : 1f;
-		int num = UnityEngine.Random.Range(0, GlobalSFXStore.Store.animalHyenaWalk.Length);
-		this.PlaySound(GlobalSFXStore.Store.animalHyenaWalk[num], volume2);
+		float storeVolume = (volume != 0f) ? volume : 1f;
+		int clipIndex = UnityEngine.Random.Range(0, GlobalSFXStore.Store.animalHyenaWalk.Length);
+		this.PlaySound(GlobalSFXStore.Store.animalHyenaWalk[clipIndex], storeVolume);
 	}
 
 	public void LionDie(float volume)
 	{
-		float volume2 = (volume != 0f) ? volume : 1f;
-		this.PlaySoundPrio(GlobalSFXStore.Store.animalLionDie, volume2);
+		float storeVolume = (volume != 0f) ? volume : 1f;
+		this.PlaySoundPrio(GlobalSFXStore.Store.animalLionDie, storeVolume);
 	}
 
 	public void LionEat(float volume)
 	{
-		float volume2 = (volume != 0f) ? volume : 1f;
-		this.PlaySoundPrio(GlobalSFXStore.Store.animalLionEat, volume2);
+		float storeVolume = (volume != 0f) ? volume : 1f;
+		this.PlaySoundPrio(GlobalSFXStore.Store.animalLionEat, storeVolume);
 	}
 
 	public void LionFight(float volume)
 	{
-		float volume2 = (volume != 0f) ? volume : 1f;
-		this.PlaySoundPrio(GlobalSFXStore.Store.animalLionFight, volume2);
+		float storeVolume = (volume != 0f) ? volume : 1f;
+		this.PlaySoundPrio(GlobalSFXStore.Store.animalLionFight, storeVolume);
 	}
 
 	public void LionIdle(float volume)
 	{
-		float volume2 = (volume != 0f) ? volume : 1f;
-		int num = UnityEngine.Random.Range(0, GlobalSFXStore.Store.animalLionIdle.Length);
-		this.PlaySoundPrio(GlobalSFXStore.Store.animalLionIdle[num], volume2);
+		float storeVolume = (volume != 0f) ? volume : 1f;
+		int clipIndex = UnityEngine.Random.Range(0, GlobalSFXStore.Store.animalLionIdle.Length);
+		this.PlaySoundPrio(GlobalSFXStore.Store.animalLionIdle[clipIndex], storeVolume);
 	}
 
 	public void LionMate(float volume)
 	{
-		float volume2 = (volume != 0f) ? volume : 0.6f;
+		float storeVolume = (volume != 0f) ? volume : 0.6f;
 		if (this.RandomizeTrue(30))
 		{
-			this.PlaySoundPrio(GlobalSFXStore.Store.animalLionMate, volume2);
+			this.PlaySoundPrio(GlobalSFXStore.Store.animalLionMate, storeVolume);
 		}
 	}
 
 	public void LionWalk(float volume)
 	{
-		float volume2 = (volume != 0f) ? volume : 1f;
-		int num = UnityEngine.Random.Range(0, GlobalSFXStore.Store.animalLionWalk.Length);
-		this.PlaySoundPrio(GlobalSFXStore.Store.animalLionWalk[num], volume2);
+		float storeVolume = (volume != 0f) ? volume : 1f;
+		int clipIndex = UnityEngine.Random.Range(0, GlobalSFXStore.Store.animalLionWalk.Length);
+		this.PlaySoundPrio(GlobalSFXStore.Store.animalLionWalk[clipIndex], storeVolume);
 	}
 
 	public void OstrichDieBodyFall(float volume)
 	{
-		float volume2 = (volume != 0f) ? volume : 1f;
-		this.PlaySoundPrio(GlobalSFXStore.Store.animalOstrichDieBodyFall, volume2);
+		float storeVolume = (volume != 0f) ? volume : 1f;
+		this.PlaySoundPrio(GlobalSFXStore.Store.animalOstrichDieBodyFall, storeVolume);
 	}
 
 	public void OstrichDieSigh(float volume)
 	{
-		float volume2 = (volume != 0f) ? volume : 1f;
-		this.PlaySoundPrio(GlobalSFXStore.Store.animalOstrichDieSigh, volume2);
+		float storeVolume = (volume != 0f) ? volume : 1f;
+		this.PlaySoundPrio(GlobalSFXStore.Store.animalOstrichDieSigh, storeVolume);
 	}
 
 	public void OstrichEat(float volume)
 	{
-		float volume2 = (volume != 0f) ? volume : 1f;
-		int num = UnityEngine.Random.Range(0, GlobalSFXStore.Store.animalOstrichEat.Length);
-		this.PlaySoundPrio(GlobalSFXStore.Store.animalOstrichEat[num], volume2);
+		float storeVolume = (volume != 0f) ? volume : 1f;
+		int clipIndex = UnityEngine.Random.Range(0, GlobalSFXStore.Store.animalOstrichEat.Length);
+		this.PlaySoundPrio(GlobalSFXStore.Store.animalOstrichEat[clipIndex], storeVolume);
 	}
 
 	public void OstrichFight(float volume)
 	{
-		float volume2 = (volume != 0f) ? volume : 1f;
-		this.PlaySoundPrio(GlobalSFXStore.Store.animalOstrichFight, volume2);
+		float storeVolume = (volume != 0f) ? volume : 1f;
+		this.PlaySoundPrio(GlobalSFXStore.Store.animalOstrichFight, storeVolume);
 	}
 
 	public void OstrichIdle(float volume)
 	{
-		float volume2 = (volume != 0f) ? volume : 1f;
-		int num = UnityEngine.Random.Range(0, GlobalSFXStore.Store.animalOstrichIdle.Length);
-		this.PlaySoundPrio(GlobalSFXStore.Store.animalOstrichIdle[num], volume2);
+		float storeVolume = (volume != 0f) ? volume : 1f;
+		int clipIndex = UnityEngine.Random.Range(0, GlobalSFXStore.Store.animalOstrichIdle.Length);
+		this.PlaySoundPrio(GlobalSFXStore.Store.animalOstrichIdle[clipIndex], storeVolume);
 	}
 
 	public void OstrichMate(float volume)
 	{
-		float volume2 = (volume != 0f) ? volume : 0.6f;
+		float storeVolume = (volume != 0f) ? volume : 0.6f;
 		if (this.RandomizeTrue(30))
 		{
-			this.PlaySoundPrio(GlobalSFXStore.Store.animalOstrichMate, volume2);
+			this.PlaySoundPrio(GlobalSFXStore.Store.animalOstrichMate, storeVolume);
 		}
 	}
 
 	public void OstrichWalk(float volume)
 	{
-		float volume2 = (volume != 0f) ? volume : 1f;
-		int num = UnityEngine.Random.Range(0, GlobalSFXStore.Store.animalOstrichWalk.Length);
-		this.PlaySound(GlobalSFXStore.Store.animalOstrichWalk[num], volume2);
+		float storeVolume = (volume != 0f) ? volume : 1f;
+		int clipIndex = UnityEngine.Random.Range(0, GlobalSFXStore.Store.animalOstrichWalk.Length);
+		this.PlaySound(GlobalSFXStore.Store.animalOstrichWalk[clipIndex], storeVolume);
 	}
 
 	/// <summary>
@@ -332,15 +332,15 @@ public class AnimalSound : MonoBehaviour
 
 	public void WhaleSplash(float volume)
 	{
-		float volume2 = (volume != 0f) ? volume : 1f;
-		this.PlaySound(GlobalSFXStore.Store.animalWhaleSplash, volume2);
+		float storeVolume = (volume != 0f) ? volume : 1f;
+		this.PlaySound(GlobalSFXStore.Store.animalWhaleSplash, storeVolume);
 	}
 
 	public bool RandomizeTrue(int chance = 30)
 	{
 		// Range(0, 101) yields 0 to 100, which is 101 values. A chance of 30 passes 31 of them,
 		// about 31%.
-		int num = UnityEngine.Random.Range(0, 101);
-		return (num <= chance) ? true : false;
+		int roll = UnityEngine.Random.Range(0, 101);
+		return (roll <= chance) ? true : false;
 	}
 }
