@@ -341,6 +341,6 @@ public class AnimalSound : MonoBehaviour
 		// Range(0, 101) yields 0 to 100, which is 101 values. A chance of 30 passes 31 of them,
 		// about 31%.
 		int roll = UnityEngine.Random.Range(0, 101);
-		return (roll <= chance) ? true : false;
+		return roll <= chance;
 	}
 }
