@@ -58,29 +58,29 @@ public class FollowerActionTracker : MonoBehaviour
 	public Task GetHighestAction(out bool p_valid)
 	{
 		Task result = Task.DoNothing;
-		int num = 0;
-		int num2 = 0;
+		int highestCount = 0;
+		int totalCount = 0;
 		foreach (KeyValuePair<Task, int> keyValuePair in this.activity)
 		{
 			// On a tie, the task found first in enumeration order is kept. With no entries the
 			// result is Task.DoNothing and it is marked invalid.
-			if (keyValuePair.Value > num)
+			if (keyValuePair.Value > highestCount)
 			{
 				result = keyValuePair.Key;
-				num = keyValuePair.Value;
+				highestCount = keyValuePair.Value;
 			}
-			num2 += keyValuePair.Value;
+			totalCount += keyValuePair.Value;
 		}
-		float num3 = (num2 <= 0) ? 0f : ((float)num / (float)num2);
-		p_valid = (num3 > this.values.followerActivityThreshold && num2 > 0);
+		float highestShare = (totalCount <= 0) ? 0f : ((float)highestCount / (float)totalCount);
+		p_valid = (highestShare > this.values.followerActivityThreshold && totalCount > 0);
 		return result;
 	}
 
 	public void CheckMostPerformed()
 	{
-		bool flag;
-		Task highestAction = this.GetHighestAction(out flag);
-		if (flag && HistoryManager.IsFollowerActionSupported(highestAction))
+		bool isValid;
+		Task highestAction = this.GetHighestAction(out isValid);
+		if (isValid && HistoryManager.IsFollowerActionSupported(highestAction))
 		{
 			HistoryManager.AttemptAddHistoryEvent(new HistoryEvents.HistoryEventInt(HistoryEvents.EventType.FollowerActivity, (int)HistoryManager.ConvertActionFromPotentialToHistory(highestAction)));
 		}
