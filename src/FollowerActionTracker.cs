@@ -39,11 +39,7 @@ public class FollowerActionTracker : MonoBehaviour
 		{
 			this.activity.Add(p_actionType, 1);
 		}
-		Action<Task> onFollowerActionPerformed = this.OnFollowerActionPerformed;
-		if (onFollowerActionPerformed != null)
-		{
-			onFollowerActionPerformed(p_actionType);
-		}
+		this.OnFollowerActionPerformed?.Invoke(p_actionType);
 	}
 
 	public static void ActionPerformed(Task p_actionType)
