@@ -363,9 +363,9 @@ public class BulletinBoard : MonoBehaviour
         ShowMessageList(!showingList);
         if (!showingList)
         {
-            foreach (BulletinMessageUI item2 in messageUIs)
+            foreach (BulletinMessageUI item in messageUIs)
             {
-                item2.gameObject.SetActive(false);
+                item.gameObject.SetActive(false);
             }
         }
     }
@@ -397,10 +397,10 @@ public class BulletinBoard : MonoBehaviour
 
     private void UpdateMessageListToUI()
     {
-        // num is the count of new entries since the last rebuild. For 3 messages and 1 child, num
-        // is 2.
-        int num = messages.Count - messageListParent.childCount;
-        bool flag = num > 0;
+        // newMessageCount is the count of new entries since the last rebuild. For 3 messages and 1
+        // child, newMessageCount is 2.
+        int newMessageCount = messages.Count - messageListParent.childCount;
+        bool hasNewMessages = newMessageCount > 0;
         while (messageListParent.childCount < messages.Count)
         {
             messageUIs.Add(PrefabHelper.Spawn<BulletinMessageUI>(messageUIPrefab, messageListParent));
@@ -414,9 +414,9 @@ public class BulletinBoard : MonoBehaviour
         }
         for (int i = 0; i < messages.Count; i++)
         {
-            // The first num entries are flagged as new, because the newest messages are at the
-            // front.
-            messageUIs[i].SetToMessage(messages[i], true, flag && i < num);
+            // The first newMessageCount entries are flagged as new, because the newest messages are
+            // at the front.
+            messageUIs[i].SetToMessage(messages[i], true, hasNewMessages && i < newMessageCount);
         }
     }
 
