@@ -303,7 +303,7 @@ public class BulletinBoard : MonoBehaviour
         }
         // The important pop-up timer does not advance while speed index 0 is selected, so the
         // pop-up stays until another speed is chosen.
-        if (GameTimeSpeeds.Instance.CurrentSpeedIndex != 0 && showingNewMessageImportant && newMessageTimerImportant.AddTime(Time.unscaledDeltaTime))
+        if (GameTimeSpeeds.Instance.CurrentSpeedIndex != GameTimeSpeeds.Index.FULLPAUSE && showingNewMessageImportant && newMessageTimerImportant.AddTime(Time.unscaledDeltaTime))
         {
             HideNewMessageImportant();
         }

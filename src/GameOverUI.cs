@@ -156,7 +156,7 @@ public class GameOverUI : MonoBehaviour
         }
 
         // Pushes a game speed of 0; nothing in this routine pops it before the scene switch.
-        gameTime.PushOverrideSpeed(0);
+        gameTime.PushOverrideSpeed(GameTimeSpeeds.Index.FULLPAUSE);
 
         // Loops back to the Continue button whenever naming the save is cancelled.
         while (true)

@@ -302,7 +302,7 @@ public class InformationPanel : MonoBehaviour
     /// </summary>
     private void Open(InformationPage page)
     {
-        gameTimeSpeeds.PushOverrideSpeed(0);
+        gameTimeSpeeds.PushOverrideSpeed(GameTimeSpeeds.Index.FULLPAUSE);
         page.gameObject.SetActive(true);
         panel.SetActive(true);
 

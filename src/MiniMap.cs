@@ -119,7 +119,7 @@ public class MiniMap : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
             GameTimeSpeeds gts = GameTimeSpeeds.Instance;
 
             // Speed index 0 is treated as the game being paused.
-            if (gts.CurrentSpeedIndex == 0)
+            if (gts.CurrentSpeedIndex == GameTimeSpeeds.Index.FULLPAUSE)
             {
                 PauseVideo();
             }
@@ -128,7 +128,7 @@ public class MiniMap : MonoBehaviour, IPointerEnterHandler, IPointerExitHandler
         {
             GameTimeSpeeds gts = GameTimeSpeeds.Instance;
 
-            if (gts.CurrentSpeedIndex != 0)
+            if (gts.CurrentSpeedIndex != GameTimeSpeeds.Index.FULLPAUSE)
             {
                 _videoPaused = false;
                 StartCoroutine(ResumeVideo());

@@ -179,7 +179,7 @@ public class SaveDataContext : MonoBehaviour
 		hotkeys.RemoveAll((Hotkeys hk) => !hk.enabled);
 		hotkeys.ForEach((Hotkeys hk) => hk.enabled = false);
 		// Time is held at speed 0 while saving; every path below pops this override exactly once.
-		gameTimeSpeeds.PushOverrideSpeed(0);
+		gameTimeSpeeds.PushOverrideSpeed(GameTimeSpeeds.Index.FULLPAUSE);
 		yield return null;
 		var result = Future<bool>.Create();
 		var routine = this.StartCoroutineEx(SaveFile.Get().SaveCurrentGame(this, result));
