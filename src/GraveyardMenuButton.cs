@@ -134,8 +134,9 @@ public class GraveyardMenuButton : MonoBehaviour, IPointerEnterHandler, IPointer
         faders.ForEach(r => r.SetAlpha(0.0f));
         if (data.screenshot != null)
         {
-            // The stored pixel array must hold exactly 150×150 entries for SetPixels32.
-            var screenshot = new Texture2D(150, 150, TextureFormat.RGB24, false);
+            // The stored pixel array must hold exactly ScreenshotWidth×ScreenshotHeight (150×150)
+            // entries for SetPixels32.
+            var screenshot = new Texture2D(ChroniclerSaveData.Header.ScreenshotWidth, ChroniclerSaveData.Header.ScreenshotHeight, TextureFormat.RGB24, false);
             screenshot.SetPixels32(data.screenshot);
             screenshot.Apply();
             this.screenshot.texture = screenshot;
