@@ -116,15 +116,10 @@ public class CommandmentFoundation
 		{
 			return true;
 		}
-		// Casting to object keeps the null tests from calling this operator again.
-		object obj = a;
-		object obj2 = b;
-		if (obj == null || obj2 == null)
+		// Both null was handled above, so one null side means unequal. The is-null tests do not
+		// call this operator again.
+		if (a is null || b is null)
 		{
-			if (obj == null && obj2 == null)
-			{
-				return true;
-			}
 			return false;
 		}
 		return a.condition == b.condition && a.action == b.action && a.target == b.target;
