@@ -333,7 +333,7 @@ public class TwitchVotes : MonoBehaviour {
     private float GetYesVoteRatio(City city) {
         if (viewerVotes.ContainsKey(city)) {
             var voteData = viewerVotes[city];
-            return viewerVotes[city].GetCurrentYesRatio;
+            return voteData.GetCurrentYesRatio;
         }
         else {
             UnityEngine.Debug.LogErrorFormat("City {0} missing in viewerVotes dictionary.", city.CityName);
