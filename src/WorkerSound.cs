@@ -173,7 +173,6 @@ public class WorkerSound : MonoBehaviour {
 
 	public void BuilderBuild(float volume)
 	{
-		var storeVolume = volume != 0f ? volume : 1.0f;
         // Always plays at 0.6 regardless of the volume argument.
         PlaySoundPrio(GlobalSFXStore.Store.humanBuilderBuild, 0.6f);
 	}
