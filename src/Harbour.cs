@@ -63,23 +63,23 @@ public class Harbour
 	/// </summary>
 	public static bool CanPlaceHarbour(Tile centerTile, IEnumerable<Tile> influenceTiles)
 	{
-		int num = 0;
-		int num2 = 0;
+		int coastCount = 0;
+		int seaEdgeCount = 0;
 		foreach (Tile tile in influenceTiles)
 		{
 			if (TileHelpers.RealDistance(tile, centerTile) <= Values.map.harbourMaxDistance)
 			{
 				if (tile.type == Tile.Type.Coast)
 				{
-					num++;
+					coastCount++;
 				}
 				else if (tile.type == Tile.Type.CoastSeaEdge)
 				{
-					num2++;
+					seaEdgeCount++;
 				}
 			}
 		}
-		return num > Values.map.harbourSpawnMinTileCount && num2 > 0;
+		return coastCount > Values.map.harbourSpawnMinTileCount && seaEdgeCount > 0;
 	}
 	
 	/// <summary>
@@ -138,11 +138,11 @@ public class Harbour
 		}
 		if (coastCloseToSeaTiles.Count > 0)
 		{
-			foreach (Tile tile2 in coastCloseToSeaTiles)
+			foreach (Tile tile in coastCloseToSeaTiles)
 			{
-				tile2.SetFlag(Tile.Flag.City);
-				tile2.isClaimed = false;
-				this.coastTiles.Add(tile2);
+				tile.SetFlag(Tile.Flag.City);
+				tile.isClaimed = false;
+				this.coastTiles.Add(tile);
 			}
 			this.city.obstructions.AddObstructionTiles(coastCloseToSeaTiles);
 		}
@@ -151,32 +151,32 @@ public class Harbour
 		{
 			if (seaDockingTiles.Count >= 4) break;
 
-			Tile tile3 = coastCloseToSeaTiles[i];
+			Tile dockTile = coastCloseToSeaTiles[i];
 
-			seaDockingTiles.Add(tile3);
-			GameObject gameObject = this.city.map.harbourBuildingDeckPrefabs.Random().value;
-			Vector3 point = tile3.point;
-			HarbourBuilding component = PrefabHelper.Spawn<HarbourBuilding>(gameObject, point, Quaternion.identity, harbourBuildingsParent.transform);
-			component.tile = tile3;
+			seaDockingTiles.Add(dockTile);
+			GameObject deckPrefab = this.city.map.harbourBuildingDeckPrefabs.Random().value;
+			Vector3 point = dockTile.point;
+			HarbourBuilding dock = PrefabHelper.Spawn<HarbourBuilding>(deckPrefab, point, Quaternion.identity, harbourBuildingsParent.transform);
+			dock.tile = dockTile;
 			// Horizontal direction from the parent's origin to the dock, so each dock faces
 			// outward from the city transform it is parented under.
-			Vector3 forward = new Vector3(component.transform.localPosition.x, 0, component.transform.localPosition.z).normalized;
-			component.transform.rotation = Quaternion.LookRotation(forward);
-			this.harbourBuildings.Add(component);
+			Vector3 forward = new Vector3(dock.transform.localPosition.x, 0, dock.transform.localPosition.z).normalized;
+			dock.transform.rotation = Quaternion.LookRotation(forward);
+			this.harbourBuildings.Add(dock);
 
 			// Tiles within radius 1 of a dock are dropped from both input lists, which keeps later
 			// docks off the neighbouring tiles.
-			List<Tile> list = Memory.New<List<Tile>>();
-			IslandGetters.GetFilledCircle(this.city.island, list, tile3.x, tile3.y, 1);
-			foreach (Tile item in list)
+			List<Tile> nearbyTiles = Memory.New<List<Tile>>();
+			IslandGetters.GetFilledCircle(this.city.island, nearbyTiles, dockTile.x, dockTile.y, 1);
+			foreach (Tile item in nearbyTiles)
 			{
 				coastTiles.Remove(item);
 			}
-			foreach (Tile item2 in list)
+			foreach (Tile item in nearbyTiles)
 			{
-				coastCloseToSeaTiles.Remove(item2);
+				coastCloseToSeaTiles.Remove(item);
 			}
-			i = coastCloseToSeaTiles.IndexOf(tile3);
+			i = coastCloseToSeaTiles.IndexOf(dockTile);
 		}
 
 		SetBoatTiles();
