@@ -544,9 +544,9 @@ public class War : MonoBehaviour
             warrior.reasonForWar = instance.warReason;
         }
 
-        // num counts how many sides received allied help, at most one per side. 2 raises the
-        // both-sides-allied event.
-        int num = 0;
+        // sidesHelpedByAllies counts how many sides received allied help, at most one per side. 2
+        // raises the both-sides-allied event.
+        int sidesHelpedByAllies = 0;
         bool thisCityHelpedAlly = false;
         foreach (var opinionDictionaryItem in instance.attackCity.cityRelations.opinionsOfOthers)
         {
@@ -589,7 +589,7 @@ public class War : MonoBehaviour
         }
         if (thisCityHelpedAlly)
         {
-            num++;
+            sidesHelpedByAllies++;
             // The flag is cleared so the defender allies loop reports only its own help.
             thisCityHelpedAlly = false; //reset just in case
         }
@@ -653,10 +653,10 @@ public class War : MonoBehaviour
 
         if (thisCityHelpedAlly)
         {
-            num++;
+            sidesHelpedByAllies++;
         }
 
-        if(num == 2)
+        if(sidesHelpedByAllies == 2)
         {
             EventManager.Invoke(GameEvents.CityEvent.WarWithAllies());
         }
