@@ -143,16 +143,16 @@ namespace TechTree
                                                           // Each alliance is counted from both sides, once in
                                                           // each city's opinions. For 3 alliances that gives 6
                                                           // entries, and halving returns 3.
-                                                          var num = 0;
+                                                          var allianceCount = 0;
                                                           foreach(var city in Map.current.cities)
                                                           {
                                                               foreach(var relation in city.cityRelations.opinionsOfOthers.Values)
                                                               {
-                                                                  if(relation.areAllied) num++;
+                                                                  if(relation.areAllied) allianceCount++;
                                                               }
                                                           }
-                                                          num /= 2;
-                                                          return num;
+                                                          allianceCount /= 2;
+                                                          return allianceCount;
                                                       }
                                                       // For non-cycle time events this returns the current
                                                       // value, so SetProgress leaves progress unchanged.
