@@ -286,7 +286,7 @@ public class GameTime : MonoBehaviour
                 {
                     // The count is taken once, and each callback is isolated so one failure does
                     // not stop the others.
-                    for (int num = milleniumUpdate.Count, index = 0; index < num; index++)
+                    for (int count = milleniumUpdate.Count, index = 0; index < count; index++)
                     {
                         IMilleniumUpdate item = milleniumUpdate[index];
                         try
@@ -302,7 +302,7 @@ public class GameTime : MonoBehaviour
 
                 if (totalAges % agesPerPeriod == 0)
                 {
-                    for (int num = periodUpdate.Count, index = 0; index < num; index++)
+                    for (int count = periodUpdate.Count, index = 0; index < count; index++)
                     {
                         IPeriodUpdate item = periodUpdate[index];
                         try
@@ -318,7 +318,7 @@ public class GameTime : MonoBehaviour
 
                 if (totalAges % agesPerCycle == 0)
                 {
-                    for (int num = cycleUpdate.Count, index = 0; index < num; index++)
+                    for (int count = cycleUpdate.Count, index = 0; index < count; index++)
                     {
                         ICycleUpdate item = cycleUpdate[index];
                         try
@@ -332,7 +332,7 @@ public class GameTime : MonoBehaviour
                     }
                 }
 
-                for (int num = ageUpdate.Count, index = 0; index < num; index++)
+                for (int count = ageUpdate.Count, index = 0; index < count; index++)
                 {
                     IAgeUpdate item = ageUpdate[index];
                     try
@@ -354,7 +354,7 @@ public class GameTime : MonoBehaviour
         // whole frame's delta.
         GameTime.deltaTime = deltaTime;
 
-        for (int num = timeUpdate.Count, index = 0; index < num; index++)
+        for (int count = timeUpdate.Count, index = 0; index < count; index++)
         {
             ITimeUpdate item = timeUpdate[index];
             try
@@ -376,9 +376,9 @@ public class GameTime : MonoBehaviour
     /// </summary>
     private void ApplyModBuffer()
     {
-        for (int num = 0; num < removeBuffer; num++)
+        for (int i = 0; i < removeBuffer; i++)
         {
-            var system = modBuffer[num];
+            var system = modBuffer[i];
             // The as cast yields null for an interface the system lacks, and removing null finds
             // nothing.
             timeUpdate.Remove(system as ITimeUpdate);
@@ -390,7 +390,7 @@ public class GameTime : MonoBehaviour
         }
 
         // No duplicate check, so a system added twice is called twice.
-        for (int num = modBuffer.Count, index = removeBuffer; index < num; index++)
+        for (int count = modBuffer.Count, index = removeBuffer; index < count; index++)
         {
             var system = modBuffer[index];
 
