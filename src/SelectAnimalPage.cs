@@ -21,7 +21,7 @@ public class SelectAnimalPage : SelectPage
     {
         // The previous animal is kept so the select sound only plays when the selection actually
         // changes, not on a reopen of the same animal.
-        Animal value = this.animal;
+        Animal previousAnimal = this.animal;
         this.animal = (this.popup.CurrentObject as SpecificObject).animal;
         // These handlers stay attached until ClosePage; opening another animal without closing
         // first would leave the old animal's handlers attached.
@@ -29,16 +29,16 @@ public class SelectAnimalPage : SelectPage
         this.animal.OnDeath += this.AnimalDeath;
         // Fertility reads high from half of fertilityPop upward, e.g. fertilityPop 10 gives high
         // at fertility 5 or more.
-        float num = this.animal.aValues.fertilityPop * 0.5f;
-        this.fertilityValueText.text = ((this.animal.fertility >= num) ? LocalizationUtility.GetTextValue("VALUES_HIGH") : LocalizationUtility.GetTextValue("VALUES_LOW"));
-        float num2 = 0.0f;
+        float highFertilityThreshold = this.animal.aValues.fertilityPop * 0.5f;
+        this.fertilityValueText.text = ((this.animal.fertility >= highFertilityThreshold) ? LocalizationUtility.GetTextValue("VALUES_HIGH") : LocalizationUtility.GetTextValue("VALUES_LOW"));
+        float foodFraction = 0.0f;
         // Food at or below zero shows an empty bar instead of a negative fill; foodMax is divided
         // by unchecked, so it must be non-zero.
         if (this.animal.food > 0f)
         {
-            num2 = this.animal.food / this.animal.aValues.foodMax;
+            foodFraction = this.animal.food / this.animal.aValues.foodMax;
         }
-        this.hungerFill.fillAmount = num2;
+        this.hungerFill.fillAmount = foodFraction;
         // Only the first preferred habitat type is shown; the array must hold at least one entry.
         Tile.Type[] habitatPreferredTypes = this.animal.aValues.habitatPreferredTypes;
         this.habitatValueText.text = habitatPreferredTypes[0].ToString();
@@ -63,46 +63,46 @@ public class SelectAnimalPage : SelectPage
         {
             this.biomeImage.sprite = this.desertSprite;
         }
-        string key = string.Empty;
-        string key2 = string.Empty;
+        string titleKey = string.Empty;
+        string infoKey = string.Empty;
         // Unlisted animal types leave both keys empty and keep the previous sprite and water text.
         switch (this.animal.animalType)
         {
             case AnimalType.Antelope:
-                key = "POPUP_SELECTABLE_ANIMAL_TITLE_ANTELOPE";
-                key2 = "POPUP_SELECTABLE_ANIMAL_INFO_ANTELOPE";
+                titleKey = "POPUP_SELECTABLE_ANIMAL_TITLE_ANTELOPE";
+                infoKey = "POPUP_SELECTABLE_ANIMAL_INFO_ANTELOPE";
                 this.animalTypeImage.sprite = this.antelopeSprite;
                 this.waterValueText.text = LocalizationUtility.GetTextValue("VALUES_MEDIUM");
                 break;
             case AnimalType.Lion:
-                key = "POPUP_SELECTABLE_ANIMAL_TITLE_LION";
-                key2 = "POPUP_SELECTABLE_ANIMAL_INFO_LION";
+                titleKey = "POPUP_SELECTABLE_ANIMAL_TITLE_LION";
+                infoKey = "POPUP_SELECTABLE_ANIMAL_INFO_LION";
                 this.animalTypeImage.sprite = this.lionSprite;
                 this.waterValueText.text = LocalizationUtility.GetTextValue("VALUES_LOW");
                 break;
             case AnimalType.Ostrich:
-                key = "POPUP_SELECTABLE_ANIMAL_TITLE_OSTRICH";
-                key2 = "POPUP_SELECTABLE_ANIMAL_INFO_OSTRICH";
+                titleKey = "POPUP_SELECTABLE_ANIMAL_TITLE_OSTRICH";
+                infoKey = "POPUP_SELECTABLE_ANIMAL_INFO_OSTRICH";
                 this.animalTypeImage.sprite = this.ostrichSprite;
                 this.waterValueText.text = LocalizationUtility.GetTextValue("VALUES_LOW");
                 break;
             case AnimalType.Hyena:
-                key = "POPUP_SELECTABLE_ANIMAL_TITLE_HYENA";
-                key2 = "POPUP_SELECTABLE_ANIMAL_INFO_HYENA";
+                titleKey = "POPUP_SELECTABLE_ANIMAL_TITLE_HYENA";
+                infoKey = "POPUP_SELECTABLE_ANIMAL_INFO_HYENA";
                 this.animalTypeImage.sprite = this.hyenaSprite;
                 this.waterValueText.text = LocalizationUtility.GetTextValue("VALUES_LOW");
                 break;
             case AnimalType.Hippo:
-                key = "POPUP_SELECTABLE_ANIMAL_TITLE_HIPPO";
-                key2 = "POPUP_SELECTABLE_ANIMAL_INFO_HIPPO";
+                titleKey = "POPUP_SELECTABLE_ANIMAL_TITLE_HIPPO";
+                infoKey = "POPUP_SELECTABLE_ANIMAL_INFO_HIPPO";
                 this.animalTypeImage.sprite = this.hippoSprite;
                 this.waterValueText.text = LocalizationUtility.GetTextValue("VALUES_HIGH");
                 break;
         }
         this.popup.SetHeader(this.headerSprite, KeyString.FromParams(new KeyString[] { KeyString.Key("POPUP_SELECTABLE_ANIMAL_TITLE_ANIMAL") }));
-        this.animalTypeText.text = LocalizationUtility.GetTextValue(key);
-        this.animalInfoText.text = LocalizationUtility.GetTextValue(key2);
-        if (value != this.animal)
+        this.animalTypeText.text = LocalizationUtility.GetTextValue(titleKey);
+        this.animalInfoText.text = LocalizationUtility.GetTextValue(infoKey);
+        if (previousAnimal != this.animal)
         {
             SFXPlayer.Instance.PlaySelectObjectOneShot(SFXStoreUI.GetSelectAnimalByType(this.animal.animalType), 1f, true);
         }
@@ -110,14 +110,14 @@ public class SelectAnimalPage : SelectPage
 
     public override void UpdatePage()
     {
-        float num = this.animal.aValues.fertilityPop * 0.5f;
-        this.fertilityValueText.text = ((this.animal.fertility >= num) ? LocalizationUtility.GetTextValue("VALUES_HIGH") : LocalizationUtility.GetTextValue("VALUES_LOW"));
-        float num2 = 0.0f;
+        float highFertilityThreshold = this.animal.aValues.fertilityPop * 0.5f;
+        this.fertilityValueText.text = ((this.animal.fertility >= highFertilityThreshold) ? LocalizationUtility.GetTextValue("VALUES_HIGH") : LocalizationUtility.GetTextValue("VALUES_LOW"));
+        float foodFraction = 0.0f;
         if (this.animal.food > 0f)
         {
-            num2 = this.animal.food / this.animal.aValues.foodMax;
+            foodFraction = this.animal.food / this.animal.aValues.foodMax;
         }
-        this.hungerFill.fillAmount = num2;
+        this.hungerFill.fillAmount = foodFraction;
     }
 
     /// <summary>

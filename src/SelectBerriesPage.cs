@@ -34,14 +34,14 @@ public class SelectBerriesPage : SelectPage
         }
         else
         {
-            float num = 0.0f;
+            float foodFraction = 0.0f;
             // Amount is shown in thirds of the maximum start food, e.g. 5 of 10 gives 0.5, so
             // medium; 0.66 and above is high.
             if (this.bush.Food > 0)
             {
-                num = (float)this.bush.Food / (float)Values.berries.startFood.max;
+                foodFraction = (float)this.bush.Food / (float)Values.berries.startFood.max;
             }
-            this.amountValueText.text = ((num < 0.33f) ? LocalizationUtility.GetTextValue("VALUES_LOW") : ((num < 0.66f) ? LocalizationUtility.GetTextValue("VALUES_MEDIUM") : LocalizationUtility.GetTextValue("VALUES_HIGH")));
+            this.amountValueText.text = ((foodFraction < 0.33f) ? LocalizationUtility.GetTextValue("VALUES_LOW") : ((foodFraction < 0.66f) ? LocalizationUtility.GetTextValue("VALUES_MEDIUM") : LocalizationUtility.GetTextValue("VALUES_HIGH")));
             // A magic bush reports no drain.
             if (this.bush.IsMagicBush)
             {

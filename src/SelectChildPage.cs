@@ -18,14 +18,14 @@ public class SelectChildPage : SelectPage
     public override void OpenPage()
     {
         this.child = (this.popup.CurrentObject as SpecificObject).child.childData;
-        int getChildMoveOutAge = this.child.myParent.homeCity.GetChildMoveOutAge;
+        int moveOutAge = this.child.myParent.homeCity.GetChildMoveOutAge;
         // The reason reads too young while the child cannot move out, and city full once it could
         // but still has not.
-        bool flag = !this.child.CanMoveOut;
+        bool tooYoung = !this.child.CanMoveOut;
         // InverseLerp clamps to 0..1, so the bar stays full past the move-out age, e.g. age 6 of
         // 12 fills half.
-        this.fill.fillAmount = Mathf.InverseLerp(0f, (float)getChildMoveOutAge, (float)this.child.myAge);
-        this.reasonsValueText.text = ((!flag) ? LocalizationUtility.GetTextValue("CHILD_INFO_REASON_CITY_FULL") : LocalizationUtility.GetTextValue("CHILD_INFO_REASON_TOO_YOUNG"));
+        this.fill.fillAmount = Mathf.InverseLerp(0f, (float)moveOutAge, (float)this.child.myAge);
+        this.reasonsValueText.text = ((!tooYoung) ? LocalizationUtility.GetTextValue("CHILD_INFO_REASON_CITY_FULL") : LocalizationUtility.GetTextValue("CHILD_INFO_REASON_TOO_YOUNG"));
         this.popup.SetHeader(this.headerSprite, KeyString.FromParams(new KeyString[] { KeyString.Key("POPUP_SELECTABLE_CHILD_TITLE_CHILD") }));
     }
 
@@ -40,10 +40,10 @@ public class SelectChildPage : SelectPage
                 this.popup.Close();
                 return;
             }
-            int getChildMoveOutAge = this.child.myParent.homeCity.GetChildMoveOutAge;
-            bool flag = !this.child.CanMoveOut;
-            this.fill.fillAmount = Mathf.InverseLerp(0f, (float)getChildMoveOutAge, (float)this.child.myAge);
-            this.reasonsValueText.text = ((!flag) ? LocalizationUtility.GetTextValue("CHILD_INFO_REASON_CITY_FULL") : LocalizationUtility.GetTextValue("CHILD_INFO_REASON_TOO_YOUNG"));
+            int moveOutAge = this.child.myParent.homeCity.GetChildMoveOutAge;
+            bool tooYoung = !this.child.CanMoveOut;
+            this.fill.fillAmount = Mathf.InverseLerp(0f, (float)moveOutAge, (float)this.child.myAge);
+            this.reasonsValueText.text = ((!tooYoung) ? LocalizationUtility.GetTextValue("CHILD_INFO_REASON_CITY_FULL") : LocalizationUtility.GetTextValue("CHILD_INFO_REASON_TOO_YOUNG"));
         }
     }
 

@@ -80,10 +80,10 @@ public class SelectExpertisePage : SelectPage
         this.popup.SetHeader(this.headerSprite, KeyString.FromParams(new KeyString[] { KeyString.Key("POPUP_TEXT_EXPERTISE_TITLE") }));
         // Builds keys such as POPUP_TEXT_EXPERTISE_MINING and its _DESCRIPTION; an unlisted type
         // gives a key with no suffix.
-        string text = "POPUP_TEXT_EXPERTISE_" + SelectExpertisePage.ExpertiseTypeToText(this.building.expertiseType);
-        string key = text + "_DESCRIPTION";
-        this.expertiseTypeText.text = LocalizationUtility.GetTextValue(text);
-        this.infoText.text = LocalizationUtility.GetTextValue(key);
+        string typeKey = "POPUP_TEXT_EXPERTISE_" + SelectExpertisePage.ExpertiseTypeToText(this.building.expertiseType);
+        string descriptionKey = typeKey + "_DESCRIPTION";
+        this.expertiseTypeText.text = LocalizationUtility.GetTextValue(typeKey);
+        this.infoText.text = LocalizationUtility.GetTextValue(descriptionKey);
     }
 
     private void OnLanguageChanged(LanguageManager manager)

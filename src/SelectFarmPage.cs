@@ -17,25 +17,25 @@ public class SelectFarmPage : SelectPage
     public override void OpenPage()
     {
         this.farm = (this.popup.CurrentObject as SpecificObject).farm;
-        float num = 0.0f;
+        float cropFraction = 0.0f;
         // Zero crops shows low without dividing; GetMaxCrops must be non-zero otherwise.
         // Thresholds are one and two thirds, e.g. 2 of 3 is about 0.67, so high.
         if (this.farm.crops != 0)
         {
-            num = (float)this.farm.crops / (float)this.farm.GetMaxCrops;
+            cropFraction = (float)this.farm.crops / (float)this.farm.GetMaxCrops;
         }
-        this.amountValueText.text = ((num < 0.33f) ? LocalizationUtility.GetTextValue("VALUES_LOW") : ((num < 0.66f) ? LocalizationUtility.GetTextValue("VALUES_MEDIUM") : LocalizationUtility.GetTextValue("VALUES_HIGH")));
+        this.amountValueText.text = ((cropFraction < 0.33f) ? LocalizationUtility.GetTextValue("VALUES_LOW") : ((cropFraction < 0.66f) ? LocalizationUtility.GetTextValue("VALUES_MEDIUM") : LocalizationUtility.GetTextValue("VALUES_HIGH")));
         this.popup.SetHeader(this.headerSprite, KeyString.FromParams(new KeyString[] { KeyString.Key("POPUP_SELECTABLE_FARM_TITLE_FARM") }));
     }
 
     public override void UpdatePage()
     {
-        float num = 0.0f;
+        float cropFraction = 0.0f;
         if (this.farm.crops != 0)
         {
-            num = (float)this.farm.crops / (float)this.farm.GetMaxCrops;
+            cropFraction = (float)this.farm.crops / (float)this.farm.GetMaxCrops;
         }
-        this.amountValueText.text = ((num < 0.33f) ? LocalizationUtility.GetTextValue("VALUES_LOW") : ((num < 0.66f) ? LocalizationUtility.GetTextValue("VALUES_MEDIUM") : LocalizationUtility.GetTextValue("VALUES_HIGH")));
+        this.amountValueText.text = ((cropFraction < 0.33f) ? LocalizationUtility.GetTextValue("VALUES_LOW") : ((cropFraction < 0.66f) ? LocalizationUtility.GetTextValue("VALUES_MEDIUM") : LocalizationUtility.GetTextValue("VALUES_HIGH")));
     }
 
     public override void ClosePage()

@@ -17,25 +17,25 @@ public class SelectFishSchoolPage : SelectPage
     public override void OpenPage()
     {
         // The previous school is kept so the select sound only plays on a change of selection.
-        FishSchool fishSchool = this.school;
+        FishSchool previousSchool = this.school;
         this.school = (this.popup.CurrentObject as SpecificObject).school;
-        float num = 0.0f;
+        float level = 0.0f;
         if (this.school.currentFoodPackages > 0)
         {
             // Food is a share of the global package maximum, e.g. 3 of 6 gives 0.5, so medium.
-            num = (float)this.school.currentFoodPackages / (float)IslandFishManager.values.maxFoodPackages;
+            level = (float)this.school.currentFoodPackages / (float)IslandFishManager.values.maxFoodPackages;
         }
-        this.amountValueText.text = ((num < 0.33f) ? LocalizationUtility.GetTextValue("VALUES_LOW") : ((num < 0.66f) ? LocalizationUtility.GetTextValue("VALUES_MEDIUM") : LocalizationUtility.GetTextValue("VALUES_HIGH")));
-        num = 0.0f;
+        this.amountValueText.text = ((level < 0.33f) ? LocalizationUtility.GetTextValue("VALUES_LOW") : ((level < 0.66f) ? LocalizationUtility.GetTextValue("VALUES_MEDIUM") : LocalizationUtility.GetTextValue("VALUES_HIGH")));
+        level = 0.0f;
         if (this.school.debugGetReplenishMultiplier > 0f)
         {
             // The replenish multiplier is compared directly against the thirds, so 1 or more
             // always reads high.
-            num = this.school.debugGetReplenishMultiplier / 1f;
+            level = this.school.debugGetReplenishMultiplier / 1f;
         }
-        this.RespawnValueText.text = ((num < 0.33f) ? LocalizationUtility.GetTextValue("VALUES_LOW") : ((num < 0.66f) ? LocalizationUtility.GetTextValue("VALUES_MEDIUM") : LocalizationUtility.GetTextValue("VALUES_HIGH")));
+        this.RespawnValueText.text = ((level < 0.33f) ? LocalizationUtility.GetTextValue("VALUES_LOW") : ((level < 0.66f) ? LocalizationUtility.GetTextValue("VALUES_MEDIUM") : LocalizationUtility.GetTextValue("VALUES_HIGH")));
         this.popup.SetHeader(this.headerSprite, KeyString.FromParams(new KeyString[] { KeyString.Key("POPUP_SELECTABLE_FISHSCHOOLS_TITLE_FISHSCHOOLS") }));
-        if (fishSchool != this.school)
+        if (previousSchool != this.school)
         {
             SFXPlayer.Instance.PlaySelectObjectOneShot(GlobalSFXStore.StoreUI.selectFish, 1f, false);
         }
@@ -43,18 +43,18 @@ public class SelectFishSchoolPage : SelectPage
 
     public override void UpdatePage()
     {
-        float num = 0.0f;
+        float level = 0.0f;
         if (this.school.currentFoodPackages > 0)
         {
-            num = (float)this.school.currentFoodPackages / (float)IslandFishManager.values.maxFoodPackages;
+            level = (float)this.school.currentFoodPackages / (float)IslandFishManager.values.maxFoodPackages;
         }
-        this.amountValueText.text = ((num < 0.33f) ? LocalizationUtility.GetTextValue("VALUES_LOW") : ((num < 0.66f) ? LocalizationUtility.GetTextValue("VALUES_MEDIUM") : LocalizationUtility.GetTextValue("VALUES_HIGH")));
-        num = 0.0f;
+        this.amountValueText.text = ((level < 0.33f) ? LocalizationUtility.GetTextValue("VALUES_LOW") : ((level < 0.66f) ? LocalizationUtility.GetTextValue("VALUES_MEDIUM") : LocalizationUtility.GetTextValue("VALUES_HIGH")));
+        level = 0.0f;
         if (this.school.debugGetReplenishMultiplier > 0f)
         {
-            num = this.school.debugGetReplenishMultiplier / 1f;
+            level = this.school.debugGetReplenishMultiplier / 1f;
         }
-        this.RespawnValueText.text = ((num < 0.33f) ? LocalizationUtility.GetTextValue("VALUES_LOW") : ((num < 0.66f) ? LocalizationUtility.GetTextValue("VALUES_MEDIUM") : LocalizationUtility.GetTextValue("VALUES_HIGH")));
+        this.RespawnValueText.text = ((level < 0.33f) ? LocalizationUtility.GetTextValue("VALUES_LOW") : ((level < 0.66f) ? LocalizationUtility.GetTextValue("VALUES_MEDIUM") : LocalizationUtility.GetTextValue("VALUES_HIGH")));
     }
 
     public override void ClosePage()

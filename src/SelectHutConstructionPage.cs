@@ -19,7 +19,7 @@ public class SelectHutConstructionPage : SelectPage
     {
         // The previous city is kept so the select sound only plays for a newly chosen, unrazed
         // city.
-        City x = this._city;
+        City previousCity = this._city;
         this._city = (this.popup.CurrentObject as SpecificObject).city;
         this._hutIndex = (this.popup.CurrentObject as SpecificObject).hutConstructionID;
         // The sub-page must be chosen before UpdatePage fills it, since only the index's page is
@@ -27,7 +27,7 @@ public class SelectHutConstructionPage : SelectPage
         this.SetSubPage();
         this.UpdatePage();
         this.popup.SetHeader(this._city.citySymbolSprite, KeyString.FromParams(new KeyString[] { KeyString.Key("POPUP_SELECTABLE_CONSTRUCTIONHUT_TITLE") }));
-        if (x != this._city && !this._city.isRazed)
+        if (previousCity != this._city && !this._city.isRazed)
         {
             SFXPlayer.Instance.PlaySelectObjectOneShot(GlobalSFXStore.StoreUI.selectDistrict, 1f, false);
         }
