@@ -112,12 +112,12 @@ public class RelationsLine : MonoBehaviour {
             go.GetComponent<TradeSprite>().SetProgress(this.inComingLine, position);
         }
 
-        foreach (var pair2 in ActiveOutgoingSprites.Zip(0.Sequence()))
+        foreach (var pair in ActiveOutgoingSprites.Zip(0.Sequence()))
         {
             GameObject go;
-            var resourceGoPair = pair2._1;
+            var resourceGoPair = pair._1;
             go = resourceGoPair._2;
-            int index = pair2._2;
+            int index = pair._2;
 
             var progress = (2 / 5f) - spacing * index;
             Vector3 position = this.spline.GetPoint(progress);
@@ -246,19 +246,19 @@ public class RelationsLine : MonoBehaviour {
             // not change it.
             if (this._spline == null && this.city && this.otherCity)
             {
-                Vector3 vector1 = new Vector3(this.city.transform.position.x, this.city.transform.position.y, this.city.transform.position.z);
+                Vector3 start = new Vector3(this.city.transform.position.x, this.city.transform.position.y, this.city.transform.position.z);
                 Vector3 end = new Vector3(this.otherCity.transform.position.x, this.otherCity.transform.position.y, this.otherCity.transform.position.z);
-                Vector3 vector = vector1 - end;
+                Vector3 endToStart = start - end;
                 // The inner control points sit a quarter of the way in from each end.
                 // GenerateHeight then lifts them so the line arches.
                 this._spline = new BezierSpline(Memory.NewArray<Vector3>(
-                    vector1,					// Pt 0
-                    vector1 - vector / 4f,		// Pt 1
-                    end + (vector / 4f),			// Pt 2
+                    start,							// Pt 0
+                    start - endToStart / 4f,		// Pt 1
+                    end + (endToStart / 4f),		// Pt 2
                     end)
                 );
 
-                float height = GenerateHeight(vector);
+                float height = GenerateHeight(endToStart);
                 this._spline.positions[1].y = this._spline.positions[1].y + height;
                 this._spline.positions[2].y = this._spline.positions[2].y + height;
             }
