@@ -76,10 +76,10 @@ public class FreeWalker : MonoBehaviour
 	{
 		// This picks a random point within radius of the center on x and z, and forces the height
 		// to the center's. With radius 5, x and z each land within 5 units of the center.
-		Vector3 vector = UnityEngine.Random.insideUnitSphere * this.radius;
-		vector.y = this.centerPos.y;
-		vector += new Vector3(this.centerPos.x, 0f, this.centerPos.z);
-		base.transform.position = vector;
+		Vector3 position = UnityEngine.Random.insideUnitSphere * this.radius;
+		position.y = this.centerPos.y;
+		position += new Vector3(this.centerPos.x, 0f, this.centerPos.z);
+		base.transform.position = position;
 	}
 
 	public void StartWalking()
