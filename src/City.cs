@@ -1235,9 +1235,9 @@ public class City : MonoBehaviour, ICityID, ITarget, IWordApplicable, IClaimable
 
     public void BirthEvent()
     {
-        for (int i = followers.Count, n = 0; n < i; n++)
+        for (int count = followers.Count, i = 0; i < count; i++)
         {
-            followers[n].birthEvent = true;
+            followers[i].birthEvent = true;
         }
     }
 
@@ -1634,8 +1634,8 @@ public class City : MonoBehaviour, ICityID, ITarget, IWordApplicable, IClaimable
 
     public bool IsApplicable(Word property)
     {
-        var params1 = Values.map;
-        var params2 = Values.commandment;
+        var mapValues = Values.map;
+        var commandmentValues = Values.commandment;
 
         switch (property)
         {
@@ -1653,7 +1653,7 @@ public class City : MonoBehaviour, ICityID, ITarget, IWordApplicable, IClaimable
                 return followers.Any(f => f.IsApplicable(property)) || centerTile.WordRelevance(property);
 
             case Word.Farm:
-                if (influence.farms.Count >= params2.buildingsRequiredForCheck)
+                if (influence.farms.Count >= commandmentValues.buildingsRequiredForCheck)
                 {
                     return true;
                 }
@@ -1751,8 +1751,8 @@ public class City : MonoBehaviour, ICityID, ITarget, IWordApplicable, IClaimable
 
     public bool IsCloseTo(Tile.Type property)
     {
-        var params1 = Values.map;
-        var params2 = Values.commandment;
+        var mapValues = Values.map;
+        var commandmentValues = Values.commandment;
 
         switch (property)
         {
@@ -1779,7 +1779,7 @@ public class City : MonoBehaviour, ICityID, ITarget, IWordApplicable, IClaimable
             case Tile.Type.Mountain:
                 int mountainTiles = 0;
 
-                int radius = params1.cityBoundariesCircle + params2.cityRadiusForCheck;
+                int radius = mapValues.cityBoundariesCircle + commandmentValues.cityRadiusForCheck;
 
                 var result = Smooth.Pools.ListPool<Tile>.Instance.Borrow();
                 IslandGetters.GetFilledCircle(island, result, centerTile.x, centerTile.y, radius);
@@ -1792,12 +1792,12 @@ public class City : MonoBehaviour, ICityID, ITarget, IWordApplicable, IClaimable
                 }
                 Smooth.Pools.ListPool<Tile>.Instance.Release(result);
 
-                if (mountainTiles >= params2.propertyRequiredForCheck) { return true; }
+                if (mountainTiles >= commandmentValues.propertyRequiredForCheck) { return true; }
 
                 return false;
             case Tile.Type.Ocean:
                 int ocean = 0;
-                int radius2 = params1.cityBoundariesCircle + params2.cityRadiusForCheck;
+                int radius2 = mapValues.cityBoundariesCircle + commandmentValues.cityRadiusForCheck;
 
                 var result2 = Smooth.Pools.ListPool<Tile>.Instance.Borrow();
                 IslandGetters.GetFilledCircle(island, result2, centerTile.x, centerTile.y, radius2);
@@ -1810,7 +1810,7 @@ public class City : MonoBehaviour, ICityID, ITarget, IWordApplicable, IClaimable
                 }
                 Smooth.Pools.ListPool<Tile>.Instance.Release(result2);
                 // Integer division: a required count of 5 needs only 2 ocean tiles.
-                if (ocean >= (params2.propertyRequiredForCheck / 2)) { return true; }
+                if (ocean >= (commandmentValues.propertyRequiredForCheck / 2)) { return true; }
 
                 return false;
             default:
@@ -1821,15 +1821,15 @@ public class City : MonoBehaviour, ICityID, ITarget, IWordApplicable, IClaimable
 
     public bool IsCloseTo(Tile.Flag property)
     {
-        var params1 = Values.map;
-        var params2 = Values.commandment;
+        var mapValues = Values.map;
+        var commandmentValues = Values.commandment;
 
         switch (property)
         {
             case Tile.Flag.River:
             case Tile.Flag.Lake:
             int lakes = 0;
-            int radius = params1.cityBoundariesCircle + params2.cityRadiusForCheck;
+            int radius = mapValues.cityBoundariesCircle + commandmentValues.cityRadiusForCheck;
 
             var result = Smooth.Pools.ListPool<Tile>.Instance.Borrow();
             IslandGetters.GetFilledCircle(island, result, centerTile.x, centerTile.y, radius);
@@ -1841,7 +1841,7 @@ public class City : MonoBehaviour, ICityID, ITarget, IWordApplicable, IClaimable
 
             // As with ocean, the threshold is halved with integer division, so a required count of
             // 5 needs 2 river or lake tiles.
-            if (lakes >= (params2.propertyRequiredForCheck / 2)) { return true; }
+            if (lakes >= (commandmentValues.propertyRequiredForCheck / 2)) { return true; }
 
             return false;
             default:
@@ -1852,8 +1852,8 @@ public class City : MonoBehaviour, ICityID, ITarget, IWordApplicable, IClaimable
 
     public bool IsCloseTo(Word property)
     {
-        var params1 = Values.map;
-        var params2 = Values.commandment;
+        var mapValues = Values.map;
+        var commandmentValues = Values.commandment;
 
         switch (property)
         {
@@ -1869,7 +1869,7 @@ public class City : MonoBehaviour, ICityID, ITarget, IWordApplicable, IClaimable
 
             case Word.Metals:
                 int metal = 0;
-                int radius = params1.cityBoundariesCircle + params2.cityRadiusForCheck;
+                int radius = mapValues.cityBoundariesCircle + commandmentValues.cityRadiusForCheck;
 
                 var result = Smooth.Pools.ListPool<Tile>.Instance.Borrow();
                 IslandGetters.GetFilledCircle(island, result, centerTile.x, centerTile.y, radius);
@@ -1890,12 +1890,12 @@ public class City : MonoBehaviour, ICityID, ITarget, IWordApplicable, IClaimable
                 }
                 Smooth.Pools.ListPool<Tile>.Instance.Release(result);
 
-                if (metal >= params2.propertyRequiredForCheck) { return true; }
+                if (metal >= commandmentValues.propertyRequiredForCheck) { return true; }
 
                 return false;
             case Word.Gems:
                 int gems = 0;
-                int radius1 = params1.cityBoundariesCircle + params2.cityRadiusForCheck;
+                int radius1 = mapValues.cityBoundariesCircle + commandmentValues.cityRadiusForCheck;
 
                 var result1 = Smooth.Pools.ListPool<Tile>.Instance.Borrow();
                 IslandGetters.GetFilledCircle(island, result1, centerTile.x, centerTile.y, radius1);
@@ -1914,7 +1914,7 @@ public class City : MonoBehaviour, ICityID, ITarget, IWordApplicable, IClaimable
                 }
                 Smooth.Pools.ListPool<Tile>.Instance.Release(result1);
 
-                if (gems >= params2.propertyRequiredForCheck) { return true; }
+                if (gems >= commandmentValues.propertyRequiredForCheck) { return true; }
 
                 return false;
             default:
