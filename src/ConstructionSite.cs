@@ -190,9 +190,9 @@ public class ConstructionSite : MonoBehaviour
             // Each pick may take a tile out of the list, which is why the count is capped by
             // decorationTiles.Count.
             Tile randomTile = decorationTiles.TakeRandom();
-            GameObject gameObject = Instantiate(prefab,
+            GameObject decoration = Instantiate(prefab,
                                                 randomTile.point, Quaternion.identity, transform);
-            decorations.Add(gameObject);
+            decorations.Add(decoration);
         }
     }
 
