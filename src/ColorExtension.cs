@@ -70,7 +70,7 @@ public static class ColorExtension
         byte r = (byte)(c1.r * fraction);
         byte g = (byte)(c1.g * fraction);
         byte b = (byte)(c1.b * fraction);
-        byte a = (byte)(c1.a);
+        byte a = c1.a;
         return new Color32(r, g, b, a);
     }
     /// <summary>
@@ -82,7 +82,7 @@ public static class ColorExtension
         byte r = (byte)Mathf.Clamp(c1.r + c2.r, 0, 255);
         byte g = (byte)Mathf.Clamp(c1.g + c2.g, 0, 255);
         byte b = (byte)Mathf.Clamp(c1.b + c2.b, 0, 255);
-        byte a = (byte)c1.a;
+        byte a = c1.a;
         return new Color32(r, g, b, a);
     }
 }
