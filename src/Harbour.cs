@@ -103,7 +103,7 @@ public class Harbour
 				}
 			}
 		}
-		if (((ICollection<Tile>)resultCoastTiles).Count > Values.map.harbourSpawnMinTileCount && ((ICollection<Tile>)resultCoastCloseToSeaTiles).Count > 0)
+		if (resultCoastTiles.Count > Values.map.harbourSpawnMinTileCount && resultCoastCloseToSeaTiles.Count > 0)
 		{
 			Vector2 pos = centerTile.island.coast.GetPositionFromCell(new Point(0, 0));
 
