@@ -35,7 +35,7 @@ namespace TechTree
             Title = description.taskHeader;
             // Goal fills format item {0}, so "Build {0} cities" with Goal 3 becomes "Build 3
             // cities". A brace that is not a valid format item makes string.Format throw.
-            Description = description.taskDescription.Contains('{') ? string.Format(description.taskDescription, (object) Goal) : description.taskDescription;
+            Description = description.taskDescription.Contains('{') ? string.Format(description.taskDescription, Goal) : description.taskDescription;
             Difficulty = description.difficulty;
             TaskType = description.type;
             // The cast truncates the reward toward zero.
