@@ -149,7 +149,7 @@ public class ConstructionSite : MonoBehaviour
 
     private void SpawnPrefab()
     {
-        mainObject = Instantiate(data.prefab, transform, false) as GameObject;
+        mainObject = Instantiate(data.prefab, transform, false);
     }
 
     /// <summary>

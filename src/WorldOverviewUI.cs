@@ -127,7 +127,7 @@ public class CityInfoUI : GameTimeSystem, ITimeUnitUpdate {
 		return CityStorage.GetResourceLabelByPercentage( warfare );
 	}
 	public static CityInfoUI Create (CityInfoUI prefab, Transform parent, City city) {
-		CityInfoUI c = Instantiate(prefab, parent) as CityInfoUI;
+		CityInfoUI c = Instantiate(prefab, parent);
 		c.City = city;
 		return c;
 	}
@@ -250,7 +250,7 @@ public class WorldOverviewUI : MonoBehaviour {
 		int count = (CityInfoUIs.Count % 3 == 0? 0: 3 - (CityInfoUIs.Count % 3)) + (CityInfoUIs.Count <= 3? 3: 0);
 		// 1/2) // Display dummy items out of 'count'.
 		for(int i = 0; i < count; i++) {
-			EmptyCityInfoUIs.Add(Instantiate(emptyCityInfoUIPrefab, cityInfoUIParent) as GameObject);
+			EmptyCityInfoUIs.Add(Instantiate(emptyCityInfoUIPrefab, cityInfoUIParent));
 		}
 		// 2) // Apply color-parity equal to index.
 		for(int i = 0; i < CityInfoUIs.Count; i++) {
