@@ -24,7 +24,7 @@ public class SelectChildPage : SelectPage
         bool tooYoung = !this.child.CanMoveOut;
         // InverseLerp clamps to 0..1, so the bar stays full past the move-out age, e.g. age 6 of
         // 12 fills half.
-        this.fill.fillAmount = Mathf.InverseLerp(0f, (float)moveOutAge, (float)this.child.myAge);
+        this.fill.fillAmount = Mathf.InverseLerp(0f, moveOutAge, this.child.myAge);
         this.reasonsValueText.text = ((!tooYoung) ? LocalizationUtility.GetTextValue("CHILD_INFO_REASON_CITY_FULL") : LocalizationUtility.GetTextValue("CHILD_INFO_REASON_TOO_YOUNG"));
         this.popup.SetHeader(this.headerSprite, KeyString.FromParams(new KeyString[] { KeyString.Key("POPUP_SELECTABLE_CHILD_TITLE_CHILD") }));
     }
@@ -42,7 +42,7 @@ public class SelectChildPage : SelectPage
             }
             int moveOutAge = this.child.myParent.homeCity.GetChildMoveOutAge;
             bool tooYoung = !this.child.CanMoveOut;
-            this.fill.fillAmount = Mathf.InverseLerp(0f, (float)moveOutAge, (float)this.child.myAge);
+            this.fill.fillAmount = Mathf.InverseLerp(0f, moveOutAge, this.child.myAge);
             this.reasonsValueText.text = ((!tooYoung) ? LocalizationUtility.GetTextValue("CHILD_INFO_REASON_CITY_FULL") : LocalizationUtility.GetTextValue("CHILD_INFO_REASON_TOO_YOUNG"));
         }
     }
