@@ -31,7 +31,7 @@ public class SelectFishSchoolPage : SelectPage
         {
             // The replenish multiplier is compared directly against the thirds, so 1 or more
             // always reads high.
-            level = this.school.debugGetReplenishMultiplier / 1f;
+            level = this.school.debugGetReplenishMultiplier;
         }
         this.RespawnValueText.text = ((level < 0.33f) ? LocalizationUtility.GetTextValue("VALUES_LOW") : ((level < 0.66f) ? LocalizationUtility.GetTextValue("VALUES_MEDIUM") : LocalizationUtility.GetTextValue("VALUES_HIGH")));
         this.popup.SetHeader(this.headerSprite, KeyString.FromParams(new KeyString[] { KeyString.Key("POPUP_SELECTABLE_FISHSCHOOLS_TITLE_FISHSCHOOLS") }));
@@ -52,7 +52,7 @@ public class SelectFishSchoolPage : SelectPage
         level = 0.0f;
         if (this.school.debugGetReplenishMultiplier > 0f)
         {
-            level = this.school.debugGetReplenishMultiplier / 1f;
+            level = this.school.debugGetReplenishMultiplier;
         }
         this.RespawnValueText.text = ((level < 0.33f) ? LocalizationUtility.GetTextValue("VALUES_LOW") : ((level < 0.66f) ? LocalizationUtility.GetTextValue("VALUES_MEDIUM") : LocalizationUtility.GetTextValue("VALUES_HIGH")));
     }
