@@ -66,7 +66,7 @@ namespace Sylatro.Actions
                 }
             }
             Agent agent = this.agent;
-            int num = OrderBuilder.AddOrders(tasks, (FollowerAgent)agent, this.follower);
+            int ordersAdded = OrderBuilder.AddOrders(tasks, (FollowerAgent)agent, this.follower);
             this.follower.birthEvent = false;
             this.follower.lastTasks = tasks;
             this.follower.GetNewThoughts(false);
@@ -78,13 +78,13 @@ namespace Sylatro.Actions
             }
             // Success means new orders were queued. Otherwise the step keeps running and decides
             // again.
-            return num > 0 ? Status.Success : Status.Running;
+            return ordersAdded > 0 ? Status.Success : Status.Running;
         }
 
         static void VetoLowPrios(TaskQueue tasks, float limit) {
             var taskList = tasks.allTasks;
-            for (int i = taskList.Count, j = 0; j < i; j++) {
-                PotentialTask task = taskList[j];
+            for (int count = taskList.Count, i = 0; i < count; i++) {
+                PotentialTask task = taskList[i];
                 // The limit is inclusive, so with limit 0 any task whose priority is exactly 0 is
                 // vetoed.
                 if (task.priority <= limit) {
