@@ -19,7 +19,6 @@ namespace Sylatro.Actions
 
         override protected Status Begin() {
             TaskQueue tasks = Memory.New<TaskQueue>();
-            Follower citizen = follower;
             //  if labor strike is about to begin, all decision requests are vetoed
             if (this.follower.homeCity.cProps.faith.IsItStrike()) {
                 // Vetoing every task first and then clearing the veto on doNothing leaves exactly
@@ -37,11 +36,11 @@ namespace Sylatro.Actions
                 WordDiscovery.instance.VetoActions(tasks, this.follower);
 
                 if (OwnWill.Enabled) {
-                    citizen.AddPrioritiesToTaskQueue(tasks, citizen.homeCity.cProps, true, 1f);
-                    this.follower.homeCity.cProps.cityTraits.AddPriorities(tasks, citizen.homeCity.cProps);
+                    follower.AddPrioritiesToTaskQueue(tasks, follower.homeCity.cProps, true, 1f);
+                    this.follower.homeCity.cProps.cityTraits.AddPriorities(tasks, follower.homeCity.cProps);
                 }
-                CommandmentInterpreter.AddPriorities(tasks, (Follower)citizen);
-                CommandmentInterpreter.ForbidNegativeCommandments(tasks, (Follower)citizen);
+                CommandmentInterpreter.AddPriorities(tasks, follower);
+                CommandmentInterpreter.ForbidNegativeCommandments(tasks, follower);
                 // Targetless and zero-priority vetoes come after all priority sources, so
                 // commandments can still save a task.
                 VetoTargetless(tasks);
@@ -52,21 +51,20 @@ namespace Sylatro.Actions
                 bool isCityBirthControl = tasks.moveIsland.priority > 0f;
                 bool isTimeBlocked = !follower.homeCity.FollowersCanMove;
                 if (!isTimerActive) {
-                    citizen.homeCity.cProps.cityThoughts.UnTriggerThought(ThoughtTrigger.WantMigrateTimerBlocks, true);
+                    follower.homeCity.cProps.cityThoughts.UnTriggerThought(ThoughtTrigger.WantMigrateTimerBlocks, true);
                 }
                 if (!isCityBirthControl) {
                     this.follower.thoughtCollection.UnTriggerThought(ThoughtTrigger.WantMigrateOceanNoFood, true);
                     this.follower.thoughtCollection.UnTriggerThought(ThoughtTrigger.WantMigrateOceanTooOld, true);
                 }
                 if ((isTimerActive && isTimeBlocked)) {
-                    citizen.homeCity.cProps.cityThoughts.TriggerThought(ThoughtTrigger.WantMigrateTimerBlocks, null);
+                    follower.homeCity.cProps.cityThoughts.TriggerThought(ThoughtTrigger.WantMigrateTimerBlocks, null);
                 }
                 else {
-                    citizen.homeCity.cProps.cityThoughts.UnTriggerThought(ThoughtTrigger.WantMigrateTimerBlocks, true);
+                    follower.homeCity.cProps.cityThoughts.UnTriggerThought(ThoughtTrigger.WantMigrateTimerBlocks, true);
                 }
             }
-            Agent agent = this.agent;
-            int ordersAdded = OrderBuilder.AddOrders(tasks, (FollowerAgent)agent, this.follower);
+            int ordersAdded = OrderBuilder.AddOrders(tasks, (FollowerAgent)this.agent, this.follower);
             this.follower.birthEvent = false;
             this.follower.lastTasks = tasks;
             this.follower.GetNewThoughts(false);
