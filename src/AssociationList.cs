@@ -553,11 +553,11 @@ public class AssociationList : GameTimeSystem, ITimeUpdate
         WordDiscovery discovery = WordDiscovery.instance;
         // The loop bound is the count before appending. Each discovered base word is added once
         // more, doubling its chance in the random pick that follows.
-        for(int i = baseWords.Count, element = 0; element < i; element++)
+        for(int count = baseWords.Count, i = 0; i < count; i++)
         {
-            if(discovery.IsWordDiscovered(baseWords[element]))
+            if(discovery.IsWordDiscovered(baseWords[i]))
             {
-                baseWords.Add(baseWords[element]);
+                baseWords.Add(baseWords[i]);
             }
         }
     }

@@ -299,9 +299,9 @@ public class Colors : MonoBehaviour {
     }
 
     void SetColors(IList<Tile> tiles, Mode mode, ref int meshIndex, ref Color32[] colors) {
-        for (int i = tiles.Count, j = 0; j < i; j++) {
-            Tile tile = tiles[j];
-            SetColor(tile, j, i, mode, ref meshIndex, ref colors);
+        for (int count = tiles.Count, i = 0; i < count; i++) {
+            Tile tile = tiles[i];
+            SetColor(tile, i, count, mode, ref meshIndex, ref colors);
         }
     }
 
