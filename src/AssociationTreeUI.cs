@@ -127,9 +127,9 @@ public class AssociationTreeUI : MonoBehaviour
 		// one child. Destroy is deferred to the end of the frame, so the child is also unparented
 		// now. Without that, childCount would be off and a second add in the same frame would pick
 		// the same child.
-		GameObject gameObject = wordContent.GetChild(wordContent.childCount - 1).gameObject;
-		Object.Destroy(gameObject);
-		gameObject.transform.SetParent(null);
+		GameObject placeholder = wordContent.GetChild(wordContent.childCount - 1).gameObject;
+		Object.Destroy(placeholder);
+		placeholder.transform.SetParent(null);
 		AssociationTreeObject associationTreeObject = Object.Instantiate(wordCard, wordContent);
 		// New cards go first in the list.
 		associationTreeObject.transform.SetSiblingIndex(0);
@@ -162,9 +162,9 @@ public class AssociationTreeUI : MonoBehaviour
 			verbCards[verbToBeAssed].AddSecond(verbToAss, story, addHighlight);
 			return;
 		}
-		GameObject gameObject = verbContent.GetChild(verbContent.childCount - 1).gameObject;
-		Object.Destroy(gameObject);
-		gameObject.transform.SetParent(null);
+		GameObject placeholder = verbContent.GetChild(verbContent.childCount - 1).gameObject;
+		Object.Destroy(placeholder);
+		placeholder.transform.SetParent(null);
 		AssociationTreeObject associationTreeObject = Object.Instantiate(verbCard, verbContent);
 		associationTreeObject.transform.SetSiblingIndex(0);
 		associationTreeObject.Setup(verbToBeAssed, verbToAss, story, tints[verbCardCount], addHighlight);

@@ -60,23 +60,23 @@ public abstract class IIslandGenerator : MonoBehaviour
 
     public GameObject CreateMeshObject(int index, Mesh mesh)
     {
-        GameObject gameObject = new GameObject("Mesh " + index, new System.Type[]
+        GameObject meshObject = new GameObject("Mesh " + index, new System.Type[]
         {
             typeof(MeshFilter),
             typeof(MeshRenderer),
             typeof(MeshCollider)
         });
-        gameObject.transform.parent = this.parent;
-        gameObject.transform.localPosition = Vector3.zero;
-        gameObject.layer = this.layer;
-        gameObject.GetComponent<MeshFilter>().sharedMesh = mesh;
-        gameObject.GetComponent<MeshRenderer>().sharedMaterials = this.materials;
-        MeshCollider component = gameObject.GetComponent<MeshCollider>();
+        meshObject.transform.parent = this.parent;
+        meshObject.transform.localPosition = Vector3.zero;
+        meshObject.layer = this.layer;
+        meshObject.GetComponent<MeshFilter>().sharedMesh = mesh;
+        meshObject.GetComponent<MeshRenderer>().sharedMaterials = this.materials;
+        MeshCollider meshCollider = meshObject.GetComponent<MeshCollider>();
         // Assigning null first makes Unity rebuild the collider even if the same mesh was already
         // assigned. Without it, a mesh whose data changed after an earlier assignment could keep
         // stale collision.
-        component.sharedMesh = null;
-        component.sharedMesh = mesh;
-        return gameObject;
+        meshCollider.sharedMesh = null;
+        meshCollider.sharedMesh = mesh;
+        return meshObject;
     }
 }

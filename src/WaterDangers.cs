@@ -133,11 +133,11 @@ public class WaterDangers : GameTimeSystem, ITimeUpdate, ITimeUnitUpdate {
         // set again here.
         Wave wave = wavePool.Borrow();
 
-        Transform transform = wave.transform;
+        Transform waveTransform = wave.transform;
 
-        transform.gameObject.SetActive(true);
+        waveTransform.gameObject.SetActive(true);
 
-        transform.SetPositionAndRotation(position, rotation);
+        waveTransform.SetPositionAndRotation(position, rotation);
 
         waves.Add(wave);
     }
@@ -163,11 +163,11 @@ public class WaterDangers : GameTimeSystem, ITimeUpdate, ITimeUnitUpdate {
         // zero.
         storm.timeAlive = stormTimeAlive.RandomValue();
 
-        Transform transform = storm.transform;
+        Transform stormTransform = storm.transform;
 
-        transform.gameObject.SetActive(true);
+        stormTransform.gameObject.SetActive(true);
 
-        transform.SetPositionAndRotation(position, Quaternion.identity);
+        stormTransform.SetPositionAndRotation(position, Quaternion.identity);
 
         storms.Add(storm);
     }
