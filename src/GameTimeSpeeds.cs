@@ -27,13 +27,13 @@ public class GameTimeSpeeds : MonoBehaviour
     private const string speedTutorialPageName = "GameSpeed";
 
     [ProtoMember(1)]
-    private int _speed;
+    private int _chosenSpeedIndex;
 
     /// <summary>
     /// The index actually applied after clamping, which may come from an override.
     /// </summary>
-    private int _currentSpeed;
-    public int CurrentSpeedIndex { get { return _currentSpeed; } }
+    private int _currentSpeedIndex;
+    public int CurrentSpeedIndex { get { return _currentSpeedIndex; } }
 
     // Stack for speed overrides
     private Stack<int> overrideSpeed = new Stack<int>(2);
@@ -56,13 +56,13 @@ public class GameTimeSpeeds : MonoBehaviour
 
     public void OnDeserialized()
     {
-        ApplySpeed(_speed);
+        ApplySpeed(_chosenSpeedIndex);
 
         ScriptableSpeed scriptableSpeed = FindObjectOfType<ScriptableSpeed>();
 
         if (scriptableSpeed != null)
         {
-            scriptableSpeed.SetSpeed(_speed);
+            scriptableSpeed.SetSpeed(_chosenSpeedIndex);
         }
     }
 
@@ -73,11 +73,11 @@ public class GameTimeSpeeds : MonoBehaviour
 
         // While an override is active, the chosen speed is stored but applied only after the last
         // override is popped.
-        _speed = index;
+        _chosenSpeedIndex = index;
 
         if (overrideSpeed.Count == 0)
         {
-            ApplySpeed(_speed);
+            ApplySpeed(_chosenSpeedIndex);
         }
     }
 
@@ -102,7 +102,7 @@ public class GameTimeSpeeds : MonoBehaviour
             ApplySpeed(overrideSpeed.Peek());
         } else
         {
-            ApplySpeed(_speed);
+            ApplySpeed(_chosenSpeedIndex);
         }
     }
 
@@ -111,8 +111,8 @@ public class GameTimeSpeeds : MonoBehaviour
     {
         // speeds needs at least one entry. Out-of-range indices are clamped, so index 5 with 3
         // speeds uses index 2.
-        _currentSpeed = Mathf.Clamp(index, 0, speeds.Length - 1);
-        float speed = speeds[_currentSpeed];
+        _currentSpeedIndex = Mathf.Clamp(index, 0, speeds.Length - 1);
+        float speed = speeds[_currentSpeedIndex];
         // This only takes effect while playing, because GameTime copies it into Unity's time scale
         // each Update.
         gameTime.timeScale = speed;
