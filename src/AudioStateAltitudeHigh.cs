@@ -9,8 +9,8 @@ public class AudioStateAltitudeHigh : MusicState
     protected override void StateUpdate()
     {
         base.StateUpdate();
-        tempclip.ClipUpdate(this);
-        if (tempclip.Done())
+        activeClip.ClipUpdate(this);
+        if (activeClip.Done())
         {
             setspeed();
             Next();

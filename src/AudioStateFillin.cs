@@ -7,8 +7,8 @@ public class AudioStateFillin : MusicState
     protected override void StateUpdate()
     {
         base.StateUpdate();
-        tempclip.ClipUpdate(this);
-        if (tempclip.Done())
+        activeClip.ClipUpdate(this);
+        if (activeClip.Done())
         {
             musicmanager.Break();
         }

@@ -23,9 +23,9 @@ public abstract class MusicState : MonoBehaviour
     public float bpm;
 
 	//protected
-	protected int i;
+	protected int clipIndex;
 	protected MusicManager musicmanager;
-	protected MusicClip tempclip;
+	protected MusicClip activeClip;
 
 	AudioFade audiofade;
 	float songposition;
@@ -45,9 +45,9 @@ public abstract class MusicState : MonoBehaviour
 		audiosource.bypassReverbZones = true;
 		audiosource.outputAudioMixerGroup = mixerGroup;
 		if (musicClips.Count > 0) {
-			tempclip = musicClips[0];
-			audiosource.clip = tempclip.clip;
-            bpm = tempclip.bpm;
+			activeClip = musicClips[0];
+			audiosource.clip = activeClip.clip;
+            bpm = activeClip.bpm;
             setspeed();
 		} else {
 			Debug.LogError(stateName + ": no. of clips in state is 0!", this);
@@ -113,22 +113,22 @@ public abstract class MusicState : MonoBehaviour
 	public void Next() {
 		int size = (musicClips.Count - 1);
 		// Wraps back to the first clip after the last one.
-		if (i < size) {
-			tempclip.Done();
-			tempclip.Stop();
-			i++;
+		if (clipIndex < size) {
+			activeClip.Done();
+			activeClip.Stop();
+			clipIndex++;
 		} else {
-			tempclip.Done();
-			tempclip.Stop();
-			i = 0;
+			activeClip.Done();
+			activeClip.Stop();
+			clipIndex = 0;
 		}
-		tempclip = musicClips[i];
-		audiosource.clip = tempclip.clip;
-		bpm = tempclip.bpm;
+		activeClip = musicClips[clipIndex];
+		audiosource.clip = activeClip.clip;
+		bpm = activeClip.bpm;
         // Clip changes use a fixed 10-second fade instead of the beat-based one.
         setspeed(10.0f);
 		Play(0.0f);
-		tempclip.Play();
+		activeClip.Play();
 	}
 
 	//public methods
@@ -149,18 +149,18 @@ public abstract class MusicState : MonoBehaviour
 	{
 		audiosource.time = position;
 		audiosource.volume = 0;
-		tempclip.Play();
+		activeClip.Play();
 		FadeIn();
 	}
 
 	public MusicClip currentClip()
 	{
-		return tempclip;
+		return activeClip;
 	}
 
 	public void Stop()
 	{
-		tempclip.Stop();
+		activeClip.Stop();
 		FadeOut();
 	}
 
