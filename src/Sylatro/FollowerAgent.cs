@@ -91,10 +91,9 @@ namespace Sylatro {
 
 
 		public bool AddOrder(FollowerOrder order) {
-			FollowerOrder followerOrder = (FollowerOrder)order;
 			// An order is accepted only if its cost fits in stamina not yet reserved by queued
 			// orders.
-			if (StaminaAvailable >= followerOrder.StaminaCost) {
+			if (StaminaAvailable >= order.StaminaCost) {
 				base.AddOrder(order);
 				return true;
 			}

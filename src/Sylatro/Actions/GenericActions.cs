@@ -556,7 +556,7 @@ namespace Sylatro.Actions
       int constructionLevel = city.cProps.expertise.GetLevel(ExpertiseType.Construction);
       float costDiscount = constructionLevel * Values.follower.constructionExpResourceDiscount;
 
-      var cost = (float) Values.follower.cityMetalCost;
+      var cost = Values.follower.cityMetalCost;
       cost = cost * (1f - costDiscount);
       // Example: cost 100 at construction level 2 with a 0.1 discount per level gives 80, then the
       // tech bonus is subtracted as a flat amount.

@@ -246,19 +246,19 @@ namespace Sylatro.Actions
 					int gemGain = (int)((Values.follower.gemGainPerTimeUnit + follower.homeCity.TraitBonuses.GatherFineResourcesAdjust) * multiplyMetalbonus +
                         Values.follower.gemGainPerExpertiseBonus * follower.homeCity.cProps.expertise.GetLevel(ExpertiseType.Mining));
 					follower.AddResource(Resource.Gems, gemGain, true, string.Empty, 1f, true);
-					EventManager.Invoke(GameEvents.ResourceEvent.ResourceRecived(GameEvents.ResourceEvent.ResourceType.Gems, (int)gemGain));
+					EventManager.Invoke(GameEvents.ResourceEvent.ResourceRecived(GameEvents.ResourceEvent.ResourceType.Gems, gemGain));
 					break;
 				case OreType.Gold:
 					int goldGain = (int)((Values.follower.goldGainPerTimeUnit + follower.homeCity.TraitBonuses.GatherFineResourcesAdjust) * multiplyMetalbonus +
                         Values.follower.goldGainPerExpertiseBonus * follower.homeCity.cProps.expertise.GetLevel(ExpertiseType.Mining));
 					follower.AddResource(Resource.Gold, goldGain, true, string.Empty, 1f, true);
-					EventManager.Invoke(GameEvents.ResourceEvent.ResourceRecived(GameEvents.ResourceEvent.ResourceType.Gold, (int)goldGain));
+					EventManager.Invoke(GameEvents.ResourceEvent.ResourceRecived(GameEvents.ResourceEvent.ResourceType.Gold, goldGain));
 					break;
 				case OreType.Obsidian:
 					int obsidianGain = (int)((Values.follower.obsidianGainPerTimeUnit + follower.homeCity.TraitBonuses.GatherFineResourcesAdjust) * multiplyMetalbonus +
                         Values.follower.obsidianGainPerExpertiseBonus * follower.homeCity.cProps.expertise.GetLevel(ExpertiseType.Mining));
 					follower.AddResource(Resource.Obsidian, obsidianGain, true, string.Empty, 1f, true);
-					EventManager.Invoke(GameEvents.ResourceEvent.ResourceRecived(GameEvents.ResourceEvent.ResourceType.Obsidian, (int)obsidianGain));
+					EventManager.Invoke(GameEvents.ResourceEvent.ResourceRecived(GameEvents.ResourceEvent.ResourceType.Obsidian, obsidianGain));
 					break;
 				}
 			}
