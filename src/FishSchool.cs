@@ -66,8 +66,6 @@ public class FishSchool : MonoBehaviour, ITarget, IClaimable {
 
     public void Init(int foodPackages, Tile closeToSeaTile)
     {
-        FishValues values = IslandFishManager.values;
-
         tile = closeToSeaTile;
         foodPackageAddBuffer = 0f;
         currentFoodPackages = foodPackages;
@@ -192,7 +190,6 @@ public class FishSchool : MonoBehaviour, ITarget, IClaimable {
 
     public float CatchFish(Follower fishingFollower)
     {
-        FishValues values = IslandFishManager.values;
         float amountPerPackage = Sylatro.Actions.FishAtSea.GetFoodPerUpdateByFollowerSkill(fishingFollower);
 
         // One package per call, removed from both stock and reservation.

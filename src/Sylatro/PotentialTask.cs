@@ -172,7 +172,6 @@ namespace Sylatro
         /// </summary>
         public void AddSmallPrioToFriendlyAnimals()
         {
-            var discovery = WordDiscovery.instance;
             foreach (var word in WordHelper.FriendlyAnimals)
             {
                 AddTargetPriority(word, 0.1f);
@@ -181,7 +180,6 @@ namespace Sylatro
 
         public void AddSmallPrioToDangerousAnimals()
         {
-            var discovery = WordDiscovery.instance;
             foreach (var word in WordHelper.DangerousAnimals)
             {
                 AddTargetPriority(word, 0.1f);
@@ -196,7 +194,6 @@ namespace Sylatro
 
         public void AddSmallPrioToAllFollowerAges()
         {
-            var discovery = WordDiscovery.instance;
             foreach (var word in WordHelper.FollowerAges)
             {
                 AddTargetPriority(word, 0.1f);
@@ -205,7 +202,6 @@ namespace Sylatro
 
         public void AddSmallPrioToStandardBiomes()
         {
-            var discovery = WordDiscovery.instance;
             foreach (var word in WordHelper.StandardBiomes)
             {
                 AddTargetPriority(word, 0.1f);

@@ -138,8 +138,6 @@ namespace Sylatro
         /// </summary>
         public void AddResourcePriority(PotentialResources resource, CityProperties cProps, float priority, FollowerOrder.Reason reason)
         {
-            WordDiscovery w = WordDiscovery.instance;
-
             switch (resource)
             {
                 case PotentialResources.None:
@@ -255,8 +253,6 @@ namespace Sylatro
 
         public void AddPrioritiesForExpertise(ExpertiseType expertise, float priority, FollowerOrder.Reason reason)
         {
-            WordDiscovery w = WordDiscovery.instance;
-
             float multi = Values.follower.expertiseWillEffect;
             // Secondary tasks get 70% of the expertise weight. Example: multi 2 gives 1.4.
             float multiMinor = Values.follower.expertiseWillEffect * 0.7f;

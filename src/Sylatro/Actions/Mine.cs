@@ -141,8 +141,6 @@ namespace Sylatro.Actions
 				return Status.Failure;
 			}
 
-			City city = follower.homeCity;
-
 			AssociationList list = AssociationList.Instance;
 
 			switch(oreType)
@@ -222,7 +220,6 @@ namespace Sylatro.Actions
 					multiplyMetalbonus = 2f;
 				}
 
-				AssociationList list = AssociationList.Instance;
 				switch(oreType)
 				{
 				case OreType.Metal:
