@@ -281,7 +281,7 @@ public class Colors : MonoBehaviour {
             // updateIndex counts tiles in dequeue order and tileCountY is passed as the count.
             // Rainbow mode therefore produces hue values above 1 once more than tileCountY tiles
             // have been processed in one run.
-            SetColor(tiles[index], updateIndex++, tileCountY, mode, ref meshIndex, ref colors);
+            SetColor(tile, updateIndex++, tileCountY, mode, ref meshIndex, ref colors);
         }
 
         // Make sure the last tiles of the update actually update the display.
