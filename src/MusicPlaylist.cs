@@ -124,14 +124,23 @@ public class MusicPlaylist : MonoBehaviour
 
         songsPlayed.Add(newSource.clip);
 
-        while (songsPlayed.Count > 6 || (songsPlayed.Count > 0 && musicClips.All(songsPlayed.Contains)))
-        {
-            songsPlayed.RemoveAt(0);
-        }
+        ForgetOldestSongs(6);
 
         CurrentlyUsedSource = newSource;
     }
 
+
+    /// <summary>
+    /// Keeps at most the last keep songs, and never every clip, so a random pick always has a clip
+    /// left.
+    /// </summary>
+    private void ForgetOldestSongs(int keep)
+    {
+        while (songsPlayed.Count > keep || (songsPlayed.Count > 0 && musicClips.All(songsPlayed.Contains)))
+        {
+            songsPlayed.RemoveAt(0);
+        }
+    }
 
     public void SwitchToSpecificSong(int index)
     {
@@ -148,10 +157,7 @@ public class MusicPlaylist : MonoBehaviour
 
         songsPlayed.Add(newSource.clip);
 
-        while (songsPlayed.Count > 4 || (songsPlayed.Count > 0 && musicClips.All(songsPlayed.Contains)))
-        {
-            songsPlayed.RemoveAt(0);
-        }
+        ForgetOldestSongs(4);
 
         CurrentlyUsedSource = newSource;
         StartCoroutine("FadeIn", newSource);
