@@ -860,14 +860,9 @@ namespace Sylatro.Actions
 
     protected override void End()
     {
-      DestroySite();
-      base.End();
-    }
-
-    void DestroySite()
-    {
       if(site) UnityEngine.Object.Destroy(site.gameObject);
       site = null;
+      base.End();
     }
 
     public override ITarget GetTarget() { return target; }
