@@ -190,7 +190,7 @@ public static class AnimalMigration
 
         // This counts only the tiles in the circle of a preferred type against
         // habitatPreferredTilesRequired.
-        if (checkPreferredTileAmounts && tiles.Count(t => animalValues.habitatPreferredTypes.Any(type => type == t.type)) < animalValues.habitatPreferredTilesRequired)
+        if (checkPreferredTileAmounts && tiles.Count(t => animalValues.habitatPreferredTypes.Contains(t.type)) < animalValues.habitatPreferredTilesRequired)
         {
             return false;
         }
