@@ -302,10 +302,8 @@ public class CityFaith : GameTimeSystem, IAgeUpdate
 
 		CurrentFaithUnits = Mathf.Clamp(CurrentFaithUnits + change + bonus, 0, Values.cityFaith.maximumFaithUnits);
 
-		// Compares faith against the disliked commandment effect value, so with defaults any faith
-		// above -10 counts as above; the low faith message fires only on a drop from above to at
-		// or below.
-		isAboveDislikeFaith = CurrentFaithUnits > Values.cityFaith.dislikedCommandmentEffect;
+		// The low faith message fires only on a drop from at or above the hate threshold to below it.
+		isAboveDislikeFaith = !IsFaithBelowHate;
 
 		// Once faith hits 0 this stays set, so every later return to full faith raises
 		// ZeroToFullFaith again.
