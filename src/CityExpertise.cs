@@ -31,7 +31,7 @@ public class CityExpertise : MonoBehaviour
 
     /// <summary>
     /// This count goes up in ReachedExpertiseRequirement when a type first reaches level 1 while a
-    /// slot is free. HasAcquiredBothExpertise tests it for exactly 2.
+    /// slot is free. HasAcquiredBothExpertise tests it for 2 or more.
     /// </summary>
     [ProtoMember(4)]
     int acquiredExpertises;
@@ -46,7 +46,7 @@ public class CityExpertise : MonoBehaviour
 
     public bool HasFreeExpertiseSlot { get { return data.Count < Values.expertise.maxExpertises; } }
     public bool HasAcquiredExpertise { get { return acquiredExpertises > 0; } }
-    public bool HasAcquiredBothExpertise { get { return acquiredExpertises == 2; } }
+    public bool HasAcquiredBothExpertise { get { return acquiredExpertises >= 2; } }
 
     private void Awake()
     {
@@ -96,12 +96,12 @@ public class CityExpertise : MonoBehaviour
 
     /// <summary>
     /// If both expertises are at the same level, the first acquired one is returned. Without any
-    /// acquired expertise the result is null.
+    /// acquired expertise, or before a building tier has filled the first slot, the result is null.
     /// </summary>
     public Expertise GetHighestLevelExpertise()
     {
         Expertise firstExpertise = HasAcquiredExpertise ? GetExpertiseByIndex(0) : null;
-        if (!HasAcquiredBothExpertise)
+        if (!HasAcquiredBothExpertise || secondAcquiredExpertise == ExpertiseType.None)
         {
             return firstExpertise;
         }
@@ -360,7 +360,7 @@ public class CityExpertise : MonoBehaviour
             }
 
             // Don't look for new expertise if we already have two expertises.
-            if (qualified.Count >= Values.expertise.maxExpertises)
+            if (data.Count >= Values.expertise.maxExpertises)
             {
                 return;
             }
@@ -593,7 +593,7 @@ public class Expertise
         {
             return levelGoals.FindLast().Select(goal =>
             {
-                return progress / goal;
+                return (float)progress / goal;
             }).FromMaybe(0);
         }
     }

@@ -52,7 +52,27 @@ namespace Program.Tests
             Assert.Equal(monument.centerTile.point, monument.MonumentObject.transform.position);
             Play.Run("click " + Play.PathOf(monument.MonumentObject.transform));
             Assert.NotNull(GameObject.Find("UI/SelectPopup/SelectMonumentPage"));
+
+            // Faith that falls below the hate threshold, as when the god stays away, is told on the board.
+            Object.FindObjectOfType<GlobalFaith>().AwardFaithToAllCitites(-Values.cityFaith.maximumFaithUnits);
+            Play.Click("UI/BulletinBoard/Messages");
+            Assert.Contains("BULLETIN_MSG_LOWFAITH_TITLE", Play.Run("show UI/BulletinBoard/List"));
             Assert.Equal(0, EngineHost.ErrorCount);
+        }
+
+        [Fact]
+        public void ExpertisesAtTheirFirstLevelBeforeAnyBuildingTierAreBothAcquiredWithoutAHighestYet()
+        {
+            City city = Play.NewGame().cities[0];
+            CityExpertise expertise = city.cProps.expertise;
+            // Construction and mining at their first level (values.txt: 3 and 50), then the granary's food (F4).
+            expertise.OnConstructionComplete(3);
+            city.cProps.storage.GainedMiningMaterial(50);
+            Assert.True(expertise.HasAcquiredBothExpertise);
+            Assert.Null(expertise.GetHighestLevelExpertise());
+            Play.Run("key F4");
+            Assert.Equal(1, expertise.GetLevel(ExpertiseType.Granary));
+            Assert.True(expertise.HasAcquiredBothExpertise);
         }
     }
 }
