@@ -124,6 +124,15 @@ namespace Program.Tests
             Assert.Same(young, heir.children.Single());
             Assert.True(heir.homeHut);
             Assert.Equal(CauseOfDeath.KilledByFollower, parent.causeOfDeath);
+
+            // A cannibal's meal, the victim half hungry: it takes no more hunger than it was weighed against.
+            Follower eater = city.followers.First(f => f != heir), victim = heir;
+            victim.hunger = victim.hungerMax / 2 - 0.01f;
+            eater.hunger = Values.follower.cannibalFood + 5f;
+            var meal = Action.Create<Sylatro.Actions.EatFollower>().Set(true, victim);
+            Assert.Equal(Action.Status.Running, meal.Init(Action.Status.Success, null, eater.agent));
+            Assert.Equal(5f, eater.hunger, 3);
+            Assert.False(victim.IsAlive);
         }
 
         [Fact]

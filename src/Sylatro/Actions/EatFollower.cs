@@ -59,11 +59,10 @@ namespace Sylatro.Actions
 			follower.homeCity.ModifyNeed(Need.Safety, -1f);
 			FollowerValues values = Values.follower;
 			float foodFromTarget = values.cannibalFood + TechTree.Bonuses.FoodFromCannibalism();
-			// The hunger taken scales with the victim's hunger ratio: the test uses 2x while the
-			// amount subtracted uses 3x. For example, with 10 food and a victim at 0.5 of max, the
-			// test uses 10.02 and the subtraction 15.03, so hunger can go below zero.
+			// The hunger taken scales with the victim's hunger ratio, twice over: with 10 food and a
+			// victim at 0.5 of max it is 10.02, taken only while it is below the eater's hunger.
 			if ( foodFromTarget * ( ( target.hunger + 0.01f) / ( target.hungerMax ) * 2 ) < follower.hunger ) {
-				follower.hunger -= foodFromTarget * ( ( target.hunger + 0.01f) / ( target.hungerMax ) * 3 );
+				follower.hunger -= foodFromTarget * ( ( target.hunger + 0.01f) / ( target.hungerMax ) * 2 );
 			} else {
 				// When the meal covers all hunger, the leftover goes to food. For example, 10 food
 				// against 4 hunger adds 6.
