@@ -61,8 +61,9 @@ namespace Sylatro.Actions
 			float foodFromTarget = values.cannibalFood + TechTree.Bonuses.FoodFromCannibalism();
 			// The hunger taken scales with the victim's hunger ratio, twice over: with 10 food and a
 			// victim at 0.5 of max it is 10.02, taken only while it is below the eater's hunger.
-			if ( foodFromTarget * ( ( target.hunger + 0.01f) / ( target.hungerMax ) * 2 ) < follower.hunger ) {
-				follower.hunger -= foodFromTarget * ( ( target.hunger + 0.01f) / ( target.hungerMax ) * 2 );
+			float meal = foodFromTarget * ( ( target.hunger + 0.01f) / ( target.hungerMax ) * 2 );
+			if ( meal < follower.hunger ) {
+				follower.hunger -= meal;
 			} else {
 				// When the meal covers all hunger, the leftover goes to food. For example, 10 food
 				// against 4 hunger adds 6.
